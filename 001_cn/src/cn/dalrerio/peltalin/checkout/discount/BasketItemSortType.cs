@@ -1,0 +1,15 @@
+namespace cn.dalrerio.peltalin.checkout.discount
+{
+    /// <seealso cref= BasketItemSortUtil </seealso>
+    public enum BasketItemSortType
+    {
+        /// <summary>
+        /// 标识升序
+        /// </summary>
+        ASC,
+        /// <summary>
+        /// 标识降序
+        /// </summary>
+        DESC
+    }
+}

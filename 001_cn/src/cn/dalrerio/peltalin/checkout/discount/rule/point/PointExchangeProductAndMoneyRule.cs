@@ -1,0 +1,217 @@
+using System;
+using System.Collections.Generic;
+using cn.dalrerio.peltalin.checkout.data;
+using cn.dalrerio.peltalin.checkout.domain;
+using cn.dalrerio.peltalin.checkout.util;
+using cn.dalrerio.peltalin.checkout.vo;
+
+namespace cn.dalrerio.peltalin.checkout.discount.rule.point
+{
+    /// <summary>
+    /// Lets a member exchange points plus a cash amount per unit for products, under rules valid on
+    /// the discount date and for the member's category.
+    /// </summary>
+    public class PointExchangeProductAndMoneyRule : SingleDiscountRule, DiscountRule
+    {
+        public PointExchangeProductAndMoneyRule()
+        {
+            DiscountRegistrator.Instance.addRule(this);
+        }
+
+        public DiscountModelType getDiscountModelType()
+        {
+            return DiscountModelType.CUSTOMER_POINT_EXCHANGE_PRODUCT_AND_MONEY;
+        }
+
+        public DiscountCompositeGroup initDiscountCompositeGroup(DiscountContext context)
+        {
+            DiscountModel discountModel = new DiscountModel(getDiscountModelType());
+            DiscountCompositeGroup discountCompositeGroup = new DiscountCompositeGroup(discountModel);
+            return discountCompositeGroup;
+        }
+
+        public bool calculate(DiscountContext context, DiscountResult result, bool doCal = true)
+        {
+            // Both flags must be on for this rule to run at all.
+            if (!context.ApplyCustomerPoint)
+            {
+                return false;
+            }
+
+            if (!context.ApplyPointExchangeProductAndMoneyRule)
+            {
+                return false;
+            }
+
+            decimal? customerTotalPoint = context.Customer.Point;
+            // A member with no point balance, or zero or less, cannot exchange.
+            if (!(customerTotalPoint.HasValue && customerTotalPoint.Value.CompareTo(decimal.Zero) > 0))
+            {
+                return false;
+            }
+
+            IList<BasketItem> availableBasketItems = context.HandlerContext.RuleFilter
+                .basketItemsEnjoyDiscountModel(result.DiscountBasketItems,
+                    initDiscountCompositeGroup(context));
+            if (availableBasketItems == null || availableBasketItems.Count == 0)
+            {
+                return false;
+            }
+
+            IList<CustomerPointExchangeProductAndMoney>
+                customerPointExchangeProductAndMonies = DataProviderManager.DataProvider
+                    .getCustomerPointExchangeProductAndMoney(context.UserId);
+            if (customerPointExchangeProductAndMonies == null || customerPointExchangeProductAndMonies.Count == 0)
+            {
+                return false;
+            }
+
+            bool toReturn = false;
+
+            foreach (
+                CustomerPointExchangeProductAndMoney cpepam in customerPointExchangeProductAndMonies)
+            {
+                // Begin and end are inclusive, and both dates are expected to be set.
+                if (cpepam.BeginDateTime.Value.CompareTo(context.DiscountDate) > 0)
+                {
+                    continue;
+                }
+
+                if (cpepam.EndDateTime.Value.CompareTo(context.DiscountDate) < 0)
+                {
+                    continue;
+                }
+
+                // An empty or missing category list means the rule is open to every category.
+                if (cpepam.CustomerCategoryUids != null && cpepam.CustomerCategoryUids.Count > 0
+                    && !cpepam.CustomerCategoryUids.Contains(context.Customer.CustomerCategoryUid))
+                {
+                    continue;
+                }
+
+                ExpectedMatchedRuleItem expectedMatchedRuleItem = context.ExpectedRule
+                    .matchExpectedMatchGoodsType(true, getDiscountModelType(), cpepam.PointExchangeRuleUid,
+                        availableBasketItems, result.getExpectedMatchedRuleItemCount());
+                if (expectedMatchedRuleItem == null)
+                {
+                    continue;
+                }
+
+                toReturn = true;
+
+                // With doCal false this is only an availability check, so the first matching rule
+                // returns before anything is recorded.
+                if (!doCal)
+                {
+                    return true;
+                }
+
+                DiscountCompositeGroup discountCompositeGroup = initDiscountCompositeGroup(context);
+                discountCompositeGroup.DiscountModel.PromotionRuleConfiguration.CustomerPointExchangeRule.Uid =
+                    cpepam.PointExchangeRuleUid;
+                discountCompositeGroup.addUseCount(1);
+                discountCompositeGroup.addExpectedRuleItem(new ExpectedMatchedRuleItem(
+                    expectedMatchedRuleItem.ExpectedRuleItem, 1));
+
+                // A copy is used so that the matched items are not changed while the real basket
+                // items are split.
+                IList<BasketItem> basketItemsToEnjoyCPEPAMR = BasketItemUtil.deepcopy(expectedMatchedRuleItem
+                    .ExpectedRuleItem.BasketItems);
+
+                foreach (BasketItem basketItem in basketItemsToEnjoyCPEPAMR)
+                {
+                    // Only the point cost of one unit is checked against the balance loaded at the
+                    // start; points spent by earlier items or rules are not subtracted here.
+                    if (cpepam.RequirePoint.Value.CompareTo(customerTotalPoint) > 0)
+                    {
+                        continue;
+                    }
+
+                    doBasketItemDiscounts(basketItem, cpepam, result, availableBasketItems, discountCompositeGroup);
+                }
+            }
+
+            return toReturn;
+        }
+
+        /// <summary>
+        /// Spreads the wanted quantity over basket lines of the same product, newest first, until
+        /// it is all exchanged or the lines run out.
+        /// </summary>
+        private void doBasketItemDiscounts(BasketItem basketItemToExchange, CustomerPointExchangeProductAndMoney item,
+            DiscountResult discountResult, IList<BasketItem> availableBasketItems, DiscountCompositeGroup discountCompositeGroup)
+        {
+            decimal? amountLeftToExchange = basketItemToExchange.Quantity;
+            for (int index = availableBasketItems.Count - 1; index >= 0; index--) 
+            {
+                BasketItem availableBasketItem = availableBasketItems[index];
+                if (availableBasketItem.ProductUid != basketItemToExchange.ProductUid)
+                {
+                    continue;
+                }
+
+                BasketItem tempBasketItem = buildBasketItemDiscountComposite(availableBasketItem, amountLeftToExchange, item, discountResult, discountCompositeGroup);
+                // Removing the split item keeps a later exchange rule from claiming the same
+                // quantity.
+                availableBasketItems.Remove(tempBasketItem);
+
+                amountLeftToExchange = amountLeftToExchange - tempBasketItem.Quantity;
+                if (amountLeftToExchange <= 0)
+                {
+                    break;
+                }
+            }
+        }
+
+        private BasketItem buildBasketItemDiscountComposite(BasketItem basketItem,
+            decimal? maxQuantity, CustomerPointExchangeProductAndMoney item, DiscountResult discountResult, DiscountCompositeGroup discountCompositeGroup)
+        {
+            // Caps the quantity at what the line holds: wanting 3 from a line of 2 exchanges 2,
+            // and the caller carries on with the remaining 1.
+            if (maxQuantity > basketItem.Quantity)
+            {
+                maxQuantity = basketItem.Quantity;
+            }
+            BasketItem resultBasketItem = BasketItemUtil.splitBasketItem(discountResult, basketItem, maxQuantity);
+
+            decimal? totalPrice = resultBasketItem.getTotalPrice(DiscountMode.Enjoy_Promotion);
+            decimal? totalMoney = NumberUtil.getMoneyAfterRound(totalPrice * maxQuantity);
+            // The cash the member still pays is the required money per unit times the quantity: 2
+            // units at 5 gives 10.
+            decimal? discountMoney = NumberUtil.getMoneyAfterRound(item.RequireMoney * maxQuantity);
+
+            DiscountComposite itemDiscountComposite = new DiscountComposite(discountCompositeGroup, resultBasketItem);
+            itemDiscountComposite.DiscountMode = DiscountMode.Enjoy_Promotion;
+            itemDiscountComposite.CalculateType = CalculateType.Money;
+            itemDiscountComposite.DiscountType = DiscountType.CUSTOMER_POINT_EXCHANGE_MONEY_DISCOUNT;
+            itemDiscountComposite.Quantity = maxQuantity;
+            // Discount is the share still paid in cash; a zero total counts as 100 so there is no
+            // division by zero. With a total of 40 and cash of 10 it gives 25.
+            itemDiscountComposite.Discount = (totalMoney.GetValueOrDefault() != decimal.Zero) ? NumberUtil.getRateAfterRound(discountMoney/totalMoney*100) : 100;
+            itemDiscountComposite.DiscountMoney = totalMoney - discountMoney;
+            itemDiscountComposite.DiscountPrice = totalPrice - item.RequireMoney;
+            itemDiscountComposite.CredentialPrice = totalPrice;
+            itemDiscountComposite.CredentialMoney = totalMoney;
+            // Whatever is not paid in cash is counted as money covered by points.
+            itemDiscountComposite.MoneyFromCustomerPoint = itemDiscountComposite.DiscountMoney;
+            resultBasketItem.addDiscountComposite(itemDiscountComposite);
+
+            // A second composite on the same item records the points used while taking nothing
+            // more off the price, so money and points are booked apart.
+            DiscountComposite itemDiscountComposite2 = new DiscountComposite(discountCompositeGroup, resultBasketItem);
+            itemDiscountComposite2.DiscountMode = DiscountMode.Enjoy_Promotion;
+            itemDiscountComposite2.CalculateType = CalculateType.Money;
+            itemDiscountComposite2.DiscountType = DiscountType.CUSTOMER_POINT_EXCHANGE_PRODUCT_DISCOUNT;
+            itemDiscountComposite2.Quantity = maxQuantity;
+            itemDiscountComposite2.Discount = 100;
+            itemDiscountComposite2.DiscountPrice = decimal.Zero;
+            itemDiscountComposite2.DiscountMoney = decimal.Zero;
+            itemDiscountComposite2.CredentialPrice = totalPrice;
+            itemDiscountComposite2.CredentialMoney = totalMoney;
+            itemDiscountComposite2.CustomerPoint = NumberUtil.getPointAfterRound(item.RequirePoint * maxQuantity);
+            resultBasketItem.addDiscountComposite(itemDiscountComposite2);
+
+            return resultBasketItem;
+        }
+    }
+}

@@ -1,0 +1,143 @@
+using FenreLor.Controls;
+using FenreLor.Layouts;
+using FenreLor.Themes;
+using System;
+using System.Windows.Forms;
+
+namespace FenreLor.CanvasControls
+{
+    /// <summary>
+    /// 虚拟控件容器
+    /// </summary>
+    public class VirtualControlContainer : MetroPanel
+    {
+        public VirtualControlContainer()
+        {
+            this.SetLayoutEngine(layout);
+        }
+        /// <summary>
+        /// Anchor layout is the default engine for child virtual controls; the container's own
+        /// layout wraps it.
+        /// </summary>
+        private VirtualControlContainerLayout layout = new VirtualControlContainerLayout(new VirtualControlAnchorLayout());
+        /// <summary>
+        /// 控制器布局引擎
+        /// </summary>
+        public IControlLayout VirtualControlLayoutEngine
+        {
+            get { return layout.VirtualControlLayoutEngine; }
+            set
+            {
+                layout.VirtualControlLayoutEngine = value;
+            }
+        }
+
+        private VirtualControlCollection virtualControls;
+        /// <summary>
+        /// 子虚拟控件
+        /// </summary>
+        public VirtualControlCollection VirtualControls
+        {
+            get
+            {
+                if (virtualControls == null)
+                    virtualControls =
+                        new VirtualControlCollection(this);
+                return virtualControls;
+            }
+        }
+
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            // Layout is held while hover states change so the engine does not run in the middle of
+            // the loop.
+            this.SuspendLayout();
+            foreach (var item in this.VirtualControls)
+            {
+                // Every child is checked, so overlapping controls can all be hovered at once.
+                if (item.PointInClientRectangle(e.Location))
+                {
+                    if (!item.IsHovered)
+                        item.OnMouseEnter(e);
+                    item.OnMouseMove(e);
+                }
+                else if (item.IsHovered)
+                {
+                    item.OnMouseLeave(e);
+                }
+            }
+            base.OnMouseMove(e);
+            this.ResumeLayout();
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            this.SuspendLayout();
+            foreach (var item in this.VirtualControls)
+            {
+                // A press inside one control takes away focus from every other control that has
+                // it.
+                if (item.PointInClientRectangle(e.Location))
+                {
+                    item.OnMouseDown(e);
+                }
+                else if (item.IsFocused)
+                {
+                    item.OnLostFocus(e);
+                }
+            }
+            base.OnMouseDown(e);
+            this.ResumeLayout();
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            this.SuspendLayout();
+            foreach (var item in this.VirtualControls)
+            {
+                if (item.PointInClientRectangle(e.Location))
+                {
+                    item.OnMouseUp(e);
+                    // Only the first control that matches gets the release; overlapping controls
+                    // behind it do not.
+                    break;
+                }
+            }
+            base.OnMouseUp(e);
+            this.ResumeLayout();
+        }
+
+        protected override void OnSizeChanged(EventArgs e)
+        {
+            base.OnSizeChanged(e);
+            this.Invalidate();
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            // Children paint in collection order, so later ones are drawn over earlier ones.
+            foreach (var item in this.VirtualControls)
+            {
+                item.OnPaint(e);
+            }
+        }
+
+        protected override void OnLayout(LayoutEventArgs levent)
+        {
+            base.OnLayout(levent);
+        }
+
+        protected override void WndProc(ref Message m)
+        {
+            // 0x0F is WM_PAINT; invalidating on every paint message makes the whole panel repaint
+            // each time.
+            if(m.Msg==0x0f)
+            {
+                this.Invalidate();
+            }
+            base.WndProc(ref m);
+        }
+    }
+}
