@@ -1,0 +1,1 @@
+create table if not exists Owner (Account text not null primary key, Version text);

@@ -1,0 +1,1 @@
+create table if not exists syncversion (entityName text not null primary key, version integer);
