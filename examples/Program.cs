@@ -11,6 +11,7 @@ namespace Examples
             switch (name)
             {
                 case "serialize": SerializeExample.Run(); return 0;
+                case "sync": SyncExample.Run(); return 0;
                 default:
                     Console.Error.WriteLine("usage: Examples.exe <serialize|net|sync|checkout|controls>");
                     return 1;

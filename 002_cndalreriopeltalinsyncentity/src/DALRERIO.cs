@@ -2,6 +2,7 @@ namespace cn.dalrerio.peltalin.sync.entity
 {
 	using System;
 	using System.Collections.Generic;
+	using DalreRio.Ood.Kernel;
 	
 	/// <summary>
 	/// A restaurant table record. Every value is nullable, so a column that was never set can be
@@ -200,6 +201,7 @@ namespace cn.dalrerio.peltalin.sync.entity
 {
 	using System;
 	using System.Collections.Generic;
+	using DalreRio.Ood.Kernel;
 	
 	/// <summary>
 	/// A supplier record. uid, userId and enable are not nullable and read as 0 when never set.
@@ -293,6 +295,7 @@ namespace cn.dalrerio.peltalin.sync.entity
 {
 	using System;
 	using System.Collections.Generic;
+	using DalreRio.Ood.Kernel;
 	
 	public class SyncUser : Entity
 	{
@@ -413,6 +416,7 @@ namespace cn.dalrerio.peltalin.sync.entity
 {
 	using System;
 	using System.Collections.Generic;
+	using DalreRio.Ood.Kernel;
 	
 	public class SyncUserOption : Entity
 	{
@@ -905,6 +909,7 @@ namespace cn.dalrerio.peltalin.sync.entity
 {
 	using System;
 	using System.Collections.Generic;
+	using DalreRio.Ood.Kernel;
 	
 	public class SyncNutrient : Entity
 	{
@@ -988,6 +993,7 @@ namespace cn.dalrerio.peltalin.sync.entity
 {
 	using System;
 	using System.Collections.Generic;
+	using DalreRio.Ood.Kernel;
 	
 	public class SyncUserPrinter : Entity
 	{
@@ -1081,6 +1087,7 @@ namespace cn.dalrerio.peltalin.sync.entity
 {
 	using System;
 	using System.Collections.Generic;
+	using DalreRio.Ood.Kernel;
 	
 	public class SyncUserOperationReason : Entity
 	{
@@ -1519,6 +1526,8 @@ namespace cn.dalrerio.peltalin.sync.subscription
 {
 	using System.Collections.Generic;
 	using cn.dalrerio.peltalin.sync.query;
+	using SQLParameter = cn.dalrerio.peltalin.checkout.data.access.SqlParameter;
+	using RowResult = cn.dalrerio.peltalin.checkout.data.access.Row;
 
 	public interface Consumer
 	{

@@ -1,4 +1,5 @@
 using System;
+using DalreRio.Ood.Kernel;
 
 namespace cn.dalrerio.peltalin.sync.entity
 {

@@ -1,3 +1,4 @@
+using DalreRio.Ood.Kernel;
 namespace cn.dalrerio.peltalin.sync.entity
 {
     /// <summary>

@@ -1,5 +1,5 @@
 using System;
-using SQLite;
+using DalreRio.Ood.Kernel;
 
 namespace cn.dalrerio.peltalin.sync.entity
 {

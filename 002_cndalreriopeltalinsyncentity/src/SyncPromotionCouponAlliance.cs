@@ -1,3 +1,4 @@
+using DalreRio.Ood.Kernel;
 namespace cn.dalrerio.peltalin.sync.entity {
 	/// <summary>
 	/// Coupon alliance record keyed by promotionCouponCommissionUid; template is passed through as

@@ -1,4 +1,4 @@
-using SQLite;
+using DalreRio.Ood.Kernel;
 
 namespace cn.dalrerio.peltalin.sync.entity
 {

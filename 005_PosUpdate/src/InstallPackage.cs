@@ -69,7 +69,7 @@ namespace PosUpdate
             string DBDirectory = Path.Combine(NewPath + "_PreDB", outputDir);
             Directory.CreateDirectory(DBDirectory);
 
-            string DBFileName = "posDB.db";
+            string DBFileName = "PosDB.db";
             string fullPath = Path.Combine(BackupPath, "PosDB\\", DBFileName);
             DBDirectory = Path.Combine(DBDirectory, DBFileName);
 

@@ -39,7 +39,7 @@ namespace BelteNia.Comm.Serialize
 
         #region 内部静态方法
 
-        internal static bool Extends(Type childType, Type parentType)
+        internal static bool Extends(this Type childType, Type parentType)
         {
             return parentType.IsAssignableFrom(childType);
         }

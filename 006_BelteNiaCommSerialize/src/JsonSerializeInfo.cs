@@ -417,10 +417,13 @@ namespace BelteNia.Comm.Serialize
         /// Returns values already of the target type or a derived type as they are. Primitive
         /// targets go through ConvertNonObjectValue. A dictionary fills a new instance; a string is
         /// parsed as JSON text; lists and arrays are converted element by element. null is returned
-        /// when no path applies.
+        /// when no path applies. A null value gives the target's default; Nullable targets convert
+        /// to their underlying type.
         /// </summary>
         public object ConvertValue(object value, Type toType)
         {
+            if (value == null) return toType.IsValueType ? Activator.CreateInstance(toType) : null;
+            toType = Nullable.GetUnderlyingType(toType) ?? toType;
             if (value != null && value.GetType().Extends(toType))
             {
                 return value;
@@ -684,15 +687,18 @@ namespace BelteNia.Comm.Serialize
         }
 
         /// <summary>
-        /// Dates are written as a quoted string, followed by T when WriteValueType is set.
+        /// Dates are written as a quoted string, or, when WriteValueType is set, as the packed
+        /// number of GetDateTime followed by T, which ReadNumber reads back.
         /// </summary>
         private void WriteDateTime(TextWriter writer, DateTime value)
         {
-            WriteString(writer, value.ToString("yyyy-MM-dd HH:mm:ss"));
             if ((serializeFlag & JsonSerializeFlag.WriteValueType) == JsonSerializeFlag.WriteValueType)
             {
+                writer.Write(GetDateTime(value));
                 writer.Write('T');
             }
+            else
+                WriteString(writer, value.ToString("yyyy-MM-dd HH:mm:ss"));
         }
 
         /// <summary>
@@ -1666,9 +1672,11 @@ namespace BelteNia.Comm.Serialize
         /// <summary>
         /// Returns null at end of input. The token start is kept at the first character, so a
         /// failed literal such as "tru" falls back to ReadEnum, which reads the whole word.
+        /// A Nullable type is read as its underlying type.
         /// </summary>
         private object ReadValue(DeserializeHelper helper, Type type, IJsonObjectCreator creator, IDefinedTypeList additions)
         {
+            if (type != null) type = Nullable.GetUnderlyingType(type) ?? type;
             SkipSpace(helper);
             char ch;
             while (helper.NextChar(out ch))

@@ -12,7 +12,7 @@ namespace DataProviders
 	/// Each rule lookup goes through HasCacheData keyed by method name and arguments, so identical
 	/// calls reuse the first result.
 	/// </summary>
-	internal class DefaultPromotionDataProvider : AbstractDataProvider
+	public class DefaultPromotionDataProvider : AbstractDataProvider
 	{
 		public bool DebugMode { get; set; }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using cn.dalrerio.peltalin.checkout.domain;
 using System.Data.SQLite;
-using PeltaLin.Domain.DataProvider;
 using PeltaLin.Infrastructure.Data.Log;
 using PeltaLin.Infrastructure.Data;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using cn.dalrerio.peltalin.checkout.domain;
 using System.Data.SQLite;
-using PeltaLin.Domain.DataProvider;
 using PeltaLin.Infrastructure.Data.Log;
 using PeltaLin.Infrastructure.Data;
 

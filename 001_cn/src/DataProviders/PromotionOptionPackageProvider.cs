@@ -1,5 +1,5 @@
 using cn.dalrerio.peltalin.checkout.domain;
-using PosPal.Infrastructure.Data.Log;
+using PeltaLin.Infrastructure.Data.Log;
 using System;
 using System.Collections.Generic;
 using System.Linq;

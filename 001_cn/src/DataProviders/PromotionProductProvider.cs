@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
-using cn.dalrerio.peltalin.checkout.api;
 using System.Collections;
 
-using cn.dalrerio.peltalin.checkout.service.checkout;
-using cn.dalrerio.peltalin.checkout.service;
 using cn.dalrerio.peltalin.checkout.vo;
 using cn.dalrerio.peltalin.checkout.util;
-using PosPal.Infrastructure.Data.Log;
+using PeltaLin.Infrastructure.Data.Log;
 
 namespace DataProviders
 {

@@ -3,9 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
-using PosPal.Infrastructure.Data.Log;
+using PeltaLin.Infrastructure.Data.Log;
 using cn.dalrerio.peltalin.checkout.util;
-using cn.dalrerio.peltalin.checkout.service;
 using cn.dalrerio.peltalin.checkout.vo;
 
 namespace DataProviders

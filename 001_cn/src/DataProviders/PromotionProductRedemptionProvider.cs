@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Data.SQLite;
 using System.Linq;
 using cn.dalrerio.peltalin.checkout.util;
-using PosPal.Infrastructure.Data.Log;
+using PeltaLin.Infrastructure.Data.Log;
 
 namespace DataProviders
 {

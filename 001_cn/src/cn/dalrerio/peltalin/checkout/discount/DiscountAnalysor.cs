@@ -149,7 +149,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             // The total additional fee is negated so a fee charged on payment appears as a
             // negative discount and a payment discount as a positive one, e.g. a fee of 2.50 gives
             // -2.50. Throws if the total has no value.
-            decimal surchargeFee = -1 * result.getTotalAdditionalFee().Value;
+            decimal surchargeFee = -1 * result.getTotalAdditionalFee(null).Value;
             // A zero fee adds no item.
             if (surchargeFee == 0) {
                 return;
@@ -208,7 +208,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             // Requires the configuration to carry a shopping card rule; a null rule throws here.
             analysis.RuleUid = configuration.Configuration.ShoppingCardRule.Uid;
             analysis.UsedTimes = configuration.UsedCount;
-            analysis.DiscountAmount = configuration.getUsedDiscountMoney();
+            analysis.DiscountAmount = configuration.getUsedDiscountMoney(null);
             items.Add(analysis);
         }
 
@@ -222,7 +222,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             // Requires the configuration to carry a pass product; a null one throws here.
             analysis.RuleUid = configuration.Configuration.CustomerPassProduct.Uid;
             analysis.UsedTimes = configuration.UsedCount;
-            analysis.DiscountAmount = configuration.getUsedDiscountMoney();
+            analysis.DiscountAmount = configuration.getUsedDiscountMoney(null);
             items.Add(analysis);
         }
 
@@ -236,7 +236,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             // Member, whole-order and manual discounts always count as one use regardless of the
             // configuration's used count.
             analysis.UsedTimes = 1;
-            analysis.DiscountAmount = configuration.getUsedDiscountMoney();
+            analysis.DiscountAmount = configuration.getUsedDiscountMoney(null);
             items.Add(analysis);
         }
 
@@ -248,7 +248,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             analysis.ActivityName = "整单折扣";
             analysis.ActivityType = ActivityType.ENTIRE_DISCOUNT;
             analysis.UsedTimes = 1;
-            analysis.DiscountAmount = configuration.getUsedDiscountMoney();
+            analysis.DiscountAmount = configuration.getUsedDiscountMoney(null);
             items.Add(analysis);
         }
 
@@ -260,7 +260,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             analysis.ActivityName = "单品折扣";
             analysis.ActivityType = ActivityType.MANUAL_DISCOUNT;
             analysis.UsedTimes = 1;
-            analysis.DiscountAmount = configuration.getUsedDiscountMoney();
+            analysis.DiscountAmount = configuration.getUsedDiscountMoney(null);
             items.Add(analysis);
         }
 
@@ -281,7 +281,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             } else {
                 analysis.UsedTimes = configuration.UsedCount;
             }
-            analysis.DiscountAmount = configuration.getUsedDiscountMoney();
+            analysis.DiscountAmount = configuration.getUsedDiscountMoney(null);
             // Requires a privilege card item on every promotion configuration; a null item throws
             // here.
             analysis.CustomerPrivilegeCardItemId = configuration.Configuration.CustomerPrivilegeCardItem.id;
@@ -296,7 +296,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             analysis.ActivityName = "积分抵现";
             analysis.ActivityType = ActivityType.CUSTOMER_POINT_EXCHANGE_MONEY_DISCOUNT;
             analysis.UsedTimes = configuration.UsedCount;
-            analysis.DiscountAmount = configuration.getUsedDiscountMoney();
+            analysis.DiscountAmount = configuration.getUsedDiscountMoney(null);
             items.Add(analysis);
         }
 
@@ -308,7 +308,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             analysis.ActivityName = "积分兑换";
             analysis.ActivityType = ActivityType.CUSTOMER_POINT_EXCHANGE_PRODUCT_DISCOUNT;
             analysis.UsedTimes = configuration.UsedCount;
-            analysis.DiscountAmount = configuration.getUsedDiscountMoney();
+            analysis.DiscountAmount = configuration.getUsedDiscountMoney(null);
             items.Add(analysis);
         }
 
@@ -323,7 +323,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             // rule must be present; both share the same activity type and name.
             analysis.RuleUid = configuration.Configuration.CustomerPointExchangeRule.Uid;
             analysis.UsedTimes = configuration.UsedCount;
-            analysis.DiscountAmount = configuration.getUsedDiscountMoney();
+            analysis.DiscountAmount = configuration.getUsedDiscountMoney(null);
             items.Add(analysis);
         }
 
@@ -337,7 +337,7 @@ namespace cn.dalrerio.peltalin.checkout.discount {
             analysis.UsedTimes = 1;
             // The basket total is recorded as an original amount, not a discount; throws if the
             // total has no value.
-            analysis.OriginalAmount = result.getTotalOriginalMoney().Value;
+            analysis.OriginalAmount = result.getTotalOriginalMoney(null).Value;
             items.Add(analysis);
         }
     }

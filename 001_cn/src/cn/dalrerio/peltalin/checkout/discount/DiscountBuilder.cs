@@ -5,7 +5,7 @@ using cn.dalrerio.peltalin.checkout.vo;
 
 namespace cn.dalrerio.peltalin.checkout.discount
 {
-    class DiscountBuilder
+    public class DiscountBuilder
     {
         private DiscountResult discountResult;
 

@@ -82,7 +82,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                     }
                     DiscountModelType discountModelType = DiscountModelTypeUtil.getDiscountModelType(promotionRule.Type);
                     // Rules the context already expects are not added again.
-                    if (context.ExpectedRule.matchExpectedMatchRuleType(false, discountModelType, promotionRule.Uid, (DiscountMode?)null) != null)
+                    if (context.ExpectedRule.matchExpectedMatchRuleType(false, discountModelType, promotionRule.Uid, null) != null)
                     {
                         continue;
                     }
@@ -126,7 +126,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 if (promotionRule.Uid > 0L)
                 {
                     DiscountModelType discountModelType = DiscountModelTypeUtil.getDiscountModelType(promotionRule.Type);
-                    if (context.ExpectedRule.matchExpectedMatchRuleType(false, discountModelType, promotionRule.Uid, (DiscountMode?)null) != null)
+                    if (context.ExpectedRule.matchExpectedMatchRuleType(false, discountModelType, promotionRule.Uid, null) != null)
                     {
                         continue;
                     }
@@ -141,7 +141,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 }
                 else
                 {
-                    if (context.ExpectedRule.matchExpectedMatchModelType(false, DiscountModelType.SHOPPING_CARD, (DiscountMode?)null) != null)
+                    if (context.ExpectedRule.matchExpectedMatchModelType(false, DiscountModelType.SHOPPING_CARD, null) != null)
                     {
                         continue;
                     }
@@ -182,7 +182,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 addItem = new ExpectedMatchingRuleItem();
                 exsitsRuleItems[cashCouponRule.Uid] = addItem;
 
-                if (context.ExpectedRule.matchExpectedMatchRuleType(false, DiscountModelType.PROMOTION_CASH_BACK, 0L, (DiscountMode?)null) != null)
+                if (context.ExpectedRule.matchExpectedMatchRuleType(false, DiscountModelType.PROMOTION_CASH_BACK, 0L, null) != null)
                 {
                     continue;
                 }
@@ -217,7 +217,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                     exsitsRuleItems[promotionCoupon.Uid] = addItem;
 
                     DiscountModelType discountModelType = DiscountModelTypeUtil.getDiscountModelType(promotionRule.Type);
-                    if (context.ExpectedRule.matchExpectedMatchRuleType(false, discountModelType, promotionRule.Uid, (DiscountMode?)null) != null)
+                    if (context.ExpectedRule.matchExpectedMatchRuleType(false, discountModelType, promotionRule.Uid, null) != null)
                     {
                         continue;
                     }
@@ -265,7 +265,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
             // the expected rule below.
             IList<ExpectedMatchingRuleItem> expectRuleItems = new List<ExpectedMatchingRuleItem>(items);
 
-            IDictionary<string, PromotionReason> cachePromotionReasons = context.HandlerContext.resetPromotionReasons(new Dictionary<string, PromotionReason>());
+            Dictionary<string, PromotionReason> cachePromotionReasons = context.HandlerContext.resetPromotionReasons(new Dictionary<string, PromotionReason>());
 
             foreach (DiscountHandler handler in handlers)
             {

@@ -114,7 +114,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 				if (discountResult.UsedCouponCodes.Count > 0)
 				{
 					CouponResult couponResult2 = new CouponResult(current);
-					couponResult2.TotalMoney = discountResult.getTotalMoney();
+					couponResult2.TotalMoney = discountResult.getTotalMoney(null);
 					// The cached result keeps only the money totals and is reused for later
 					// coupons of the same rule.
 					couponResult2.TotalAmountAfterDiscountAppliedWithAdditionalPrice = discountResult.TotalAmountAfterDiscountAppliedWithAdditionalPrice;

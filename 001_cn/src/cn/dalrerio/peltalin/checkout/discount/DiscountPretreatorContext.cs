@@ -4,7 +4,6 @@ using cn.dalrerio.peltalin.checkout.vo;
 namespace cn.dalrerio.peltalin.checkout.discount
 {
 
-	using DiscountResult = cn.dalrerio.peltalin.checkout.discount.DiscountResult;
 	using DiscountContext = cn.dalrerio.peltalin.checkout.vo.DiscountContext;
 	using DiscountCompositeGroup = cn.dalrerio.peltalin.checkout.vo.DiscountCompositeGroup;
 	using PromotionRuleConfiguration = cn.dalrerio.peltalin.checkout.domain.PromotionRuleConfiguration;

@@ -209,8 +209,8 @@ namespace cn.dalrerio.peltalin.checkout.discount
 
 
             List<DiscountHandler> newHandlers = new List<DiscountHandler>();
-            // The merchant's selections set the new order. A type that no selection names is left
-            // out, and a type selected twice is added twice.
+            // The merchant's selections set the order of the promotions. A promotion type that no
+            // selection names is left out, and a type selected twice is added twice.
             foreach (SettlementRuleSelect settlementRuleSelect in settlementRuleSelects)
             {
                 // A positive promotion rule uid limits the entry to that one promotion; otherwise
@@ -222,6 +222,16 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 else
                 {
                     addBaseDiscountRules(newHandlers, settlementRuleSelect, oldHandlers);
+                }
+            }
+            // A selection names promotion types only, so shopping card and member discount keep
+            // their built-in place after the ordered promotions.
+            foreach (DiscountHandler discountHandler in oldHandlers)
+            {
+                DiscountModelType discountModelType = discountHandler.DiscountRule.getDiscountModelType();
+                if (discountModelType == DiscountModelType.SHOPPING_CARD || discountModelType == DiscountModelType.CUSTOMER_DISCOUNT)
+                {
+                    newHandlers.Add(discountHandler);
                 }
             }
             return newHandlers;

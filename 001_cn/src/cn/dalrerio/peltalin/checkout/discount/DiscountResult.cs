@@ -33,6 +33,11 @@ namespace cn.dalrerio.peltalin.checkout.discount
 
 		private bool isPayFeeCal = false;
 
+		/// <summary>
+		/// Set by AssignDiscountRule while the rule it assigns runs.
+		/// </summary>
+		public bool PriorExpected { get; set; }
+
 		public DiscountResult(DiscountContext discountContext)
 		{
 			this.discountContext = discountContext;

@@ -51,6 +51,12 @@ namespace cn.dalrerio.peltalin.checkout.discount
                     sceneMarketingRules.RemoveAt(i);
                     continue;
                 }
+                // 过滤支付方式能使用此条规则
+                if (!canUseSceneMarketingRuleAtPayment(context, sceneMarketingRule))
+                {
+                    sceneMarketingRules.RemoveAt(i);
+                    continue;
+                }
             }
             // 若没有规则可用，则返回没有执行任何方案
             if (0 >= sceneMarketingRules.Count)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using cn.dalrerio.peltalin.checkout.domain;
-using cn.dalrerio.peltalin.checkout.domain.rule;
 using cn.dalrerio.peltalin.checkout.util;
 
 namespace cn.dalrerio.peltalin.checkout.vo

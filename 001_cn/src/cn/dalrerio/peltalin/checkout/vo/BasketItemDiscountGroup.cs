@@ -115,7 +115,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
             }
             basketItemDiscountMerge.Clear();
 
-            if (basketItemDiscountMergeType == BasketItemDiscountMergeType.Merge)
+            if (basketItemDiscountMergeType == BasketItemDiscountMergeType.MERGE)
             {
                 this.basketItemDiscounts = BasketItemDiscountUtil.mergeBasketItemDiscounts(discountResult, this.basketItemDiscounts);
             }

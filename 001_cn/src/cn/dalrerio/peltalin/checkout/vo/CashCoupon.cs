@@ -1,8 +1,6 @@
 using System;
 using cn.dalrerio.peltalin.checkout.data;
 using cn.dalrerio.peltalin.checkout.domain;
-using cn.dalrerio.peltalin.checkout.exception;
-using cn.dalrerio.peltalin.checkout.plugin;
 
 namespace cn.dalrerio.peltalin.checkout.vo
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using cn.dalrerio.peltalin.checkout.data;
 using cn.dalrerio.peltalin.checkout.domain;
-using cn.dalrerio.peltalin.checkout.exception;
 
 namespace cn.dalrerio.peltalin.checkout.vo
 {

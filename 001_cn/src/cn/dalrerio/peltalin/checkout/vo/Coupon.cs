@@ -1,6 +1,5 @@
 using System;
 using cn.dalrerio.peltalin.checkout.domain;
-using PosPal.Domain;
 
 namespace cn.dalrerio.peltalin.checkout.vo
 {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using cn.dalrerio.peltalin.checkout.data;
 using cn.dalrerio.peltalin.checkout.domain;
-using cn.dalrerio.peltalin.checkout.exception;
-using cn.dalrerio.peltalin.checkout.plugin;
 using cn.dalrerio.peltalin.checkout.util;
 
 namespace cn.dalrerio.peltalin.checkout.vo

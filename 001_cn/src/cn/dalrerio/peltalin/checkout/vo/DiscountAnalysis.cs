@@ -1,6 +1,5 @@
 using System;
 using cn.dalrerio.peltalin.checkout.data;
-using cn.dalrerio.peltalin.checkout.exception;
 using PosCheckout.cn.dalrerio.peltalin.checkout.vo;
 
 namespace cn.dalrerio.peltalin.checkout.vo

@@ -1,7 +1,5 @@
 using System; 
 using System.Collections.Generic;
-using PosPal.Domain;
-using PosPal.POSSystem.sales.Checkout.Domain;
 
 namespace cn.dalrerio.peltalin.checkout.vo
 {

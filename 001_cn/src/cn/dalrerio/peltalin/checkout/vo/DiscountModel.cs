@@ -9,6 +9,10 @@ namespace cn.dalrerio.peltalin.checkout.vo
     [Serializable]
     public class DiscountModel
     {
+        /// <summary>
+        /// MatchType 2: the rule uids must be equal too.
+        /// </summary>
+        public const int MODEL_IS_MATCH = 2;
 
         /**
          * 对象key<br/>

@@ -1,7 +1,6 @@
 using System; 
 using System.Collections.Generic;
 using cn.dalrerio.peltalin.checkout.util;
-using PosPal.POSSystem.sales.Checkout.Domain;
 
 namespace cn.dalrerio.peltalin.checkout.vo
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using PosPal.POSSystem.sales.Checkout.Domain;
 
 namespace cn.dalrerio.peltalin.checkout.vo
 {

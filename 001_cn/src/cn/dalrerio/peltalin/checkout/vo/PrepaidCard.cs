@@ -1,7 +1,6 @@
 using System;
 using cn.dalrerio.peltalin.checkout.data;
 using cn.dalrerio.peltalin.checkout.domain;
-using cn.dalrerio.peltalin.checkout.exception;
 
 namespace cn.dalrerio.peltalin.checkout.vo
 {

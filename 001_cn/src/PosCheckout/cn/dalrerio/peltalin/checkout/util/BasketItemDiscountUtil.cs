@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-using RoundingType = PosCheckout.cn.dalrerio.peltalin.checkout.vo.RoundingType;
+using RoundingType = cn.dalrerio.peltalin.checkout.vo.RoundingType;
 using cn.dalrerio.peltalin.checkout.discount;
 using cn.dalrerio.peltalin.checkout.domain;
 using cn.dalrerio.peltalin.checkout.util;

@@ -4,8 +4,6 @@ using cn.dalrerio.peltalin.checkout.util;
 using cn.dalrerio.peltalin.checkout.domain;
 using System.Linq;
 using cn.dalrerio.peltalin.checkout.discount.rule.promotion;
-using cn.dalrerio.peltalin.checkout.config;
-using cn.dalrerio.peltalin.checkout.api.inner.vo;
 using System.Collections.Generic;
 using System;
 

@@ -55,7 +55,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             bool priorExpected = result.PriorExpected;
             result.PriorExpected = true;
             context.ExpectedRule.ExpectedRuleItems.Add(expectedRuleItem);
-            discountRule.calculate(context, result);
+            ((SingleDiscountRule)discountRule).calculate(context, result);
             result.PriorExpected = priorExpected;
             // Remove takes out only the first equal item, so an item that was already in the list
             // before this call stays in it.

@@ -7,7 +7,6 @@ using System.Collections;
 using cn.dalrerio.peltalin.checkout.util;
 using cn.dalrerio.peltalin.checkout.domain;
 using cn.dalrerio.peltalin.checkout.data;
-using cn.dalrerio.peltalin.checkout.vo.option;
 
 namespace cn.dalrerio.peltalin.checkout.discount.rule
 {

@@ -97,7 +97,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             }
             // Discounted total, rounded once at whole-order level. Example: total 99.99 at 85
             // gives 84.99 after rounding, so the amount taken off is 15.00.
-            var discountMoney = (totalMoney * context.EntireDiscount / 100).getMoneyAfterRound(); // 按整单折扣计算后的金额
+            var discountMoney = NumberUtil.getMoneyAfterRound(totalMoney * context.EntireDiscount / 100); // 按整单折扣计算后的金额
             var moneyWithoutDiscount = totalMoney - discountMoney; // 整单折扣减免的金额
             var discount = context.EntireDiscount;
 
@@ -119,7 +119,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 // After fixed-price items are dropped, the rate is worked out again so the smaller
                 // base still yields the same reduction. Example: reduction 15 over a remaining 60
                 // gives (60-15)/60*100 = 75.
-                discount = ((totalMoney - moneyWithoutDiscount) / totalMoney * 100).getRateAfterRound();
+                discount = NumberUtil.getRateAfterRound((totalMoney - moneyWithoutDiscount) / totalMoney * 100);
             }
 
             // With doCal false the method only reports that the rule applies, and nothing is
@@ -165,13 +165,13 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 {
                     // Each non-final item is reduced by its own money at the rate, rounded per
                     // item. Any difference from rounding is absorbed by the last item.
-                    discountComposite.DiscountMoney = money - (money * discountComposite.Discount / 100).getMoneyAfterRound();
+                    discountComposite.DiscountMoney = money - NumberUtil.getMoneyAfterRound(money * discountComposite.Discount / 100);
                 }
                 discountedDiscountMoney = discountedDiscountMoney + discountComposite.DiscountMoney;
                 var credentialPrice = getTotalPrice(basketItem, DiscountMode.Enjoy_Promotion);
                 // The per-unit price cut is derived from the money after discount, divided by
                 // quantity and rounded as a price. A zero quantity here would throw on division.
-                discountComposite.DiscountPrice = credentialPrice - ((money - discountComposite.DiscountMoney) / discountComposite.Quantity).getPriceAfterRound();
+                discountComposite.DiscountPrice = credentialPrice - NumberUtil.getPriceAfterRound((money - discountComposite.DiscountMoney) / discountComposite.Quantity);
                 discountComposite.CredentialPrice = credentialPrice;
                 discountComposite.CredentialMoney = money;
                 basketItem.addDiscountComposite(discountComposite);
@@ -209,7 +209,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             // The rate implied by the reduction. Example: total 200 and reduction 50 give 75. It
             // divides by totalMoney, which must be non-zero here because the zero case was routed
             // elsewhere.
-            var discount = (((totalMoney - totalDiscountMoney) / totalMoney) * 100).getRateAfterRound();
+            var discount = NumberUtil.getRateAfterRound(((totalMoney - totalDiscountMoney) / totalMoney) * 100);
 
             if (!doCal)
             {
@@ -225,7 +225,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 // proportion to their share of the money. Example: 50 * 40 / 200 = 10. The
                 // promotion items then get the rest, so the two parts always add up to the full
                 // reduction.
-                var totalDiscountMoneyForNoEnjoyPromotion = ((totalDiscountMoney * totalMoneyForNoEnjoyPromotion) / totalMoney).getMoneyAfterRound();
+                var totalDiscountMoneyForNoEnjoyPromotion = NumberUtil.getMoneyAfterRound((totalDiscountMoney * totalMoneyForNoEnjoyPromotion) / totalMoney);
                 addByEntirePrice(basketItems, discountCompositeGroup, totalMoneyForNoEnjoyPromotion, totalDiscountMoneyForNoEnjoyPromotion, discount, DiscountMode.No_Enjoy_Promotion);
                 totalDiscountMoney = totalDiscountMoney - totalDiscountMoneyForNoEnjoyPromotion;
                 totalMoney = totalMoney - totalMoneyForNoEnjoyPromotion;
@@ -284,11 +284,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 {
                     // Applies the shared rate to the item's own money, not its share of the
                     // reduction. The remainder item corrects the sum.
-                    discountComposite.DiscountMoney = discountComposite.CredentialMoney - (discountComposite.CredentialMoney * discountComposite.Discount / 100).getMoneyAfterRound();
+                    discountComposite.DiscountMoney = discountComposite.CredentialMoney - NumberUtil.getMoneyAfterRound(discountComposite.CredentialMoney * discountComposite.Discount / 100);
                 }
                 discountedDiscountMoney = discountedDiscountMoney + discountComposite.DiscountMoney;
 
-                discountComposite.DiscountPrice = discountComposite.CredentialPrice - ((discountComposite.CredentialMoney - discountComposite.DiscountMoney) / discountComposite.Quantity).getPriceAfterRound();
+                discountComposite.DiscountPrice = discountComposite.CredentialPrice - NumberUtil.getPriceAfterRound((discountComposite.CredentialMoney - discountComposite.DiscountMoney) / discountComposite.Quantity);
 
                 basketItem.addDiscountComposite(discountComposite);
             }
@@ -333,7 +333,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             // rest.
             if (totalOriginalMoneyForNoEnjoyPromotion != 0)
             {
-                var totalDiscountMoneyForNoEnjoyPromotion = ((totalDiscountMoney * totalOriginalMoneyForNoEnjoyPromotion) / totalOriginalMoney).getMoneyAfterRound();
+                var totalDiscountMoneyForNoEnjoyPromotion = NumberUtil.getMoneyAfterRound((totalDiscountMoney * totalOriginalMoneyForNoEnjoyPromotion) / totalOriginalMoney);
                 addByZeroEntirePrice(basketItems, discountCompositeGroup, totalOriginalMoneyForNoEnjoyPromotion, totalDiscountMoneyForNoEnjoyPromotion, DiscountMode.No_Enjoy_Promotion);
                 totalDiscountMoney = totalDiscountMoney - totalDiscountMoneyForNoEnjoyPromotion;
                 totalOriginalMoney = totalOriginalMoney - totalOriginalMoneyForNoEnjoyPromotion;
@@ -385,11 +385,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 {
                     // Each item's share is proportional to its original money. totalOriginalMoney
                     // must be non-zero, or this throws.
-                    discountComposite.DiscountMoney = ((totalDiscountMoney * originalMoney) / totalOriginalMoney).getMoneyAfterRound();
+                    discountComposite.DiscountMoney = NumberUtil.getMoneyAfterRound((totalDiscountMoney * originalMoney) / totalOriginalMoney);
                 }
                 discountedDiscountMoney = discountedDiscountMoney + discountComposite.DiscountMoney;
 
-                discountComposite.DiscountPrice = discountComposite.CredentialPrice - ((discountComposite.CredentialMoney - discountComposite.DiscountMoney) / discountComposite.Quantity).getPriceAfterRound();
+                discountComposite.DiscountPrice = discountComposite.CredentialPrice - NumberUtil.getPriceAfterRound((discountComposite.CredentialMoney - discountComposite.DiscountMoney) / discountComposite.Quantity);
 
                 basketItem.addDiscountComposite(discountComposite);
 
@@ -465,7 +465,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 if ((totalMoney != 0))
                 {
                     var entireServiceFee = result.ServiceFeeWithTax;
-                    var disableEntireServiceFee = ((entireServiceFee * disableEntireMoney) / totalMoney).getMoneyAfterRound();
+                    var disableEntireServiceFee = NumberUtil.getMoneyAfterRound((entireServiceFee * disableEntireMoney) / totalMoney);
                     totalMoneyForEntire = totalMoneyForEntire - disableEntireServiceFee;
                     entirePriceForCal = entirePriceForCal - disableEntireServiceFee;
                 }
@@ -479,7 +479,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             if ((totalMoneyForEntire == 0))
             {
                 var totalTaxServiceFee = (condition + getTaxRateByZeroMoney(context, result));
-                return ((-entirePriceForCal) / totalTaxServiceFee).getMoneyAfterRound();
+                return NumberUtil.getMoneyAfterRound((-entirePriceForCal) / totalTaxServiceFee);
             }
             else
             {
@@ -487,7 +487,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 // Example: eligible 100, tax-inclusive 110, target 88 gives a discounted 80, so
                 // the reduction is 20.
                 var disableTotalMoney = (entirePriceForCal * totalMoneyExceptDisableEntireMoney) / totalMoneyForEntire;
-                var discountMoney = disableTotalMoney.getMoneyAfterRound();
+                var discountMoney = NumberUtil.getMoneyAfterRound(disableTotalMoney);
                 return (totalMoneyExceptDisableEntireMoney - discountMoney);
             }
         }

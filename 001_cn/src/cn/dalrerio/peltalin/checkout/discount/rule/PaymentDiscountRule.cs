@@ -2,7 +2,6 @@ using cn.dalrerio.peltalin.checkout.discount.rule;
 using cn.dalrerio.peltalin.checkout.vo;
 using System;
 using cn.dalrerio.peltalin.checkout.util;
-using cn.dalrerio.peltalin.checkout.vo.option;
 
 namespace cn.dalrerio.peltalin.checkout.discount.rule
 {

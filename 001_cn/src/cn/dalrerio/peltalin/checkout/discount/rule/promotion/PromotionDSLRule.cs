@@ -379,7 +379,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion
                 PromotionRuleConfiguration item = items[i];
                 // A promotion matched as unmatched in the expected rule is dropped without a
                 // reason record.
-                ExpectedMatchedRuleItem unmatchedExpectedItem = expectedRule.matchExpectedMatchRuleType(false, getDiscountModelType(), item.PromotionRule.Uid);
+                ExpectedMatchedRuleItem unmatchedExpectedItem = expectedRule.matchExpectedMatchRuleType(false, getDiscountModelType(), item.PromotionRule.Uid, null);
                 // 找到了不匹配的规则
                 if (unmatchedExpectedItem == null)
                 {

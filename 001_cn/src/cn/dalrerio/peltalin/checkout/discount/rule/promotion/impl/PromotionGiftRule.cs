@@ -726,8 +726,8 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             for (int index = items.Count - 1; index >= 0; index--)
             {
                 PromotionGift promotion = items[index] as PromotionGift;
-                IList<BasketItem> filterBasketItems = filterBasketItems(context, promotion, context.Basket.BasketItems, null);
-                if (filterBasketItems.Count == 0)
+                IList<BasketItem> filteredBasketItems = filterBasketItems(context, promotion, context.Basket.BasketItems, null);
+                if (filteredBasketItems.Count == 0)
                 {
                     // A promotion that no basket line can take part in is removed and a basket
                     // reason is recorded for it.

@@ -80,7 +80,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             {
                 // A DiscountHighPriceProductFirst of 1 or more matches the most expensive lines
                 // first. Otherwise the default order is used.
-                context.HandlerContext.SortCalculator.sort(availableBasketItems, promotionGroup.DiscountHighPriceProductFirst.GetValueOrDefault() < 1 ? BasketItemSortType.DEFAULT : BasketItemSortType.HIGH_TO_LOW);
+                context.HandlerContext.SortCalculator.sort(availableBasketItems, promotionGroup.DiscountHighPriceProductFirst.GetValueOrDefault() < 1 ? BasketItemSortType.ASC : BasketItemSortType.DESC);
             }
 
             var promotionResult = false;
@@ -417,7 +417,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                     sellDiscountPrice = sellPriceBeforeDiscount - promotionProductDiscount.DiscountPrice;
                 }
 
-                var additionPriceBeforeDiscount = basketItem.getTotalAdditionalPrice(DiscountMode.Enjoy_Promotion);
+                var additionPriceBeforeDiscount = basketItem.getTotalAdditionalPrice(DiscountMode.Enjoy_Promotion, null);
                 // Add-ons get the same rate as the goods, so the rate is used even on the direct
                 // special-price path.
                 var additionDiscountPrice = additionPriceBeforeDiscount - NumberUtil.getPriceAfterRound(additionPriceBeforeDiscount * rate / 100);
@@ -487,7 +487,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                     100
                     : NumberUtil.getRateAfterRound(promotionProductDiscount.DiscountPrice / basketItemSelect.BasketItem.SellPrice.GetValueOrDefault() * 100);//折扣的百分比
 
-                var additionCredentialPrice = basketItemSelect.BasketItem.getTotalAdditionalPrice(DiscountMode.Enjoy_Promotion);
+                var additionCredentialPrice = basketItemSelect.BasketItem.getTotalAdditionalPrice(DiscountMode.Enjoy_Promotion, null);
                 if (additionCredentialPrice.GetValueOrDefault().CompareTo(CommonVariables.Zero) > 0) {
 					credentialPrice = credentialPrice + NumberUtil.getPriceAfterRound(additionCredentialPrice * rate / 100);
                 }
@@ -927,12 +927,12 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
         /// </summary>
         private DiscountComposite getAdditionDiscountBySpecialPrice(DiscountCompositeGroup discountCompositeGroup,
             BasketItem tgBasketItem, decimal? discount) {
-            var additionPriceBeforeDiscount = tgBasketItem.getTotalAdditionalMoney(DiscountMode.Enjoy_Promotion);
+            var additionPriceBeforeDiscount = tgBasketItem.getTotalAdditionalMoney(DiscountMode.Enjoy_Promotion, null);
             if (additionPriceBeforeDiscount.GetValueOrDefault().CompareTo(CommonVariables.Zero) == 0) {
                 return null;
             }
 
-            var additionPrice = tgBasketItem.getTotalAdditionalPrice(DiscountMode.Enjoy_Promotion);//计价
+            var additionPrice = tgBasketItem.getTotalAdditionalPrice(DiscountMode.Enjoy_Promotion, null);//计价
             var dicountPrice = NumberUtil.getPriceAfterRound(additionPrice*discount/100);
 
             var additionDiscountComposite = new DiscountComposite(discountCompositeGroup, tgBasketItem);
@@ -1107,7 +1107,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                             integrationBasketItems);
                 // The sort must match the one in tryDoPromotion, so the weight reflects the line
                 // that would actually be matched first.
-                context.HandlerContext.SortCalculator.sort(integrationBasketItems,  promotionGroup.DiscountHighPriceProductFirst.GetValueOrDefault() < 1 ? BasketItemSortType.DEFAULT : BasketItemSortType.HIGH_TO_LOW);
+                context.HandlerContext.SortCalculator.sort(integrationBasketItems,  promotionGroup.DiscountHighPriceProductFirst.GetValueOrDefault() < 1 ? BasketItemSortType.ASC : BasketItemSortType.DESC);
 
                 foreach (var promotionProductDiscount in promotionGroup.PromotionProductDiscounts) {
                     IList<BasketItem> basketItems = this.getPromotionAvailableBasketItems(context,

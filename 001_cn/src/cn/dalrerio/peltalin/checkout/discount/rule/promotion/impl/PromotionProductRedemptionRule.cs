@@ -6,7 +6,6 @@ using cn.dalrerio.peltalin.checkout.domain;
 using cn.dalrerio.peltalin.checkout.vo;
 using cn.dalrerio.peltalin.checkout.data;
 using cn.dalrerio.peltalin.checkout.util;
-using cn.dalrerio.peltalin.checkout.exception;
 
 namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 {

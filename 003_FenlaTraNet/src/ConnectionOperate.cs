@@ -1,0 +1,10 @@
+using System;
+
+namespace FenlaTra.Net
+{
+    public enum ConnectionOperate
+    {
+        Connected,
+        Closed
+    }
+}

@@ -1,0 +1,6 @@
+namespace PeltaLin.Domain.Repositories
+{
+    public interface IUserConfigRepository
+    {
+    }
+}

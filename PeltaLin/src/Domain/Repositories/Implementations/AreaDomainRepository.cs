@@ -1,0 +1,6 @@
+namespace PeltaLin.Domain.Repositories.Implementations
+{
+    public class AreaDomainRepository : IAreaDomainRepository
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace PeltaLin.Domain.Services
+{
+    public interface IAreaDomainServices
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace PeltaLin.Domain.Services.Implementations
+{
+    public class StoreApiServices : IStoreApiServices
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace PeltaLin.Infrastructure.Data
+{
+    /// <summary>Marks an object that is not written to the log.</summary>
+    public interface IIgnoreObject
+    {
+    }
+}
