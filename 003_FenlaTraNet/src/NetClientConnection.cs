@@ -762,6 +762,15 @@ namespace FenlaTra.Net
 
         protected override void OnClose()
         {
+            // The heartbeat timer is stopped, as on a refused reconnect, so nothing is sent after
+            // close.
+            if (this.checkIntervalTimer != null)
+            {
+                var oldTimer = this.checkIntervalTimer;
+                this.checkIntervalTimer = null;
+                NetUtils.ReleaseObject(oldTimer);
+            }
+
             var cmd = new NetCommand();
             cmd.Service = null;
             cmd.Method = "DoCloseConnection";

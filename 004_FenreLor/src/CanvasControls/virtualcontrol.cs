@@ -8,14 +8,8 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 using FenreLor.Layouts;
-using FenreLor.Views;
-using FenreLor.Languages;
 using FenreLor.Drawing;
-using PeltaLin.Infrastructure;
-using Gma.Drawing;
-using PeltaLin.Synchronized;
 using System.Linq;
-using PeltaLin;
 
 namespace FenreLor.CanvasControls
 {

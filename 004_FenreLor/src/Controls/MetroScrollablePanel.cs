@@ -1,6 +1,5 @@
 namespace FenreLor.Controls
 {
-    using FenreLor.Exceptions;
     using System.Windows.Forms;
     using System.Drawing;
     using System;

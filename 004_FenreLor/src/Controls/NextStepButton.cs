@@ -3,7 +3,6 @@ namespace FenreLor.Controls
     using FenreLor.Design.Controls;
     using System.Windows.Forms;
     using System.Drawing;
-    using FenreLor.Exceptions;
     using FenreLor.Interfaces;
     using FenreLor.Drawing;
     using FenreLor.Themes;

@@ -21,7 +21,6 @@ namespace PeltaLin.Domain.Objects
             }
             catch
             {
-                connection.Dispose();
                 throw;
             }
         }
