@@ -43,10 +43,10 @@ namespace FenreLor.CanvasControls
             get
             {
                 // This collection is created with a null owner; the Container setter later assigns
-                // its Owner.
+                // its Owner. It makes this control the Parent of the items added to it.
                 if (virtualControls == null)
                     virtualControls =
-                        new VirtualControlCollection(null);
+                        new VirtualControlCollection(null) { Parent = this };
                 return virtualControls;
             }
         }

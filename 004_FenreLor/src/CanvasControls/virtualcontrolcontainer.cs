@@ -2,6 +2,8 @@ using FenreLor.Controls;
 using FenreLor.Layouts;
 using FenreLor.Themes;
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace FenreLor.CanvasControls
@@ -53,7 +55,7 @@ namespace FenreLor.CanvasControls
             // Layout is held while hover states change so the engine does not run in the middle of
             // the loop.
             this.SuspendLayout();
-            foreach (var item in this.VirtualControls)
+            foreach (var item in AllControls(this.VirtualControls))
             {
                 // Every child is checked, so overlapping controls can all be hovered at once.
                 if (item.PointInClientRectangle(e.Location))
@@ -74,7 +76,7 @@ namespace FenreLor.CanvasControls
         protected override void OnMouseDown(MouseEventArgs e)
         {
             this.SuspendLayout();
-            foreach (var item in this.VirtualControls)
+            foreach (var item in AllControls(this.VirtualControls))
             {
                 // A press inside one control takes away focus from every other control that has
                 // it.
@@ -94,13 +96,15 @@ namespace FenreLor.CanvasControls
         protected override void OnMouseUp(MouseEventArgs e)
         {
             this.SuspendLayout();
-            foreach (var item in this.VirtualControls)
+            var all = AllControls(this.VirtualControls).Reverse().ToList();
+            foreach (var item in all)
             {
                 if (item.PointInClientRectangle(e.Location))
                 {
                     item.OnMouseUp(e);
-                    // Only the first control that matches gets the release; overlapping controls
-                    // behind it do not.
+                    // Only the topmost control that matches (the last painted) gets the release;
+                    // the controls behind it stop showing pressed, without a Click.
+                    all.ForEach(o => { if (o != item) o.IsPressed = false; });
                     break;
                 }
             }
@@ -117,8 +121,9 @@ namespace FenreLor.CanvasControls
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            // Children paint in collection order, so later ones are drawn over earlier ones.
-            foreach (var item in this.VirtualControls)
+            // Each control paints before its children, in collection order, so later ones are
+            // drawn over earlier ones.
+            foreach (var item in AllControls(this.VirtualControls))
             {
                 item.OnPaint(e);
             }
@@ -127,6 +132,22 @@ namespace FenreLor.CanvasControls
         protected override void OnLayout(LayoutEventArgs levent)
         {
             base.OnLayout(levent);
+            // The engine placed the top-level controls; each then lays out its own children.
+            foreach (var item in this.VirtualControls)
+                item.OnLayout(levent);
+        }
+
+        /// <summary>
+        /// Every virtual control, each followed by its children, depth first.
+        /// </summary>
+        private static IEnumerable<VirtualControl> AllControls(VirtualControlCollection controls)
+        {
+            foreach (var item in controls)
+            {
+                yield return item;
+                foreach (var child in AllControls(item.VirtualControls))
+                    yield return child;
+            }
         }
 
         protected override void WndProc(ref Message m)

@@ -19,7 +19,7 @@ namespace FenreLor.Controls
         private int headerHeight = 60;
         private Padding border = new Padding(0);
         private ButtonBorderStyle lborderStyle = ButtonBorderStyle.Solid;
-        private string headerStyle;
+        private string headerStyle = "Header";
         private LayoutEngine layoutEngine;
 
 

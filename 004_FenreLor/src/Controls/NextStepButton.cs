@@ -152,10 +152,11 @@ namespace FenreLor.Controls
             {
                 using (Pen borderPen = new Pen(borderColor))
                 {
-                    // The sizes come from the clip rectangle. For a full repaint of a 120×40
-                    // button, the tip is at (118,20) and the arms start at (112,9) and (112,31).
-                    int h = e.ClipRectangle.Height;
-                    int w = e.ClipRectangle.Width;
+                    // The sizes come from the client rectangle, so a partial repaint draws the
+                    // arrow in the same place. For a 120×40 button, the tip is at (118,20) and the
+                    // arms start at (112,9) and (112,31).
+                    int h = this.ClientRectangle.Height;
+                    int w = this.ClientRectangle.Width;
                     Point a = new Point(w - 2, h / 2);
                     Point b = new Point(w - 8, h / 2 - 11);
                     Point c = new Point(w - 8, h / 2 + 11);                    
@@ -255,6 +256,9 @@ namespace FenreLor.Controls
         /// <param name="e">A <see cref="T:System.Windows.Forms.KeyEventArgs"/> that contains the event data.</param>
         protected override void OnKeyUp(KeyEventArgs e)
         {
+            // Releasing Space clears pressed, as in MetroButton.
+            if (e.KeyCode == Keys.Space)
+                this.isPressed = false;
             this.Invalidate();
             base.OnKeyUp(e);
         }

@@ -21,6 +21,7 @@ namespace PeltaLin.Domain.Objects
             }
             catch
             {
+                connection.Dispose();
                 throw;
             }
         }
