@@ -104,7 +104,7 @@ namespace Examples
                 tick++;
                 if (tick == 1)
                 {
-                    Click(pay, 10, 10);
+                    pay.PerformClick();
                     Raise(pressed, "OnMouseEnter", EventArgs.Empty);
                     Raise(pressed, "OnMouseDown", Left(10, 10));
                     Raise(scan, "OnKeyDown", new KeyEventArgs(Keys.Space));

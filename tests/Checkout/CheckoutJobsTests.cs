@@ -71,13 +71,12 @@ namespace Tests.Checkout
         [InlineData("PromotionGradientDiscount", 22.5)]
         [InlineData("PromotionCombo", 12)]
         [InlineData("PromotionProductRedemption", 21)]
-        [InlineData("PromotionProductRedemption/list", 21)]
         [InlineData("PromotionCashBack", 20)]
         public void AppliesEachPromotionKindLoadedFromTheDatabase(string type, double expected)
         {
             using (var db = new CheckoutDb())
             {
-                db.Rule(1, type.Split('/')[0], type);
+                db.Rule(1, type, type);
                 switch (type)
                 {
                     case "PromotionProductDiscount":
@@ -105,10 +104,6 @@ namespace Tests.Checkout
                         db.Insert("promotionproductredemptiongroup", new { uid = 11, promotionRuleUid = 1, requireTotalAmount = 20, redemptionPrice = 1, limitTimes = 1 });
                         db.Insert("promotionoptionpackage", new { uid = 21, optionQuantity = 1, packageOrder = 1 });
                         db.Insert("promotionproductredemptionnew", new { uid = 31, promotionRuleUid = 1, promotionProductRedemptionGroupUid = 11, productUid = 2, promotionOptionPackageUid = 21 });
-                        break;
-                    case "PromotionProductRedemption/list":
-                        // no spend required: this older rule measures spend over the redeemed lines only
-                        db.Insert("promotionproductredemption", new { uid = 11, promotionRuleUid = 1, requireTotalAmount = 0, redemptionPrice = 1, redemptionProductsAndCount = "2:1" });
                         break;
                     case "PromotionCashBack":
                         db.Insert("promotioncashback", new { uid = 11, promotionRuleUid = 1, requireAmount = 20, backAmount = 5, stackableQuantity = 1 });

@@ -120,11 +120,15 @@ namespace FenreLor.Controls
             }
         }
 
+        bool scrolled = false;
         void MetroScrollablePanel_Layout(object sender, LayoutEventArgs e)
         {
             // Each layout of the inner panel scrolls it back to the top-left before the bars are
-            // resized.
-            innerPanel.AutoScrollPosition = new Point(0);
+            // resized, except the layout that a scroll of the bars leaves pending (under Mono),
+            // which keeps the position.
+            if (!scrolled)
+                innerPanel.AutoScrollPosition = new Point(0);
+            scrolled = false;
             SetScrollbars();
         }
 
@@ -138,6 +142,7 @@ namespace FenreLor.Controls
             // The AutoScrollPosition setter takes positive offsets, although its getter returns
             // them negated.
             innerPanel.AutoScrollPosition = new Point(horizontalScrollbar.Value, verticalScrollbar.Value);
+            scrolled = true;
         }
 
         void SetScrollbars()
