@@ -37,6 +37,10 @@ namespace Examples
             Raise(c, "OnMouseUp", Left(x, y));
         }
 
+        private static string Pt(Point p) { return "(" + p.X + "," + p.Y + ")"; }
+
+        private static string Sz(Size s) { return s.Width + "x" + s.Height; }
+
         public static void Run()
         {
             var form = new Form { Text = "controls", ClientSize = new Size(900, 600), StartPosition = FormStartPosition.Manual, Location = Point.Empty };
@@ -107,10 +111,11 @@ namespace Examples
                     pay.PerformClick();
                     Raise(pressed, "OnMouseEnter", EventArgs.Empty);
                     Raise(pressed, "OnMouseDown", Left(10, 10));
+                    Console.WriteLine("MetroButton \"Pressed\" held down");
                     Raise(scan, "OnKeyDown", new KeyEventArgs(Keys.Space));
                     Raise(scan, "OnKeyUp", new KeyEventArgs(Keys.Space));
-                    Console.WriteLine("grid " + parent.ClientRectangle + ", cells " + string.Join(" ", parent.VirtualControls.Select(v => v.ClientRectangleInContainer.Location + "" + v.Size)));
-                    Console.WriteLine("flow cells " + string.Join(" ", mp.Controls.OfType<Control>().Take(6).Select(c => c.Location.ToString())) + " ... size " + mp.Controls[0].Size);
+                    Console.WriteLine("grid parent at " + Pt(parent.Location) + ", cells at " + string.Join(" ", parent.VirtualControls.Select(v => Pt(v.ClientRectangleInContainer.Location))) + ", each " + Sz(parent.VirtualControls.First().Size));
+                    Console.WriteLine("flow cells at " + string.Join(" ", mp.Controls.OfType<Control>().Select(c => Pt(c.Location))) + ", each " + Sz(mp.Controls[0].Size));
                     Click(vc, 85, 30);
                     Click(vc, 20 + 370, 80 + 140);
                     Console.WriteLine("v2.Text = " + v2.Text);

@@ -13,6 +13,7 @@ namespace Examples
                 case "serialize": SerializeExample.Run(); return 0;
                 case "sync": SyncExample.Run(); return 0;
                 case "checkout": CheckoutExample.Run(); return 0;
+                case "controls": ControlsExample.Run(); return 0;
                 default:
                     Console.Error.WriteLine("usage: Examples.exe <serialize|net|sync|checkout|controls>");
                     return 1;
