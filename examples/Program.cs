@@ -11,6 +11,7 @@ namespace Examples
             switch (name)
             {
                 case "serialize": SerializeExample.Run(); return 0;
+                case "net": NetExample.Run(); return 0;
                 case "sync": SyncExample.Run(); return 0;
                 case "checkout": CheckoutExample.Run(); return 0;
                 case "controls": ControlsExample.Run(); return 0;
