@@ -33,8 +33,7 @@ namespace PeltaLin.Domain.Objects
             if (!threadConnections.TryGetValue(db, out tc))
             {
                 SQLiteConnection connection = DatabaseFiles.Open(db);
-                using (var cmd = new SQLiteCommand("pragma busy_timeout = " + timeout, connection))
-                    cmd.ExecuteNonQuery();
+                connection.BusyTimeout = timeout;
                 tc = new DBThreadConnection(db, connection);
                 threadConnections[db] = tc;
             }
