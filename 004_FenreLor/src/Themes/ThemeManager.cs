@@ -63,7 +63,7 @@ namespace FenreLor.Themes
         {
             Dictionary<string, Color> colors;
             Color color;
-            if (!String.IsNullOrEmpty(style) && key != null && styles.TryGetValue(style, out colors) && colors.TryGetValue(key, out color))
+            if (!String.IsNullOrEmpty(style) && styles.TryGetValue(style, out colors) && colors.TryGetValue(key, out color))
                 return color;
             return defaultColor;
         }
