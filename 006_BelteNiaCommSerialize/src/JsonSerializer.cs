@@ -345,7 +345,7 @@ namespace BelteNia.Comm.Serialize
                 // Only columns whose names match a key (case-insensitive) change; the others keep
                 // their values.
                 if (src.TryGetValue(col.ColumnName, out val))
-                    row[col] = (val != null) && (val != DBNull.Value) ? ConvertValue(val, col.DataType) : null;
+                    row[col] = (val != null) && (val != DBNull.Value) ? ConvertValue(val, col.DataType) : DBNull.Value;
             }
             // Ends only the edit this method began.
             if (!isEdit)

@@ -52,15 +52,17 @@ namespace Tests.Serialize
             table.Columns.Add("Id", typeof(int));
             table.Columns.Add("Name", typeof(string));
             table.Columns.Add("Amt", typeof(decimal));
-            DataRow row = table.Rows.Add(1, "a", 2.5m);
+            table.Columns.Add("Paid", typeof(DateTime));
+            DataRow row = table.Rows.Add(1, "a", 2.5m, DBNull.Value);
 
-            Assert.Equal("{\"Id\":1,\"Name\":\"a\",\"Amt\":2.5}", JsonSerializer.ConvertFromRow(row).ToString());
+            Assert.Equal("{\"Id\":1,\"Name\":\"a\",\"Amt\":2.5,\"Paid\":null}", JsonSerializer.ConvertFromRow(row).ToString());
 
-            JsonSerializer.FillToRow((JsonObject)JsonSerializer.Deserialize("{id:'7',name:null}"), row);
+            JsonSerializer.FillToRow((JsonObject)JsonSerializer.Deserialize("{id:'7',name:null,amt:null}"), row);
 
             Assert.Equal(7, row["Id"]);
             Assert.Equal(DBNull.Value, row["Name"]);
-            Assert.Equal(2.5m, row["Amt"]);
+            Assert.Equal(DBNull.Value, row["Amt"]);
+            Assert.Equal(DBNull.Value, row["Paid"]);
         }
     }
 }

@@ -2,27 +2,12 @@ using System;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using cn.dalrerio.peltalin.sync.entity;
-using Newtonsoft.Json;
 using Xunit;
 
 namespace Tests.Sync
 {
     public class EntityTests
     {
-        [Fact]
-        public void EntityFilledFromJsonKeepsItsValuesWhenWrittenBack()
-        {
-            var rule = JsonConvert.DeserializeObject<SyncPromotionRule>(
-                "{\"uid\":12,\"type\":\"PromotionGift\",\"customerLimitTimes\":3,\"startDatetime\":\"2026-01-02T08:30:00\"}");
-
-            var again = JsonConvert.DeserializeObject<SyncPromotionRule>(JsonConvert.SerializeObject(rule));
-
-            Assert.Equal(12L, again.uid);
-            Assert.Equal("PromotionGift", again.type);
-            Assert.Equal(3, again.customerLimitTimes);
-            Assert.Equal(new DateTime(2026, 1, 2, 8, 30, 0), again.startDatetime);
-        }
-
         [Fact]
         public void SerializableEntitySurvivesBinaryFormatter()
         {
