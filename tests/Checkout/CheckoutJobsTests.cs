@@ -388,18 +388,41 @@ namespace Tests.Checkout
             }
         }
 
-        [Fact]
-        public void FollowsMerchantSettlementOrder()
+        [Theory]
+        [InlineData("PromotionProductDiscount", 21)]
+        [InlineData("PromotionGradientDiscount", 22.5)]
+        public void FollowsMerchantSettlementOrder(string first, double expected)
         {
             using (var db = new CheckoutDb())
             {
                 db.ProductDiscount();
-                db.Insert("settlementrule", new { uid = 1501, discountName = "product discount", discountType = "PromotionProductDiscount" });
-                db.Insert("settlementruleselect", new { uid = 1511, userId = UserId, settlementRuleUid = 1501, priority = 5, discountName = "product discount", discountType = "PromotionProductDiscount" });
+                db.Rule(502, "PromotionGradientDiscount", "3 items 90%");
+                db.Insert("promotiongradientdiscount", new { uid = 711, promotionRuleUid = 502, discountType = 0, preferentialType = 0 });
+                db.Insert("promotiongradientdiscountitem", new { uid = 712, promotionGradientDiscountUid = 711, requireQuantity = 3, discount = 90 });
+                string second = first == "PromotionGradientDiscount" ? "PromotionProductDiscount" : "PromotionGradientDiscount";
+                db.Insert("settlementruleselect", new { uid = 1511, userId = UserId, priority = 5, discountName = first, discountType = first });
+                db.Insert("settlementruleselect", new { uid = 1512, userId = UserId, priority = 4, discountName = second, discountType = second });
 
                 DiscountResult result = Calculate(Basket(Item(1, 2, 10m), Item(2, 1, 5m)));
 
-                Assert.Equal(21m, result.getTotalMoney(null));
+                Assert.Equal((decimal)expected, result.getTotalMoney(null));
+            }
+        }
+
+        [Theory]
+        [InlineData(0, 1, 3.80)]
+        [InlineData(2, 3, 37.60)]
+        public void GrantsGiftOnlyAsOftenAsTheRequiredProductsAllow(int tea, int cookies, double expected)
+        {
+            using (var db = new CheckoutDb())
+            {
+                db.Rule(1, "PromotionGift", "2 tea, 1 cookie");
+                db.Insert("promotiongift", new { uid = 11, promotionRuleUid = 1, basketProductsAndCount = "1:2", giftProductsAndCount = "2:1" });
+                var items = new List<BasketItem>();
+                if (tea > 0) items.Add(Item(1, tea, 15m));
+                items.Add(Item(2, cookies, 3.80m));
+
+                Assert.Equal((decimal)expected, Calculate(Basket(items.ToArray())).getTotalMoney(null));
             }
         }
     }

@@ -522,11 +522,10 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 
                 IList<BasketItem> requireBasketItems = null;
 
-                // A required product that has no line in the basket is skipped here rather than
-                // failing the match.
+                // A required product that has no line in the basket fails the match.
                 if (!groupItems.TryGetValue(productUid, out requireBasketItems))
                 {
-                    continue;
+                    return false;
                 }
                 foreach (BasketItem requireBasketItem in requireBasketItems)
                 {
