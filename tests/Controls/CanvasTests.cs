@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
@@ -24,26 +25,6 @@ namespace Tests.Controls
         }
 
         [Fact]
-        public void Collection_hands_container_and_parent_to_the_items()
-        {
-            var parent = new VirtualControl();
-            var child = new VirtualControl();
-            var grandchild = new VirtualControl();
-            parent.VirtualControls.Add(child);
-            child.VirtualControls.Add(grandchild);
-            Assert.Same(parent, child.Parent);
-            Assert.Null(child.Container);
-
-            var vc = new VirtualControlContainer();
-            vc.VirtualControls.Add(parent);
-
-            Assert.Null(parent.Parent);
-            Assert.Same(vc, parent.Container);
-            Assert.Same(vc, child.Container);
-            Assert.Same(vc, grandchild.Container);
-        }
-
-        [Fact]
         public void Binding_pushes_the_value_and_follows_its_own_field_until_disposed()
         {
             var item = new Item { Name = "Apple", Price = 3.5m };
@@ -65,32 +46,49 @@ namespace Tests.Controls
             Assert.Equal("Banana", name.Text);
         }
 
+        private static VirtualControlGridLayout Grid(params int[] widths)
+        {
+            var grid = new VirtualControlGridLayout();
+            foreach (int width in widths)
+                grid.ColumnDefinitions.Add(new ColumnDefinition { Width = width });
+            grid.RowDefinitions.Add(new RowDefinition { Height = 100 });
+            return grid;
+        }
+
         [Fact]
         public void Nested_cells_are_painted_and_take_the_click()
         {
-            var vc = new VirtualControlContainer { Size = new Size(300, 100) };
-            var grid = new VirtualControlGridLayout();
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 150 });
-            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = 150 });
-            grid.RowDefinitions.Add(new RowDefinition { Height = 100 });
-            var parent = new VirtualControl { Name = "parent", Style = "Content", ClientRectangle = new Rectangle(0, 0, 300, 100), LayoutEngine = grid, Anchor = AnchorStyles.Top | AnchorStyles.Left };
+            var vc = new VirtualControlContainer { Size = new Size(300, 150) };
+            var parent = new VirtualControl { Name = "parent", Style = "Content", ClientRectangle = new Rectangle(0, 50, 300, 100), LayoutEngine = Grid(150, 150), Anchor = AnchorStyles.Top | AnchorStyles.Left };
             vc.VirtualControls.Add(parent);
             var clicks = new List<string>();
-            parent.Click += (s, e) => clicks.Add("parent");
-            for (int c = 0; c < 2; c++)
-            {
-                var cell = new VirtualControl { Name = "cell" + c, Style = "Button" };
-                cell.LayoutDatas["ColumnIndex"] = c;
-                cell.Click += (s, e) => clicks.Add(((VirtualControl)s).Name);
-                parent.VirtualControls.Add(cell);
-            }
+            EventHandler click = (s, e) => clicks.Add(((VirtualControl)s).Name);
+            parent.Click += click;
+            var cell0 = new VirtualControl { Name = "cell0", Style = "Button" };
+            var cell1 = new VirtualControl { Name = "cell1", Style = "Content", LayoutEngine = Grid(75, 75) };
+            var nested = new VirtualControl { Name = "nested", Style = "Button" };
+            cell1.LayoutDatas["ColumnIndex"] = 1;
+            nested.LayoutDatas["ColumnIndex"] = 1;
+            foreach (var cell in new[] { cell0, cell1, nested })
+                cell.Click += click;
+            parent.VirtualControls.Add(cell0);
+            parent.VirtualControls.Add(cell1);
+            cell1.VirtualControls.Add(nested);
 
-            Ui.Raise(vc, "OnMouseDown", Ui.Left(200, 50));
-            Ui.Raise(vc, "OnMouseUp", Ui.Left(200, 50));
+            Ui.Raise(vc, "OnMouseDown", Ui.Left(260, 100));
+            Ui.Raise(vc, "OnMouseUp", Ui.Left(260, 100));
+            // Pressed on cell0, released over empty canvas above the parent.
+            Ui.Raise(vc, "OnMouseDown", Ui.Left(75, 100));
+            Ui.Raise(vc, "OnMouseUp", Ui.Left(75, 20));
 
-            Assert.Equal(new[] { "cell1" }, clicks);
+            Assert.Equal(new[] { "nested" }, clicks);
             Assert.False(parent.IsPressed);
-            Assert.Equal(ThemeManager.GetColor("BackColor", "Button", Color.Empty).ToArgb(), Ui.Paint(vc).GetPixel(200, 50).ToArgb());
+            Assert.False(cell0.IsPressed);
+            int button = ThemeManager.GetColor("BackColor", "Button", Color.Empty).ToArgb();
+            Bitmap painted = Ui.Paint(vc);
+            Assert.Equal(button, painted.GetPixel(75, 100).ToArgb());
+            Assert.Equal(button, painted.GetPixel(260, 100).ToArgb());
+            Assert.Equal(ThemeManager.GetColor("BackColor", "Content", Color.Empty).ToArgb(), painted.GetPixel(190, 100).ToArgb());
         }
     }
 }

@@ -95,9 +95,9 @@ namespace FenreLor.CanvasControls
                 // a move of Parent does not, so a child keeps its old offset until its own
                 // rectangle is set again.
                 if (clientRectangleInContainer.HasValue) return clientRectangleInContainer.Value;
-                // With no Parent the offset is (0,0). Example: parent at (10,20) and this at (5,5)
-                // give (15,25) in the container.
-                var clientPoint = (this.Parent?.ClientRectangle.Location) ?? new Point(0, 0);
+                // With no Parent the offset is (0,0). Example: parent at (10,20) in the container and
+                // this at (5,5) give (15,25) in the container.
+                var clientPoint = (this.Parent?.ClientRectangleInContainer.Location) ?? new Point(0, 0);
                 clientRectangleInContainer = new Rectangle(clientPoint.X + this.ClientRectangle.X, clientPoint.Y + this.ClientRectangle.Y, this.ClientRectangle.Width, this.ClientRectangle.Height); ;
                 return clientRectangleInContainer.Value;
             }

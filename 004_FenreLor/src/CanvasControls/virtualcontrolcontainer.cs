@@ -97,17 +97,19 @@ namespace FenreLor.CanvasControls
         {
             this.SuspendLayout();
             var all = AllControls(this.VirtualControls).Reverse().ToList();
+            VirtualControl released = null;
             foreach (var item in all)
             {
                 if (item.PointInClientRectangle(e.Location))
                 {
                     item.OnMouseUp(e);
-                    // Only the topmost control that matches (the last painted) gets the release;
-                    // the controls behind it stop showing pressed, without a Click.
-                    all.ForEach(o => { if (o != item) o.IsPressed = false; });
+                    released = item;
                     break;
                 }
             }
+            // Only the topmost control that matches (the last painted) gets the release; every
+            // other control stops showing pressed, without a Click, also when none matches.
+            all.ForEach(o => { if (o != released) o.IsPressed = false; });
             base.OnMouseUp(e);
             this.ResumeLayout();
         }
