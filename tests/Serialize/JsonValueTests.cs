@@ -57,11 +57,11 @@ namespace Tests.Serialize
 
             Assert.Equal("{\"Id\":1,\"Name\":\"a\",\"Amt\":2.5,\"Paid\":null}", JsonSerializer.ConvertFromRow(row).ToString());
 
-            JsonSerializer.FillToRow((JsonObject)JsonSerializer.Deserialize("{id:'7',name:null,amt:null}"), row);
+            JsonSerializer.FillToRow((JsonObject)JsonSerializer.Deserialize("{id:'7',name:null,paid:null}"), row);
 
             Assert.Equal(7, row["Id"]);
             Assert.Equal(DBNull.Value, row["Name"]);
-            Assert.Equal(DBNull.Value, row["Amt"]);
+            Assert.Equal(2.5m, row["Amt"]);
             Assert.Equal(DBNull.Value, row["Paid"]);
         }
     }
