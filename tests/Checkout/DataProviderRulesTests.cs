@@ -50,6 +50,21 @@ namespace Tests.Checkout
             }
         }
 
+        [Fact]
+        public void SceneMarketingRulesAreLoadedForTheDayAsked()
+        {
+            using (var db = new CheckoutDb())
+            {
+                db.Insert("scenemarketingrule", new { uid = 1401, userId = UserId, enable = 1, startDatetime = "2024-03-01 00:00:00", endDatetime = "2024-03-31 23:59:59", isIncludeAll = 1 });
+
+                IList<SceneMarketingRule> march = db.Provider.getSceneMarketingRules(new DateTime(2024, 3, 10), UserId);
+                IList<SceneMarketingRule> april = db.Provider.getSceneMarketingRules(new DateTime(2024, 4, 10), UserId);
+
+                Assert.Equal(1401, Assert.Single(march).Uid);
+                Assert.Empty(april);
+            }
+        }
+
         [Theory]
         [InlineData(null, true, 0)]
         [InlineData(0L, true, 0)]

@@ -261,9 +261,7 @@ namespace DataProviders
 
 		public override IList<SceneMarketingRule> getSceneMarketingRules(DateTime date, int? userId)
 		{
-			// The key omits date, so once cached, later calls with another date return the list
-			// loaded for the first date.
-			return HasCacheData(PromotionCache.FormatKey("getSceneMarketingRules", "userId", userId), () =>
+			return HasCacheData(PromotionCache.FormatKey("getSceneMarketingRules", "userId", userId, "date", date), () =>
 			{
 				return SceneMarketingProductSelectionRuleProvider.getSceneMarketingRules(date);
 			});
