@@ -425,5 +425,21 @@ namespace Tests.Checkout
                 Assert.Equal((decimal)expected, Calculate(Basket(items.ToArray())).getTotalMoney(null));
             }
         }
+
+        [Theory]
+        [InlineData(30, "26:1", 2, 22, 44.00)]
+        [InlineData(50, "26:1", 2, 22, 48.00)]
+        [InlineData(0, "26:1|24:2", 5, 24, 35.00)]
+        public void RedeemsProductsWhenTheOtherSpendMeetsTheThreshold(int requireTotalAmount, string redemptionProductsAndCount, int redemptionPrice, long second, double expected)
+        {
+            using (var db = new CheckoutDb())
+            {
+                db.Rule(1, "PromotionProductRedemption", "mug for less");
+                db.Insert("promotionproductredemption", new { uid = 11, promotionRuleUid = 1, requireTotalAmount, redemptionPrice, redemptionProductsAndCount });
+                DiscountContext context = Basket(Item(21, 2, 15m), second == 22 ? Item(22, 1, 12m) : Item(24, 2, 3.80m), Item(26, 1, 6m));
+
+                Assert.Equal((decimal)expected, Calculate(context).getTotalMoney(null));
+            }
+        }
     }
 }

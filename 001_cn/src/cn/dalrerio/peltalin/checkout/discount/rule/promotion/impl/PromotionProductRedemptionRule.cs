@@ -72,12 +72,13 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                     // total stays partial then, but it is not used because isHas is false.
                     break;
                 }
+                redemptionBasketItem.SellPrice = basketItems.First(b => b.ProductUid == redemptionBasketItem.ProductUid).SellPrice;
                 // Each line amount is rounded before it is added, so the total matches the rounded
                 // per-line amounts used when the reduction is spread.
                 redemptionBasketItemTotalAmount += NumberUtil.getMoneyAfterRound(redemptionBasketItem.Quantity.Value * redemptionBasketItem.SellPrice);
             }
 
-            decimal? totalAmount = BasketItemUtil.totalSellMoney(basketItems);      // 购物车中商品的总价金额
+            decimal? totalAmount = BasketItemUtil.totalSellMoney(result.DiscountBasketItems);      // 购物车中商品的总价金额
 
             // 判断是否金额满足要求
             bool isGreaterThenRequireAmount = this.isGreaterThenRequireAmount(totalAmount, promotion, redemptionBasketItemTotalAmount);
