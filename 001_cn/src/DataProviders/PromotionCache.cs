@@ -46,7 +46,12 @@ namespace DataProviders
         public bool TryGetData<T>(string key, out T data) where T : class
         {
             object obj;
-            if (cacheItems.TryGetValue(key, out obj) &&
+            bool found;
+            lock (cacheItems)
+            {
+                found = cacheItems.TryGetValue(key, out obj);
+            }
+            if (found &&
                 obj is T)
             {
                 data = obj as T;
