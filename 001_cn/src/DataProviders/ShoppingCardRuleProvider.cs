@@ -29,8 +29,8 @@ namespace DataProviders
 
             if (uid.HasValue)
             {
-                // This condition is appended to the join's ON clause, not to a WHERE clause.
-                sql += "and sr.uid = @Uid ";
+                // This condition is appended as a WHERE clause, after the join.
+                sql += "where sr.uid = @Uid ";
                 param.Add(new SQLiteParameter("@Uid", uid));
             }
 
