@@ -301,8 +301,13 @@ namespace cn.dalrerio.peltalin.checkout.discount
             if (hasDiscount)
             {
                 // A unit priced 10 with an original price of 20 halves the per-unit points. A zero
-                // original total throws DivideByZeroException.
-                decimal? discountRate = item.getTotalMoney(default(DiscountMode?)) / item.getTotalOriginalMoney(default(DiscountMode?));
+                // original total leaves the per-unit points unscaled.
+                decimal? originalMoney = item.getTotalOriginalMoney(default(DiscountMode?));
+                if (originalMoney == 0m)
+                {
+                    return orignPerProductPoint;
+                }
+                decimal? discountRate = item.getTotalMoney(default(DiscountMode?)) / originalMoney;
                 return orignPerProductPoint * discountRate;
             }
             return orignPerProductPoint;
