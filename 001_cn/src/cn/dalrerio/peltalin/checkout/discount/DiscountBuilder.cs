@@ -97,9 +97,10 @@ namespace cn.dalrerio.peltalin.checkout.discount
             }
             else
             {
-                // Quantity is added only the first time a given composite group joins this key.
+                // Quantity is added only the first time a given composite group joins this key,
+                // while lines with no group always add their own quantity.
                 // Several lines under one promotion therefore count its UseCount once.
-                if (!discountGroup.DiscountCompositeGroups.Contains(group))
+                if (group == null || !discountGroup.DiscountCompositeGroups.Contains(group))
                 {
                     BasketItemDiscountGroup itemDiscountGroup = discountGroup.BasketItemDiscountGroup;
                     itemDiscountGroup.Quantity = itemDiscountGroup.Quantity + (group == null ? basketItem.Quantity : group.UseCount);
