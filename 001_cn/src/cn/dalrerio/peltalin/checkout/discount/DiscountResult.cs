@@ -724,7 +724,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 					}
 
 					IList<string> codes;
-					PromotionReason reason = discountContext.HandlerContext.getPromotionReason(promotionRule);
+					PromotionReason reason = discountContext.HandlerContext != null ? discountContext.HandlerContext.getPromotionReason(promotionRule) : null;
 					// A recorded promotion reason takes precedence. Without one, a coupon whose
 					// rule was used but whose own code was not gets the count-limit reason. A
 					// coupon whose rule was not used at all gets no entry.
