@@ -425,8 +425,8 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
 		 */
         private decimal? getEntireDiscountMoneyByDeductAmount(DiscountContext context, DiscountResult result, IList<BasketItem> shareBasketItems)
         {
-            var totalMoney = getTotalMoney(result.DiscountBasketItems, null);
-            // The amount off is capped at the money of all discounted items, so the order total
+            var totalMoney = getTotalMoney(shareBasketItems, null);
+            // The amount off is capped at the money of the eligible items, so their total
             // cannot go below zero.
             if (context.EntireDeductAmount > totalMoney)
             {
