@@ -120,14 +120,16 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 
                 foreach (BasketItem basketItem in basketItemsToEnjoyCPEPAMR)
                 {
-                    // Only the point cost of one unit is checked against the balance loaded at the
-                    // start; points spent by earlier items or rules are not subtracted here.
-                    if (cpepam.RequirePoint.Value.CompareTo(customerTotalPoint) > 0)
+                    // The point cost of all wanted units is checked against the balance left after
+                    // points spent by earlier items and rules.
+                    decimal? requiredPoint = cpepam.RequirePoint.Value * basketItem.Quantity;
+                    if (requiredPoint.GetValueOrDefault().CompareTo(customerTotalPoint) > 0)
                     {
                         continue;
                     }
 
                     doBasketItemDiscounts(basketItem, cpepam, result, availableBasketItems, discountCompositeGroup);
+                    customerTotalPoint = customerTotalPoint - requiredPoint.GetValueOrDefault();
                 }
             }
 
