@@ -234,13 +234,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 							// it again.
 							basketItems.Remove(splitItem);
 
-							exchangeInfo.RemainCustomerPoint = exchangeInfo.RemainCustomerPoint - (ruleItem.PointToExchange * times);
-							// The loop stops as soon as the points left cannot pay for one more
-							// exchange.
-							if (ruleItem.PointToExchange != null && ruleItem.PointToExchange > exchangeInfo.RemainCustomerPoint)
-							{
-								return;
-							}
+							exchangeInfo.RemainCustomerPoint = exchangeInfo.RemainCustomerPoint - (ruleItem.PointToExchange.GetValueOrDefault() * times);
 
 							if (exchangeInfo.RemainExchangeTimes != null)
 							{
@@ -249,6 +243,13 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 								{
 									return;
 								}
+							}
+
+							// The loop stops as soon as the points left cannot pay for one more
+							// exchange.
+							if (ruleItem.PointToExchange != null && ruleItem.PointToExchange > exchangeInfo.RemainCustomerPoint)
+							{
+								return;
 							}
 						}
 					}
