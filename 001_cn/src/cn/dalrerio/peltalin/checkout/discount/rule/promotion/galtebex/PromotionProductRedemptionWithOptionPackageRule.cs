@@ -653,9 +653,9 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.galtebex
                 remainQty = remainQty - entry.Key.UseCount;
                 if ((remainQty < decimal.Zero))
                 {
-                    if (remainQty > resultQty)
+                    if (-remainQty > resultQty)
                     {
-                        resultQty = remainQty;
+                        resultQty = -remainQty;
                     }
                 }
             }
