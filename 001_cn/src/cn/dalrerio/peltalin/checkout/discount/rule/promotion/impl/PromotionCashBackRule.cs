@@ -312,7 +312,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             // The per-unit price reduction is the item's total price minus the rounded unit price
             // after the refund.
             discountComposite.DiscountPrice = basketItemTotalPrice
-                    - NumberUtil.getPriceAfterRound((basketItemTotalPrice - backAmount) / basketItem.Quantity);
+                    - NumberUtil.getPriceAfterRound((basketItemTotalMoney - backAmount) / basketItem.Quantity);
             // This is a percentage rate: a refund of 20 on 200 gives 90.
             discountComposite.Discount = NumberUtil.getRateAfterRound(100 - backAmount / basketItemTotalMoney * 100);
 
