@@ -582,7 +582,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             // Rounding away from zero can land one step above what the money buys, which is why
             // the lower candidates are also checked.
             var quantity = decimal.Round((needMoney / needPrice).GetValueOrDefault(), digit, MidpointRounding.AwayFromZero);
-            var unit = digit == 0 ? CommonVariables.One : (decimal)1 / (digit == 0 ? 1 : digit * 10);
+            var unit = digit == 0 ? CommonVariables.One : new decimal(1, 0, 0, false, (byte)digit);
 
             if ((quantity + unit).CompareTo(CommonVariables.Zero) > 0 &&
                 NumberUtil.getMoneyAfterRound(needPrice * (quantity + unit)).GetValueOrDefault().CompareTo(needMoney) <= 0)
