@@ -208,11 +208,15 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             decimal? tempDiscountMoney = discountMoney;
             decimal? balanceQuantity = redemptionBasketItem.Quantity;
 
-            // Basket lines are consumed from the end of the list. The line at index 0 is the last
-            // resort for any remaining quantity.
+            // Basket lines of the redeemed product are consumed from the end of the list. The line
+            // at index 0, when it holds that product, is the last resort for any remaining quantity.
             for (int i = pretreatorContext.BasketItems.Count - 1; i >= 0; --i)
             {
                 BasketItem tempBasketItem = pretreatorContext.BasketItems[i];   //购物车商品
+                if (tempBasketItem.ProductUid != redemptionBasketItem.ProductUid)
+                {
+                    continue;
+                }
                 decimal? quantity = tempBasketItem.Quantity;                    //商品数量
 
                 // Only as much of this basket line is taken as the redeemed quantity still needs.
