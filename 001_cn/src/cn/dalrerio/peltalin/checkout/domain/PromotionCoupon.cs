@@ -280,10 +280,10 @@ namespace cn.dalrerio.peltalin.checkout.domain
             }
 
             // The amount check runs only when both totalAmount and PrintingRequireAmount are set.
-            // It passes only when RequiredAmount is strictly greater than totalAmount; a null
-            // RequiredAmount counts as 0, so any positive total fails. For example, RequiredAmount
-            // 100 with a total of 80 passes, and a total of 100 fails.
-            if ((totalAmount != null) && (this.PrintingRequireAmount != 0) && !(this.RequiredAmount.GetValueOrDefault().CompareTo(totalAmount) > 0))
+            // It fails when RequiredAmount is strictly greater than totalAmount; a null
+            // RequiredAmount counts as 0, so any non-negative total passes. For example, RequiredAmount
+            // 100 with a total of 80 fails, and a total of 100 passes.
+            if ((totalAmount != null) && (this.PrintingRequireAmount != 0) && (this.RequiredAmount.GetValueOrDefault().CompareTo(totalAmount) > 0))
             {
                 return false;
             }
