@@ -77,9 +77,9 @@ namespace cn.dalrerio.peltalin.checkout.util
             MD5 md5 = MD5.Create();//实例化一个md5对像
             // 加密后是一个字节类型的数组，这里要注意编码UTF8/Unicode等的选择　
             byte[] s = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(cl));
-            // Each byte is formatted with "X", with no padding, so a byte below 0x10 gives one hex
-            // digit. The result can therefore be shorter than 32 characters.
-            string pwd = string.Join("", Array.ConvertAll(s, x => x.ToString("X")));
+            // Each byte is formatted with "X2", padded to two hex digits, so the result is always
+            // 32 characters.
+            string pwd = string.Join("", Array.ConvertAll(s, x => x.ToString("X2")));
             return pwd;
         }
 	}
