@@ -1447,8 +1447,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 
 
         /// <summary>
-        /// The tax subtracted here comes from getSellTaxPrice, which works on the discounted sell
-        /// price.
+        /// The tax subtracted here is extracted from the undiscounted sell price, rounded per unit.
         /// </summary>
         public virtual decimal? SellPriceWithoutTax
         {
@@ -1456,7 +1455,9 @@ namespace cn.dalrerio.peltalin.checkout.vo
             {
                 if (taxFeeRate != null && sellPriceContainsTaxFee)
                 {
-                    return sellPrice - getSellTaxPrice();
+                    decimal? rate = (taxFeeRate / new decimal(100)) + decimal.One;
+                    decimal? taxPrice = NumberUtil.getPriceAfterRound(sellPrice - sellPrice / rate);
+                    return sellPrice - taxPrice;
                 }
                 else
                 {
