@@ -36,9 +36,8 @@ namespace cn.dalrerio.peltalin.checkout.vo
 		{
             Decimal? lPrice = l.getTotalPrice(discountMode);
             Decimal? rPrice = r.getTotalPrice(discountMode);
-			// A null left price counts as 0. When the left is non-null, a null right price sorts
-			// below it.
-			if (lPrice.GetValueOrDefault().CompareTo(rPrice) > 0)
+			// A null price on either side counts as 0.
+			if (lPrice.GetValueOrDefault().CompareTo(rPrice.GetValueOrDefault()) > 0)
 			{
                 if (compareMethod == 1)
                 {
@@ -49,7 +48,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
                     return -1;
                 }
 			}
-			else if (lPrice.GetValueOrDefault().CompareTo(rPrice) < 0)
+			else if (lPrice.GetValueOrDefault().CompareTo(rPrice.GetValueOrDefault()) < 0)
 			{
                 if (compareMethod == 1)
                 {
