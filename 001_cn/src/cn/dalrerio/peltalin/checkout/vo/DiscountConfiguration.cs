@@ -187,7 +187,11 @@ namespace cn.dalrerio.peltalin.checkout.vo
                 usedPromotionRuleCount++;
             }
 
-            // When no groups exist, usedPromotionRuleCount is 0 and this division throws.
+            // When no groups exist, usedPromotionRuleCount is 0 and no coupon is used.
+            if (usedPromotionRuleCount == 0)
+            {
+                return this.usedCouponDiscountMoneys;
+            }
             Decimal singleGiveAwayAmountMoney = (Decimal)NumberUtil.getMoneyAfterRound((totalUsedCouponDiscountMoney / usedPromotionRuleCount));
 
             Decimal giveAwayUsedCouponMoney = 0;
