@@ -50,6 +50,11 @@ namespace FenlaTra.Net
             try
             {
                 int size = s.EndReceive(asyncResult);
+                int read;
+                while (size > 0 && size < data.Length && (read = s.Receive(data, size, data.Length - size, SocketFlags.None)) > 0)
+                {
+                    size += read;
+                }
 
                 if (size == data.Length)
                 {
