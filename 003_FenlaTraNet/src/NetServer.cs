@@ -330,6 +330,7 @@ namespace FenlaTra.Net
             NetServerConnection conn = (NetServerConnection)argus[1];
             CacheStream cache = (CacheStream)argus[2];
 
+            bool attached = false;
             try
             {
                 cache.Dispose();
@@ -340,11 +341,19 @@ namespace FenlaTra.Net
                     // The socket is attached to the old connection only after the success reply
                     // has been fully sent. A null conn means the failure reply was sent.
                     conn.ReconnectSuccess(socket);
+                    attached = true;
                 }
             }
             catch (Exception e)
             {
                 NetUtils.LogError(e);
+            }
+            finally
+            {
+                if (!attached)
+                {
+                    NetUtils.ReleaseObject(socket);
+                }
             }
         }
 
