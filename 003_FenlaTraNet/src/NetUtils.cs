@@ -491,10 +491,10 @@ namespace FenlaTra.Net {
 				WriteLong(dest, (long)value);
 				break;
 			case (int)TypeCode.Single:
-				WriteString(dest, ((float)value).ToString());
+				WriteString(dest, ((float)value).ToString("R"));
 				break;
 			case (int)TypeCode.Double:
-				WriteString(dest, ((double)value).ToString());
+				WriteString(dest, ((double)value).ToString("R"));
 				break;
 			case (int)TypeCode.Decimal:
 				WriteString(dest, ((decimal)value).ToString());
