@@ -75,6 +75,7 @@ namespace FenreLor.CanvasControls
                 // Drop the cached container-space rectangle so the next read rebuilds it from the
                 // new bounds and the parent offset.
                 this.clientRectangleInContainer = null;
+                this.ResetChildRectanglesInContainer();
                 // During OnLayout the engine sets many bounds in a row; repainting is skipped
                 // while runningLayout is true.
                 if (!runningLayout)
@@ -91,15 +92,24 @@ namespace FenreLor.CanvasControls
         {
             get
             {
-                // Cached container-space bounds; the ClientRectangle setter clears the cache, but
-                // a move of Parent does not, so a child keeps its old offset until its own
-                // rectangle is set again.
+                // Cached container-space bounds; the ClientRectangle setter clears this cache and
+                // the caches of all nested children.
                 if (clientRectangleInContainer.HasValue) return clientRectangleInContainer.Value;
                 // With no Parent the offset is (0,0). Example: parent at (10,20) in the container and
                 // this at (5,5) give (15,25) in the container.
                 var clientPoint = (this.Parent?.ClientRectangleInContainer.Location) ?? new Point(0, 0);
                 clientRectangleInContainer = new Rectangle(clientPoint.X + this.ClientRectangle.X, clientPoint.Y + this.ClientRectangle.Y, this.ClientRectangle.Width, this.ClientRectangle.Height); ;
                 return clientRectangleInContainer.Value;
+            }
+        }
+
+        private void ResetChildRectanglesInContainer()
+        {
+            if (virtualControls == null) return;
+            foreach (var item in virtualControls)
+            {
+                item.clientRectangleInContainer = null;
+                item.ResetChildRectanglesInContainer();
             }
         }
 
@@ -309,9 +319,9 @@ namespace FenreLor.CanvasControls
                 // Update paints any pending region first, then only this control's rectangle is
                 // marked dirty.
                 this.Container.Update();
-                // The region passed is ClientRectangle, not ClientRectangleInContainer, so a child
-                // inside a parent with an offset marks an area shifted from where it is drawn.
-                this.Container.Invalidate(ClientRectangle);
+                // The region passed is ClientRectangleInContainer, the area where the control is
+                // drawn.
+                this.Container.Invalidate(ClientRectangleInContainer);
             }
         }
 
@@ -805,9 +815,9 @@ namespace FenreLor.CanvasControls
                     }
                     else if (backgroundImageLayout == ImageLayout.None)
                     {
-                        // With layout None the rectangle is moved by the clip location and the
-                        // source is taken from the top-left corner of the image.
-                        drawImageRect.Offset(clipRect.Location);
+                        // With layout None the rectangle is moved by the clip location relative to
+                        // the bounds and the source is taken from the top-left corner of the image.
+                        drawImageRect.Offset(clipRect.X - bounds.X, clipRect.Y - bounds.Y);
                         Rectangle newImageRect = drawImageRect;
                         newImageRect.Intersect(clipRect);
                         Rectangle newClipRect = new Rectangle(Point.Empty, newImageRect.Size);
