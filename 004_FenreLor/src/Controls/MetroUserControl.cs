@@ -189,6 +189,7 @@ namespace FenreLor.Controls
                 // Each side uses its own width from Border; a side with width 0 is not drawn.
                 ControlPaint.DrawBorder(e.Graphics, this.ClientRectangle, lBorderColor, Border.Left, BorderStyle, lBorderColor, Border.Top, BorderStyle, lBorderColor, Border.Right, BorderStyle, lBorderColor, Border.Bottom, BorderStyle);
                 this.OnPaintForeground(e);
+                base.OnPaint(e);
             }
             catch
             {
