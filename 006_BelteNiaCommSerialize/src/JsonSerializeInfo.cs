@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
+using System.Globalization;
 using System.Text;
 using System.Threading;
 using System.IO;
@@ -644,9 +645,18 @@ namespace BelteNia.Comm.Serialize
             {
                 writer.Write((value as Enum).ToString("d"));
             }
+            else if (value is char)
+            {
+                writer.Write(((int)(char)value).ToString(CultureInfo.InvariantCulture));
+            }
             else
             {
-                writer.Write(value.ToString());
+                string text = value is IFormattable ? ((IFormattable)value).ToString(null, CultureInfo.InvariantCulture) : value.ToString();
+                if ((value is double || value is float) && text.IndexOf('E') >= 0 && Math.Abs(Convert.ToDouble(value)) < (double)decimal.MaxValue)
+                {
+                    text = ((decimal)Convert.ToDouble(value)).ToString(CultureInfo.InvariantCulture);
+                }
+                writer.Write(text);
             }
             // With WriteValueType set, numbers get a type letter that ReadNumber reads back.
             // Signed and unsigned types share a letter. For example, int 5 is written as 5I.
