@@ -22,6 +22,7 @@ namespace Tests.Checkout
         [InlineData("plain", 25.5)]
         [InlineData("member 90%", 22.95)]
         [InlineData("whole order 90%", 22.95)]
+        [InlineData("whole order 30 off, P2 fixed price", 5.5)]
         public void CalculatesBasketWithoutPromotions(string kind, double expected)
         {
             using (new CheckoutDb())
@@ -36,6 +37,11 @@ namespace Tests.Checkout
                     p2.CustomerDiscount = 90;
                 }
                 if (kind == "whole order 90%") context.EntireDiscount = 90;
+                if (kind == "whole order 30 off, P2 fixed price")
+                {
+                    context.EntireDeductAmount = 30;
+                    p2.FixPrice = true;
+                }
 
                 DiscountResult result = Calculate(context);
 
@@ -427,10 +433,10 @@ namespace Tests.Checkout
         }
 
         [Theory]
-        [InlineData(30, "26:1", 2, 22, 44.00)]
-        [InlineData(50, "26:1", 2, 22, 48.00)]
-        [InlineData(0, "26:1|24:2", 5, 24, 35.00)]
-        public void RedeemsProductsWhenTheOtherSpendMeetsTheThreshold(int requireTotalAmount, string redemptionProductsAndCount, int redemptionPrice, long second, double expected)
+        [InlineData(30, "26:1", 2, 22, 44.00, 2.00)]
+        [InlineData(50, "26:1", 2, 22, 48.00, 6.00)]
+        [InlineData(0, "26:1|24:2", 5, 24, 35.00, 2.21)]
+        public void RedeemsProductsWhenTheOtherSpendMeetsTheThreshold(int requireTotalAmount, string redemptionProductsAndCount, int redemptionPrice, long second, double expected, double mug)
         {
             using (var db = new CheckoutDb())
             {
@@ -438,7 +444,10 @@ namespace Tests.Checkout
                 db.Insert("promotionproductredemption", new { uid = 11, promotionRuleUid = 1, requireTotalAmount, redemptionPrice, redemptionProductsAndCount });
                 DiscountContext context = Basket(Item(21, 2, 15m), second == 22 ? Item(22, 1, 12m) : Item(24, 2, 3.80m), Item(26, 1, 6m));
 
-                Assert.Equal((decimal)expected, Calculate(context).getTotalMoney(null));
+                DiscountResult result = Calculate(context);
+
+                Assert.Equal((decimal)expected, result.getTotalMoney(null));
+                Assert.Equal((decimal)mug, result.DiscountBasketItems.Single(b => b.ProductUid == 26).getTotalMoney(null));
             }
         }
     }

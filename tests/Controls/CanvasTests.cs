@@ -89,6 +89,12 @@ namespace Tests.Controls
             Assert.Equal(button, painted.GetPixel(75, 100).ToArgb());
             Assert.Equal(button, painted.GetPixel(260, 100).ToArgb());
             Assert.Equal(ThemeManager.GetColor("BackColor", "Content", Color.Empty).ToArgb(), painted.GetPixel(190, 100).ToArgb());
+
+            // The parent moves up after its cells' places were worked out: the nested cell follows it.
+            parent.Location = new Point(0, 0);
+            Ui.Raise(vc, "OnMouseDown", Ui.Left(260, 20));
+            Ui.Raise(vc, "OnMouseUp", Ui.Left(260, 20));
+            Assert.Equal(new[] { "nested", "nested" }, clicks);
         }
     }
 }

@@ -58,8 +58,10 @@ namespace Tests.Controls
         public void MetroUserControl_paints_its_header_in_the_Header_style()
         {
             var uc = new MetroUserControl { Size = new Size(100, 100) };
+            uc.Paint += (s, e) => e.Graphics.FillRectangle(Brushes.Red, 0, 90, 10, 10);
             Assert.Equal(Theme("BackColor", "Header"), Ui.Paint(uc).GetPixel(50, 10).ToArgb());
             Assert.Equal(Theme("BackColor", "Content"), Ui.Paint(uc).GetPixel(50, 80).ToArgb());
+            Assert.Equal(Color.Red.ToArgb(), Ui.Paint(uc).GetPixel(5, 95).ToArgb());
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using BelteNia.Comm.Serialize;
@@ -64,6 +65,12 @@ namespace Tests.Serialize
         public DateTime Day { get; set; }
     }
 
+    public class Mark
+    {
+        public char Letter { get; set; }
+        public double Rate { get; set; }
+    }
+
     public class JsonSerializerTests
     {
         private static Order NewOrder()
@@ -103,6 +110,26 @@ namespace Tests.Serialize
             finally
             {
                 File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void CharsAndFractionsAreWrittenAsJsonNumbersInAnyCulture()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string json = JsonSerializer.Serialize(new Mark { Letter = 'A', Rate = 0.00001 });
+
+                Assert.Equal("{\"Letter\":65,\"Rate\":0.00001}", json);
+                Mark back = JsonSerializer.Deserialize<Mark>(json);
+                Assert.Equal('A', back.Letter);
+                Assert.Equal(0.00001, back.Rate);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
