@@ -47,9 +47,9 @@ namespace FenlaTra.Net {
 			}
 		}
 
-		private void NetExecute(NetConnection conn, bool succes, object result, object state) {
+		private void NetExecute(NetConnection conn, bool success, object result, object state) {
 			try {
-				netCallback(conn, succes, result, state);
+				netCallback(conn, success, result, state);
 			} catch (Exception err) {
 				NetUtils.LogError(err);
 			} finally {

@@ -158,9 +158,9 @@ namespace FenlaTra.Net
         /// A heartbeat reply clears the pending marker; on failure the marker stays, so the timeout
         /// check can still disconnect.
         /// </summary>
-        private void DoIntervalReceivedAsync(NetConnection conn, Boolean succes, Object result, Object state)
+        private void DoIntervalReceivedAsync(NetConnection conn, Boolean success, Object result, Object state)
         {
-            if (succes)
+            if (success)
             {
                 this.lastSendIntervalTicks = 0;
             }
@@ -275,9 +275,9 @@ namespace FenlaTra.Net
 
                 // The 2-byte type is read first; KeyInfo then reads any public key straight from
                 // the socket.
-                var key = new Byte[2];
-                socket.BeginReceive(key, 0, 2, SocketFlags.None, NetAsyncWork.Create(this.DoReceiveKeyAsync),
-                    asyncState.Reset(isReconnect, key));
+                var keyTypeData = new Byte[2];
+                socket.BeginReceive(keyTypeData, 0, 2, SocketFlags.None, NetAsyncWork.Create(this.DoReceiveKeyAsync),
+                    asyncState.Reset(isReconnect, keyTypeData));
             }
             catch (Exception e)
             {
@@ -296,12 +296,12 @@ namespace FenlaTra.Net
         {
             /*
              * 0, isReconnect : Boolean
-             * 1, hello : Byte[]
+             * 1, keyTypeData : Byte[]
              */
             var asyncState = (NetAsyncState)asyncResult.AsyncState;
             var socket = asyncState.Socket;
             var isReconnect = asyncState.GetValue<Boolean>(0);
-            var hello = asyncState.GetValue<Byte[]>(1);
+            var keyTypeData = asyncState.GetValue<Byte[]>(1);
 
             Boolean ok = false;
             Exception err = null;
@@ -310,7 +310,7 @@ namespace FenlaTra.Net
                 if (socket.EndReceive(asyncResult) == 2)
                 {
                     var keyInfo = new KeyInfo();
-                    keyInfo.Deserialize(hello, new FixedReadStream(socket, -1));
+                    keyInfo.Deserialize(keyTypeData, new FixedReadStream(socket, -1));
 
                     String key;
                     if (keyInfo.Type == KeyInfo.TYPE_TempKey)

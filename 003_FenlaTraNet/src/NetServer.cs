@@ -99,19 +99,19 @@ namespace FenlaTra.Net
 
         private void CheckConnTimerStarted()
         {
-            Timer tmp;
+            Timer newTimer;
             if (checkConnTimer == null)
             {
-                tmp = new Timer(CheckConnCallback);
+                newTimer = new Timer(CheckConnCallback);
                 // Two callers may race to create the timer. Only the one that wins the exchange
                 // starts it, and the loser disposes its copy.
-                if (Interlocked.CompareExchange(ref checkConnTimer, tmp, null) == null)
+                if (Interlocked.CompareExchange(ref checkConnTimer, newTimer, null) == null)
                 {
-                    tmp.Change(CT_CheckConnTimerTicks, CT_CheckConnTimerTicks);
+                    newTimer.Change(CT_CheckConnTimerTicks, CT_CheckConnTimerTicks);
                 }
                 else
                 {
-                    NetUtils.ReleaseObject(tmp);
+                    NetUtils.ReleaseObject(newTimer);
                 }
             }
         }
@@ -495,13 +495,13 @@ namespace FenlaTra.Net
                 }
                 catch
                 {
-                    Socket tmp1 = listenSocket;
+                    Socket oldListener = listenSocket;
                     listenSocket = null;
-                    NetUtils.ReleaseObject(tmp1);
+                    NetUtils.ReleaseObject(oldListener);
 
-                    Timer tmp2 = checkConnTimer;
+                    Timer oldTimer = checkConnTimer;
                     checkConnTimer = null;
-                    NetUtils.ReleaseObject(tmp2);
+                    NetUtils.ReleaseObject(oldTimer);
 
                     CheckIncludeStatus(0, STS_Starting, 0, 0);
                     throw;
@@ -518,9 +518,9 @@ namespace FenlaTra.Net
                 try
                 {
                     //停止监听
-                    Socket tmp1 = listenSocket;
+                    Socket oldListener = listenSocket;
                     listenSocket = null;
-                    NetUtils.ReleaseObject(tmp1);
+                    NetUtils.ReleaseObject(oldListener);
 
                     //关闭所有连接
                     List<NetServerConnection> conns = new List<NetServerConnection>();

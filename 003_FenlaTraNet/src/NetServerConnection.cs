@@ -74,14 +74,14 @@ namespace FenlaTra.Net
             }
         }
 
-        private void SendFinishedCallback(NetConnection conn, bool succes, object result, object state)
+        private void SendFinishedCallback(NetConnection conn, bool success, object result, object state)
         {
             object[] argus = (object[])state;
             short cmd = (short)argus[1];
 
             if (cmd == 3)
             {
-                if (succes)
+                if (success)
                 {
                     LogInfo("成功发送心跳包响应[{0}]。", argus[0]);
                 }
@@ -93,7 +93,7 @@ namespace FenlaTra.Net
             }
             else if (cmd == 1)
             {
-                if (succes)
+                if (success)
                 {
                     LogInfo("成功发送结果[{0}]：{1}。", argus[0], result);
                 }
@@ -105,7 +105,7 @@ namespace FenlaTra.Net
             }
             else if (cmd == 2)
             {
-                if (succes)
+                if (success)
                 {
                     LogInfo("成功发送失败结果[{0}]：{1}。", argus[0], result);
                 }
@@ -119,7 +119,7 @@ namespace FenlaTra.Net
             else if (cmd == 4)
             {
                 var msg = (NetMessage)argus[2];
-                if (succes)
+                if (success)
                 {
                     LogInfo("成功发送消息[{0}]：{1}", msg.Tag, msg.Message);
                 }

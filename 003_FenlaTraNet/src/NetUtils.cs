@@ -194,9 +194,9 @@ namespace FenlaTra.Net {
 					}
 
 					object item = array.GetValue(i);
-					string value2;
-					if ((value2 = CheckLogValue(item)) != null)
-						sb.Append(value2);
+					string itemText;
+					if ((itemText = CheckLogValue(item)) != null)
+						sb.Append(itemText);
 					else
 						sb.Append(item);
 				}
@@ -304,35 +304,35 @@ namespace FenlaTra.Net {
 		#endregion
 		#region CheckExistence
 		public static bool CheckInclude(ref int flag, int added, int removed, int inclusiveCheck, bool isFullyInclude, int exclusiveCheck, out int oldValue) {
-			bool b = true;
+			bool matched = true;
 			while (true) {
 				oldValue = flag;
 				int newValue = oldValue;
 				if (inclusiveCheck != 0) {
 					if (isFullyInclude) {
-						b = (newValue & inclusiveCheck) == inclusiveCheck;
+						matched = (newValue & inclusiveCheck) == inclusiveCheck;
 					} else {
-						b = (newValue & inclusiveCheck) != 0;
+						matched = (newValue & inclusiveCheck) != 0;
 					}
 				}
-				if (b) {
+				if (matched) {
 					if (exclusiveCheck != 0) {
-						b = (newValue & exclusiveCheck) == 0;
+						matched = (newValue & exclusiveCheck) == 0;
 					}
-					if (b && added != 0) {
+					if (matched && added != 0) {
 						newValue |= added;
 					}
-					if (b && removed != 0) {
+					if (matched && removed != 0) {
 						newValue &= ~removed;
 					}
 				}
 
-				int oldValue2 = Interlocked.CompareExchange(ref flag, newValue, oldValue);
-				if (oldValue2 == oldValue)
+				int currentValue = Interlocked.CompareExchange(ref flag, newValue, oldValue);
+				if (currentValue == oldValue)
 					break;
 				Thread.Sleep(0);
 			}
-			return b;
+			return matched;
 		}
 
 		public static bool CheckInclude(ref int flag, int added, int removed, int inclusiveCheck, bool isFullyInclude, int exclusiveCheck) {
@@ -361,14 +361,14 @@ namespace FenlaTra.Net {
 					if (len <= 0)
 						break;
 
-					byte[] buffer2 = buffer;
+					byte[] block = buffer;
 					if (len != lenLimit) {
-						buffer2 = new byte[len];
-						Array.Copy(buffer, 0, buffer2, 0, len);
+						block = new byte[len];
+						Array.Copy(buffer, 0, block, 0, len);
 					}
 
-					byte[] buffer3 = rsa.Encrypt(buffer2, false);
-					dest.Write(buffer3, 0, buffer3.Length);
+					byte[] encrypted = rsa.Encrypt(block, false);
+					dest.Write(encrypted, 0, encrypted.Length);
 				}//while
 			}
 		}
@@ -382,14 +382,14 @@ namespace FenlaTra.Net {
 					if (len <= 0)
 						break;
 
-					byte[] buffer2 = buffer;
+					byte[] block = buffer;
 					if (len != lenLimit) {
-						buffer2 = new byte[len];
-						Array.Copy(buffer, 0, buffer2, 0, len);
+						block = new byte[len];
+						Array.Copy(buffer, 0, block, 0, len);
 					}
 
-					byte[] buffer3 = rsa.Decrypt(buffer2, false);
-					dest.Write(buffer3, 0, buffer3.Length);
+					byte[] decrypted = rsa.Decrypt(block, false);
+					dest.Write(decrypted, 0, decrypted.Length);
 				}//while
 			}
 		}
@@ -532,9 +532,9 @@ namespace FenlaTra.Net {
 			using (FixedReadStream blockStream = new FixedReadStream(src, size)) {
 				Type type = ReadType(blockStream);
 				if (type == ByteArrayType) {
-					int size2 = size - 1;
-					byte[] bytes = new byte[size2];
-					blockStream.Read(bytes, 0, size2);
+					int byteCount = size - 1;
+					byte[] bytes = new byte[byteCount];
+					blockStream.Read(bytes, 0, byteCount);
 					obj = bytes;
 				} else {
 					switch (System.Type.GetTypeCode(type)) {
@@ -696,16 +696,16 @@ namespace FenlaTra.Net {
 				return;
 			}
 
-			int index = dest.Skip(4);
+			int lengthPosition = dest.Skip(4);
 			StreamWriter writer = new StreamWriter(dest, UTF8NoBom);
 			writer.Write(name);
 			writer.Flush();
 
-			int newIndex = (int)dest.Length;
-			int len = newIndex - index - 4;
-			int newIndex2 = dest.SuspendWrite(index);
+			int end = (int)dest.Length;
+			int len = end - lengthPosition - 4;
+			int resumePosition = dest.SuspendWrite(lengthPosition);
 			WriteInteger(dest, len);
-			dest.ResumeWrite(newIndex2);
+			dest.ResumeWrite(resumePosition);
 		}
 		public static string ReadString(Stream src) {
 			int len = ReadInteger(src);
@@ -719,8 +719,8 @@ namespace FenlaTra.Net {
 				return string.Empty;
 			}
 
-			using(FixedReadStream line = new FixedReadStream(src, len)) {
-				StreamReader reader = new StreamReader(line, UTF8NoBom);
+			using(FixedReadStream block = new FixedReadStream(src, len)) {
+				StreamReader reader = new StreamReader(block, UTF8NoBom);
 				string value = reader.ReadToEnd();
 				return value;
 			}
@@ -745,11 +745,11 @@ namespace FenlaTra.Net {
 				destBuffer[destIndex++] = (byte)value;
 			}
 		}
-		public static long ReadLong(Stream dest) {
+		public static long ReadLong(Stream src) {
 			int size;
 			long value = 0;
 			byte[] buffer = NetUtils.HeadBuffers.GetBuffer();
-			size = dest.Read(buffer, 0, 8);
+			size = src.Read(buffer, 0, 8);
 			if (size == 8) {
 				value = ReadLong(buffer, 0);
 			}
@@ -779,11 +779,11 @@ namespace FenlaTra.Net {
 				destBuffer[destIndex] = (byte)value;
 			}
 		}
-		public static int ReadInteger(Stream dest) {
+		public static int ReadInteger(Stream src) {
 			int size;
 			int value = 0;
 			byte[] buffer = NetUtils.HeadBuffers.GetBuffer();
-			size = dest.Read(buffer, 0, 4);
+			size = src.Read(buffer, 0, 4);
 			if (size == 4) {
 				value = ReadInteger(buffer, 0);
 			}

@@ -10,9 +10,9 @@ namespace FenlaTra.Net
         private object lockObject = new object();
         private const int CT_WaitTimeout = 30 * 1000;
 
-        public void FinishCallback(NetConnection conn, bool succes, object result, object state)
+        public void FinishCallback(NetConnection conn, bool success, object result, object state)
         {
-            success = succes;
+            this.success = success;
             this.result = result;
             finished = true;
             lock (lockObject)
@@ -30,15 +30,15 @@ namespace FenlaTra.Net
         {
             if (!finished)
             {
-                bool pulled = true;
+                bool pulsed = true;
                 lock (lockObject)
                 {
                     if (!finished)
                     {
-                        pulled = System.Threading.Monitor.Wait(lockObject, timeout);
+                        pulsed = System.Threading.Monitor.Wait(lockObject, timeout);
                     }
                 }
-                if (!pulled && !finished)
+                if (!pulsed && !finished)
                 {
                     throw new TimeoutException(string.Format("等待结果超时，超时时间：{0}。", timeout));
                 }
