@@ -639,8 +639,7 @@ namespace FenlaTra.Net
 
         protected override void OnDataReceived(NetHeader header, Boolean isDeserializeSuccess, Object result)
         {
-            var cmd = header.Command;
-            switch (cmd)
+            switch (header.Command)
             {
                 case NetHeader.RES_Success:
                 case NetHeader.RES_Fails:

@@ -216,7 +216,7 @@ namespace FenlaTra.Net
             try
             {
                 //此次发送完成
-                int send = clientSocket.EndSend(asyncResult);
+                clientSocket.EndSend(asyncResult);
 
                 //开始接收初始化信息
                 byte[] buf = new byte[4];
@@ -334,7 +334,7 @@ namespace FenlaTra.Net
             try
             {
                 cache.Dispose();
-                int send = socket.EndSend(asyncResult);
+                socket.EndSend(asyncResult);
 
                 if (conn != null)
                 {
@@ -478,7 +478,6 @@ namespace FenlaTra.Net
             {
                 try
                 {
-                    IPAddress addr = IPAddress.Parse("0.0.0.0");
                     IPEndPoint point = new IPEndPoint(IPAddress.Any, port);
                     listenSocket = new Socket(point.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                     listenSocket.Bind(point);

@@ -279,8 +279,7 @@ namespace FenlaTra.Net {
 			}
 			if (retry) {
 				Thread.Sleep(0);
-				long id2 = NewRefId(serverFlag);
-				return id2;
+				return NewRefId(serverFlag);
 			}
 
 			//拼接：时间精度（2ms） + 11bit随机数或【7bit随机数 + 4bit服务器标识】
@@ -721,8 +720,7 @@ namespace FenlaTra.Net {
 
 			using(FixedReadStream block = new FixedReadStream(src, len)) {
 				StreamReader reader = new StreamReader(block, UTF8NoBom);
-				string value = reader.ReadToEnd();
-				return value;
+				return reader.ReadToEnd();
 			}
 		}
 		#endregion
