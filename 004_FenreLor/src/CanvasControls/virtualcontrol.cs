@@ -660,13 +660,13 @@ namespace FenreLor.CanvasControls
                 else if (Radius > 0)
                 {
                     pen.Width = this.Border.Left;
-                    int temp1 = this.Radius * 2;
+                    int diameter = this.Radius * 2;
 
                     // Left side with a radius: bottom-left arc, straight segment, then the
                     // top-left arc, so the corners join the top and bottom lines.
-                    e.Graphics.DrawArc(pen, new Rectangle() { X = this.ClientRectangleInContainer.X, Y = this.ClientRectangleInContainer.Y + height - temp1, Width = temp1, Height = temp1 }, 90, 90);
+                    e.Graphics.DrawArc(pen, new Rectangle() { X = this.ClientRectangleInContainer.X, Y = this.ClientRectangleInContainer.Y + height - diameter, Width = diameter, Height = diameter }, 90, 90);
                     e.Graphics.DrawLine(pen, new Point() { X = this.ClientRectangleInContainer.X, Y = this.ClientRectangleInContainer.Y + height - Radius },new Point() { X = this.ClientRectangleInContainer.X, Y = this.ClientRectangleInContainer.Y + Radius });
-                    e.Graphics.DrawArc(pen, new Rectangle() { X = this.ClientRectangleInContainer.X, Y = this.ClientRectangleInContainer.Y, Width = temp1, Height = temp1 }, 180, 90);
+                    e.Graphics.DrawArc(pen, new Rectangle() { X = this.ClientRectangleInContainer.X, Y = this.ClientRectangleInContainer.Y, Width = diameter, Height = diameter }, 180, 90);
                 }
                 if (this.Border.Right > 0 && Radius <= 0)
                 {
@@ -676,12 +676,12 @@ namespace FenreLor.CanvasControls
                 else if (Radius > 0)
                 {
                     pen.Width = this.Border.Right;
-                    int temp1 = this.Radius * 2;
+                    int diameter = this.Radius * 2;
                     // Right side mirrors the left: top-right arc from 270°, straight segment, then
                     // the bottom-right arc from 0°.
-                    e.Graphics.DrawArc(pen, new Rectangle() { X = this.ClientRectangleInContainer.X + width - temp1, Y = this.ClientRectangleInContainer.Y, Width = temp1, Height = temp1 }, 270, 90);
+                    e.Graphics.DrawArc(pen, new Rectangle() { X = this.ClientRectangleInContainer.X + width - diameter, Y = this.ClientRectangleInContainer.Y, Width = diameter, Height = diameter }, 270, 90);
                     e.Graphics.DrawLine(pen, new Point() { X = this.ClientRectangleInContainer.X + width, Y = this.ClientRectangleInContainer.Y + Radius }, new Point() { X = this.ClientRectangleInContainer.X + width, Y = this.ClientRectangleInContainer.Y + height - Radius });
-                    e.Graphics.DrawArc(pen, new Rectangle() { X = this.ClientRectangleInContainer.X + width - temp1, Y = this.ClientRectangleInContainer.Y + height - temp1, Width = temp1, Height = temp1 }, 0, 90);
+                    e.Graphics.DrawArc(pen, new Rectangle() { X = this.ClientRectangleInContainer.X + width - diameter, Y = this.ClientRectangleInContainer.Y + height - diameter, Width = diameter, Height = diameter }, 0, 90);
                 }
 
             }
@@ -697,11 +697,11 @@ namespace FenreLor.CanvasControls
             TextRenderer.DrawText(e.Graphics, this.Text, MetroFonts.Control(this.Font), rectangle, textcolor, MetroPaint.GetTextFormatFlags(this.TextAlign, this.WrapToLine));
             if (this.Icon != null)
             {
-                int num, num1;
+                int iconHeight, iconWidth;
                 try
                 {
-                    num = this.Icon.Height;
-                    num1 = this.Icon.Width;
+                    iconHeight = this.Icon.Height;
+                    iconWidth = this.Icon.Width;
                 }
                 catch
                 {
@@ -716,8 +716,8 @@ namespace FenreLor.CanvasControls
                     {
                         X = this.Border.Left,
                         Y = this.Border.Top,
-                        Width = num1,
-                        Height = num
+                        Width = iconWidth,
+                        Height = iconHeight
                     };
                 }
                 // IconRectangle is relative to the control and is moved into container space here.
@@ -1036,7 +1036,7 @@ namespace FenreLor.CanvasControls
             this.UpdateControlData(binding);
         }
 
-        private void RemovePropertyFormControl(Binding binding)
+        private void RemovePropertyFromControl(Binding binding)
         {
             INotifyPropertyChanged notifyObject = binding.DataSource as INotifyPropertyChanged;
             if (notifyObject != null)
@@ -1098,7 +1098,7 @@ namespace FenreLor.CanvasControls
                 {
                     // Unsubscribing stops the data source from keeping this binding and its
                     // control alive.
-                    this.RemovePropertyFormControl(this.Owner);
+                    this.RemovePropertyFromControl(this.Owner);
                 }
 
                 this.Owner = null;

@@ -430,11 +430,11 @@ namespace FenreLor.Controls
             {
                 e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
 
-                // bh and bw are the y of the bottom border and the x of the right border. Each is
+                // bottomY and rightX are the y of the bottom border and the x of the right border. Each is
                 // pulled in by that side's thickness. For example, with Height 40 and
                 // Border.Bottom 2, the bottom line sits at y=38.
-                var bh = (this.Height - Border.Bottom);
-                var bw = (this.Width - Border.Right);
+                var bottomY = (this.Height - Border.Bottom);
+                var rightX = (this.Width - Border.Right);
 
                 pen.DashStyle = BorderDashStyle;
 
@@ -456,42 +456,42 @@ namespace FenreLor.Controls
                 if (Border.Bottom > 0 && Radius <= 0)
                 {
                     pen.Width = Border.Bottom;
-                    e.Graphics.DrawLine(pen, new Point(0, bh), new Point(this.Width, bh));
+                    e.Graphics.DrawLine(pen, new Point(0, bottomY), new Point(this.Width, bottomY));
                 }
                 else if (Radius > 0)
                 {
                     pen.Width = Border.Top;
-                    e.Graphics.DrawLine(pen, new Point(Radius, bh), new Point(this.Width - Radius, bh));
+                    e.Graphics.DrawLine(pen, new Point(Radius, bottomY), new Point(this.Width - Radius, bottomY));
                 }
 
                 if (Border.Left > 0 && Radius <= 0)
                 {
                     pen.Width = Border.Left;
-                    e.Graphics.DrawLine(pen, new Point(0, 0), new Point(0, bh));
+                    e.Graphics.DrawLine(pen, new Point(0, 0), new Point(0, bottomY));
                 }
                 else if (Radius > 0)
                 {
                     pen.Width = Border.Left;
                     // The left side draws the bottom-left arc (90..180), then the straight edge,
                     // then the top-left arc (180..270). The right side below mirrors this with
-                    // 270..360 and 0..90. Both use bw and bh so the arcs meet the shortened top
+                    // 270..360 and 0..90. Both use rightX and bottomY so the arcs meet the shortened top
                     // and bottom lines.
-                    var d = Radius * 2; e.Graphics.DrawArc(pen, new Rectangle(0, bh - d, d, d), 90, 90);
-                    e.Graphics.DrawLine(pen, new Point(0, bh - Radius), new Point(0, Radius));
+                    var d = Radius * 2; e.Graphics.DrawArc(pen, new Rectangle(0, bottomY - d, d, d), 90, 90);
+                    e.Graphics.DrawLine(pen, new Point(0, bottomY - Radius), new Point(0, Radius));
                     e.Graphics.DrawArc(pen, new Rectangle(0, 0, d, d), 180, 90);
                 }
 
                 if (Border.Right > 0 && Radius <= 0)
                 {
                     pen.Width = Border.Right;
-                    e.Graphics.DrawLine(pen, new Point(bw, 0), new Point(bw, bh));
+                    e.Graphics.DrawLine(pen, new Point(rightX, 0), new Point(rightX, bottomY));
                 }
                 else if (Radius > 0)
                 {
                     pen.Width = Border.Right;
-                    var d = Radius * 2; e.Graphics.DrawArc(pen, new Rectangle(bw - d, 0, d, d), 270, 90);
-                    e.Graphics.DrawLine(pen, new Point(bw, Radius), new Point(bw, bh - Radius));
-                    e.Graphics.DrawArc(pen, new Rectangle(bw - d, bh - d, d, d), 0, 90);
+                    var d = Radius * 2; e.Graphics.DrawArc(pen, new Rectangle(rightX - d, 0, d, d), 270, 90);
+                    e.Graphics.DrawLine(pen, new Point(rightX, Radius), new Point(rightX, bottomY - Radius));
+                    e.Graphics.DrawArc(pen, new Rectangle(rightX - d, bottomY - d, d, d), 0, 90);
                 }
             }
 
@@ -516,13 +516,13 @@ namespace FenreLor.Controls
 
             if (Icon != null)
             {
-                int h; int w;
+                int iconHeight; int iconWidth;
                 // If the image cannot report its size (for instance after being disposed), the
                 // method returns. This also skips the focus rectangle.
                 try
                 {
-                    h = Icon.Height;
-                    w = Icon.Width;
+                    iconHeight = Icon.Height;
+                    iconWidth = Icon.Width;
                 }
                 catch { return; }
 
@@ -532,55 +532,55 @@ namespace FenreLor.Controls
                 Rectangle rect = IconRectangle;
                 if (IconAlign != null)
                 {
-                    int width = 0;
-                    int height = 0;
+                    int x = 0;
+                    int y = 0;
                     // Positions use integer division, which rounds down, and ignore Border. For
                     // example, with MiddleCenter, a 120x40 button and a 24x24 rectangle, the icon
                     // lands at (48, 8).
                     switch (IconAlign ?? ContentAlignment.MiddleCenter)
                     {
                         case ContentAlignment.BottomCenter:
-                            width = (Width - IconRectangle.Width) / 2;
-                            height = Height - IconRectangle.Height;
+                            x = (Width - IconRectangle.Width) / 2;
+                            y = Height - IconRectangle.Height;
                             break;
                         case ContentAlignment.BottomLeft:
-                            width = Padding.Left;
-                            height = Height - IconRectangle.Height;
+                            x = Padding.Left;
+                            y = Height - IconRectangle.Height;
                             break;
                         case ContentAlignment.BottomRight:
-                            width = Width - IconRectangle.Width - Padding.Right;
-                            height = Height - IconRectangle.Height - Padding.Vertical;
+                            x = Width - IconRectangle.Width - Padding.Right;
+                            y = Height - IconRectangle.Height - Padding.Vertical;
                             break;
                         case ContentAlignment.TopCenter:
-                            width = (Width - IconRectangle.Width) / 2;
-                            height = Padding.Top;
+                            x = (Width - IconRectangle.Width) / 2;
+                            y = Padding.Top;
                             break;
                         case ContentAlignment.TopLeft:
-                            width = Padding.Left;
-                            height = Padding.Top;
+                            x = Padding.Left;
+                            y = Padding.Top;
                             break;
                         case ContentAlignment.TopRight:
-                            width = Width - IconRectangle.Width - Padding.Right;
-                            height = Padding.Top;
+                            x = Width - IconRectangle.Width - Padding.Right;
+                            y = Padding.Top;
                             break;
                         case ContentAlignment.MiddleCenter:
-                            width = (Width - IconRectangle.Width) / 2;
-                            height = (Height - IconRectangle.Height) / 2;
+                            x = (Width - IconRectangle.Width) / 2;
+                            y = (Height - IconRectangle.Height) / 2;
                             break;
                         case ContentAlignment.MiddleLeft:
-                            width = Padding.Left;
-                            height = (Height - IconRectangle.Height) / 2;
+                            x = Padding.Left;
+                            y = (Height - IconRectangle.Height) / 2;
                             break;
                         case ContentAlignment.MiddleRight:
-                            width = Width - IconRectangle.Width - Padding.Right;
-                            height = (Height - IconRectangle.Height) / 2;
+                            x = Width - IconRectangle.Width - Padding.Right;
+                            y = (Height - IconRectangle.Height) / 2;
                             break;
                         // This branch is reached only for values outside ContentAlignment. It
                         // leaves the icon at (0, 0).
                         default:
                             break;
                     }
-                    rect = new Rectangle(new Point(width, height), IconRectangle.Size);
+                    rect = new Rectangle(new Point(x, y), IconRectangle.Size);
                 }
 
                 e.Graphics.DrawImage(Icon, rect);

@@ -102,11 +102,11 @@ namespace FenreLor.Controls
 
         }
 
-        bool init = false;
+        bool innerHandlersHooked = false;
         private void Timer_Tick(object sender, EventArgs e)
         {
             SetScrollbars();
-            if (!init)
+            if (!innerHandlersHooked)
             {
                 // The size and layout handlers are hooked only once, on the first tick; after that
                 // the polling speeds up to every 200 ms.
@@ -114,14 +114,14 @@ namespace FenreLor.Controls
                 {
                     timer.Interval = 200;
                     innerPanel.SizeChanged += new EventHandler(InnerPanel_SizeChanged);
-                    innerPanel.Layout += new LayoutEventHandler(MetroScrollablePanel_Layout);
+                    innerPanel.Layout += new LayoutEventHandler(InnerPanel_Layout);
                 }
-                init = true;
+                innerHandlersHooked = true;
             }
         }
 
         bool scrolled = false;
-        void MetroScrollablePanel_Layout(object sender, LayoutEventArgs e)
+        void InnerPanel_Layout(object sender, LayoutEventArgs e)
         {
             // Each layout of the inner panel scrolls it back to the top-left before the bars are
             // resized, except the layout that a scroll of the bars leaves pending (under Mono),

@@ -65,23 +65,23 @@ namespace FenreLor.Controls
             try
             {
 
-                Color BackColor =  (ThemeManager.GetColor("BackColor", this.Style, this.BackColor));
+                Color backColor =  (ThemeManager.GetColor("BackColor", this.Style, this.BackColor));
 
                 // The later checks override the earlier ones, so disabled wins over pressed, and
                 // pressed wins over hovered.
                 if (this.isHovered && !this.isPressed && this.Enabled)
                 {
-                    BackColor =  (ThemeManager.GetColor("BackColor", Style, this.BackColor)); 
+                    backColor =  (ThemeManager.GetColor("BackColor", Style, this.BackColor)); 
                 }
                 // Pressed colours need both flags, so a press that has left the button falls back
                 // to the normal colours.
                 if (this.isHovered && this.isPressed && this.Enabled)
                 {
-                    BackColor = (ThemeManager.GetColor("BackColor.Press", Style, this.BackColor));
+                    backColor = (ThemeManager.GetColor("BackColor.Press", Style, this.BackColor));
                 }
                 if (!this.Enabled)
                 {
-                    BackColor =  (ThemeManager.GetColor("BackColor.Disabled", Style, this.BackColor));
+                    backColor =  (ThemeManager.GetColor("BackColor.Disabled", Style, this.BackColor));
                 }
 
                 // Only paint the BackColor if the alpha is 255 and if the BackgroundImage 
@@ -89,7 +89,7 @@ namespace FenreLor.Controls
                 // paint the image, don't bother painting here.
                 if (this.BackColor.A == 255 && this.BackgroundImage == null)
                 {
-                    e.Graphics.Clear(BackColor);
+                    e.Graphics.Clear(backColor);
                 }
                 else
                 {
@@ -157,11 +157,11 @@ namespace FenreLor.Controls
                     // arms start at (112,9) and (112,31).
                     int h = this.ClientRectangle.Height;
                     int w = this.ClientRectangle.Width;
-                    Point a = new Point(w - 2, h / 2);
-                    Point b = new Point(w - 8, h / 2 - 11);
-                    Point c = new Point(w - 8, h / 2 + 11);                    
-                    e.Graphics.DrawLine(borderPen, b, a);
-                    e.Graphics.DrawLine(borderPen, c, a);
+                    Point tip = new Point(w - 2, h / 2);
+                    Point upperArmStart = new Point(w - 8, h / 2 - 11);
+                    Point lowerArmStart = new Point(w - 8, h / 2 + 11);                    
+                    e.Graphics.DrawLine(borderPen, upperArmStart, tip);
+                    e.Graphics.DrawLine(borderPen, lowerArmStart, tip);
                 } 
             }
             // Draw the button text

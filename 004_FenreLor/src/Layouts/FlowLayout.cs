@@ -87,7 +87,7 @@ namespace FenreLor.Layouts
             Rectangle parentRectangle = parent.DisplayRectangle;
             PointF location = parentRectangle.Location;
 
-            int iColIndex = 0;
+            int columnInRow = 0;
             float left = 0;
             float top = 0;
             float startLeft = location.X;
@@ -130,22 +130,22 @@ namespace FenreLor.Layouts
                 }
                 else
                 {
-                    iColIndex++;
+                    columnInRow++;
 
                     float xMargin = left + DefaultCellMargin.Left;
                     float yMargin = top + DefaultCellMargin.Top;
 
                     location.X += xMargin;
                     location.Y += yMargin;
-                    NoneFlow(ctrl, location, CellDisplaySize);
+                    PlaceInCell(ctrl, location, CellDisplaySize);
 
                     // After the last column, wrap to a new row. Rows are never limited to
                     // RowCount, so extra controls flow below the page.
-                    if (iColIndex == ColumnCount)
+                    if (columnInRow == ColumnCount)
                     {
                         left = emptyWidth;
                         top += CellDisplayAreaSize.Height;
-                        iColIndex = 0;
+                        columnInRow = 0;
                     }
                     else
                         left += CellDisplayAreaSize.Width;
@@ -163,7 +163,7 @@ namespace FenreLor.Layouts
         /// AutoSize controls choose their own size within the cell size offered. All others are
         /// forced to the cell size, with fractions dropped.
         /// </summary>
-        private void NoneFlow(Control c, PointF location, SizeF size)
+        private void PlaceInCell(Control c, PointF location, SizeF size)
         {
             c.Location = Point.Ceiling(location);
             Size s = new Size((int)size.Width, (int)size.Height);

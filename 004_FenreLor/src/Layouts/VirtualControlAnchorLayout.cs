@@ -23,26 +23,26 @@ namespace FenreLor.Layouts
 
         public bool Layout(object container, LayoutEventArgs layoutEventArgs)
         {
-            VirtualControlCollection collections = null;
+            VirtualControlCollection children = null;
             var parentSize = Size.Empty;
 
             if (container is VirtualControl)
             {
-                var collection = container as VirtualControl;
-                parentSize = collection.Size;
-                collections = collection.VirtualControls;
+                var parent = container as VirtualControl;
+                parentSize = parent.Size;
+                children = parent.VirtualControls;
             }
             else if (container is VirtualControlContainer)
             {
-                var collection = container as VirtualControlContainer;
-                parentSize = collection.Size;
-                collections = collection.VirtualControls;
+                var parent = container as VirtualControlContainer;
+                parentSize = parent.Size;
+                children = parent.VirtualControls;
             }
 
-            if (collections == null)
+            if (children == null)
                 return false;
 
-            foreach (VirtualControl ctrl in collections)
+            foreach (VirtualControl ctrl in children)
             {
                 OnMeasureVirtualControlFixed(ctrl, parentSize);
             }
@@ -126,9 +126,9 @@ namespace FenreLor.Layouts
                 // x1 50 and x2 250, a container of 700 gives left (600/300)*50 = 100. Zero gaps
                 // pin the control to 0.
                 ctrlWidth = width;
-                var tempWidth = x1 + x2;
-                if (tempWidth != 0)
-                    left = (newSize.Width - width) / tempWidth * x1;
+                var horizontalGaps = x1 + x2;
+                if (horizontalGaps != 0)
+                    left = (newSize.Width - width) / horizontalGaps * x1;
                 else
                     left = 0;
             }
@@ -151,9 +151,9 @@ namespace FenreLor.Layouts
             else
             {
                 ctrlHeight = height;
-                var tempHeight = y1 + y2;
-                if (tempHeight != 0)
-                    top = (newSize.Height - height) / tempHeight * y1;
+                var verticalGaps = y1 + y2;
+                if (verticalGaps != 0)
+                    top = (newSize.Height - height) / verticalGaps * y1;
                 else
                     top = 0;
             }

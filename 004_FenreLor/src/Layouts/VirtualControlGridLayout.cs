@@ -66,23 +66,23 @@ namespace FenreLor.Layouts
 
         public bool Layout(object container, LayoutEventArgs layoutEventArgs)
         {
-            VirtualControlCollection collections = null;
+            VirtualControlCollection children = null;
             var parentSize = Size.Empty;
 
             if (container is VirtualControl)
             {
-                var collection = container as VirtualControl;
-                parentSize = collection.Size;
-                collections = collection.VirtualControls;
+                var parent = container as VirtualControl;
+                parentSize = parent.Size;
+                children = parent.VirtualControls;
             }
             else if (container is VirtualControlContainer)
             {
-                var collection = container as VirtualControlContainer;
-                parentSize = collection.Size;
-                collections = collection.VirtualControls;
+                var parent = container as VirtualControlContainer;
+                parentSize = parent.Size;
+                children = parent.VirtualControls;
             }
 
-            if (collections == null)
+            if (children == null)
                 return false;
 
             // Tracks must be measured before any control is placed, because placement reads their
@@ -90,7 +90,7 @@ namespace FenreLor.Layouts
             SetAutoWidth(parentSize.Width);
             SetAutoHeight(parentSize.Height);
 
-            foreach (VirtualControl ctrl in collections)
+            foreach (VirtualControl ctrl in children)
             {
                 if (!ctrl.LayoutDatas.TryGetValue("RowIndex", out float rowIndex))
                 {
@@ -182,8 +182,8 @@ namespace FenreLor.Layouts
                 float widthRate = width / DesignWidthRate;
                 foreach (var define in sizedDefines)
                 {
-                    float tempwidth = define.Width * widthRate;
-                    float actualWidth = tempwidth + define.ActualWidth;
+                    float addedWidth = define.Width * widthRate;
+                    float actualWidth = addedWidth + define.ActualWidth;
                     if (actualWidth > define.MaxWidth)
                     {
                         define.ActualWidth = define.MaxWidth;
@@ -236,8 +236,8 @@ namespace FenreLor.Layouts
                 float heightRate = height / DesignHeightRate;
                 foreach (var define in sizedDefines)
                 {
-                    float tempHeight = define.Height * heightRate;
-                    float actualHeight = tempHeight + define.ActualHeight;
+                    float addedHeight = define.Height * heightRate;
+                    float actualHeight = addedHeight + define.ActualHeight;
                     if (actualHeight > define.MaxHeight)
                     {
                         define.ActualHeight = define.MaxHeight;

@@ -28,23 +28,23 @@ namespace FenreLor.Layouts
 
         public bool Layout(object container, LayoutEventArgs layoutEventArgs)
         {
-            VirtualControlCollection collections = null;
+            VirtualControlCollection children = null;
             var parentSize = Size.Empty;
 
             if (container is VirtualControl)
             {
-                var collection = container as VirtualControl;
-                parentSize = collection.Size;
-                collections = collection.VirtualControls;
+                var parent = container as VirtualControl;
+                parentSize = parent.Size;
+                children = parent.VirtualControls;
             }
             else if (container is VirtualControlContainer)
             {
-                var collection = container as VirtualControlContainer;
-                parentSize = collection.Size;
-                collections = collection.VirtualControls;
+                var parent = container as VirtualControlContainer;
+                parentSize = parent.Size;
+                children = parent.VirtualControls;
             }
 
-            if (collections == null)
+            if (children == null)
                 return false;
 
             float rowIndex = 0;
@@ -52,7 +52,7 @@ namespace FenreLor.Layouts
 
             // Groups keep first-appearance order and are not sorted, so rows stack in the order
             // the collection first shows each index.
-            var rowGroups = collections.GroupBy(o =>
+            var rowGroups = children.GroupBy(o =>
             {
                 o.LayoutDatas.TryGetValue("RowIndex", out rowIndex);
                 return rowIndex;
@@ -103,7 +103,7 @@ namespace FenreLor.Layouts
                     left += ctrl.Margin.Left * widthRate;
                     width = width * widthRate;
                     height = height * heightRate;
-                    float actryTop = ctrl.Margin.Top * heightRate;
+                    float scaledTopMargin = ctrl.Margin.Top * heightRate;
 
                     // A spanning control gets height 0 for now so it does not stretch this row.
                     // Its real height is set once the rows it spans have all been measured.
@@ -123,7 +123,7 @@ namespace FenreLor.Layouts
                         height = 0;
                     }
 
-                    ctrl.ClientRectangle = new Rectangle((int)left, (int)(top + actryTop), (int)width, (int)height);
+                    ctrl.ClientRectangle = new Rectangle((int)left, (int)(top + scaledTopMargin), (int)width, (int)height);
 
                     left += ctrl.Margin.Right * widthRate + width;
 
