@@ -80,7 +80,7 @@ namespace FenlaTra.Net
             this.Command = NetUtils.ReadShort(buffer, 6);
             this.Id = NetUtils.ReadInteger(buffer, 8);
             // Must match the offset used by Serialize, which is HeaderSize - 4 = 12.
-            var rc = buffer[12];
+            var rc = buffer[HeaderSize - 4];
             var cs = 0x00;
             for (var i = 0; i < HeaderSize - 4; i++)
             {

@@ -484,7 +484,7 @@ namespace FenlaTra.Net
             {
                 bodyStream = new CacheStream(NetUtils.DataBuffers, 8);
 
-                bodyStream.Skip(32);//记录指令头位置
+                bodyStream.Skip(NetHeader.EncryptSize);//记录指令头位置
 
                 using (var gStream = new GZipStream(bodyStream, CompressionMode.Compress, true))
                 using (var stream = NetUtils.GetAESEncryptStream(bodyKey, gStream))
@@ -502,16 +502,16 @@ namespace FenlaTra.Net
                     tmpStream.Fill(stream);
                 }
 
-                header.Length = (int)(bodyStream.Length) - 32;
+                header.Length = (int)(bodyStream.Length) - NetHeader.EncryptSize;
             }
 
             var buffer = NetUtils.HeadBuffers.GetBuffer();
             header.Serialize(buffer, headCheck);
-            var data = NetUtils.AesEncrypt(headKey, buffer, 0, 16);
+            var data = NetUtils.AesEncrypt(headKey, buffer, 0, NetHeader.HeaderSize);
             NetUtils.HeadBuffers.ReturnBuffer(buffer);
 
             int position = bodyStream.SuspendWrite(0);
-            bodyStream.Write(data, 0, 32);
+            bodyStream.Write(data, 0, NetHeader.EncryptSize);
             bodyStream.ResumeWrite(position);
 
             bodyStream.Position = 0;

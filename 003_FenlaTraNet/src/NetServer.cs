@@ -85,7 +85,7 @@ namespace FenlaTra.Net
         private NetServerConnection GetConnection(long connId)
         {
             NetServerConnection conn;
-            connLock.AcquireReaderLock(10000);
+            connLock.AcquireReaderLock(NetUtils.CT_LockTimeout);
             try
             {
                 connList.TryGetValue(connId, out conn);
@@ -121,7 +121,7 @@ namespace FenlaTra.Net
             List<NetServerConnection> connListFailed = null;
 
             //记录所有检查不成功的连接
-            connLock.AcquireReaderLock(10000);
+            connLock.AcquireReaderLock(NetUtils.CT_LockTimeout);
             try
             {
                 foreach (KeyValuePair<long, NetServerConnection> pair in connList)
@@ -251,7 +251,7 @@ namespace FenlaTra.Net
                     //解析初始化信息
                     StartupInfo si = NetConnection.DeserializeStartupInfo(recvSocket, head, privateKey, this.ClientInfoType);
                     //常规连接
-                    if (si.Version == 1 || si.Version == 3)
+                    if (si.Version == StartupInfo.VER_Connect || si.Version == StartupInfo.VER_ConnectWithClientInfo)
                     {
                         // Version 1 and 3 both open a new connection with a fresh id. Version 2
                         // reconnects to an existing one. Any other version leaves hasSocket false,
@@ -272,7 +272,7 @@ namespace FenlaTra.Net
                         hasSocket = true;
                     }
                     //重新连接
-                    else if (si.Version == 2)
+                    else if (si.Version == StartupInfo.VER_Reconnect)
                     {
                         // A reconnect succeeds only when the id is still registered and the flag
                         // matches. Otherwise conn becomes null and the client is sent a failure
@@ -385,7 +385,7 @@ namespace FenlaTra.Net
 
         internal void AddConnection(long connId, NetServerConnection conn)
         {
-            connLock.AcquireWriterLock(10000);
+            connLock.AcquireWriterLock(NetUtils.CT_LockTimeout);
             try
             {
                 connList.Add(connId, conn);
@@ -403,7 +403,7 @@ namespace FenlaTra.Net
 
         internal void RemoveConnection(long connId, NetServerConnection conn)
         {
-            connLock.AcquireWriterLock(10000);
+            connLock.AcquireWriterLock(NetUtils.CT_LockTimeout);
             try
             {
                 NetServerConnection currConn;
@@ -523,7 +523,7 @@ namespace FenlaTra.Net
 
                     //关闭所有连接
                     List<NetServerConnection> conns = new List<NetServerConnection>();
-                    connLock.AcquireWriterLock(10000);
+                    connLock.AcquireWriterLock(NetUtils.CT_LockTimeout);
                     try
                     {
                         foreach (KeyValuePair<long, NetServerConnection> pair in connList) 
@@ -579,7 +579,7 @@ namespace FenlaTra.Net
         public NetServerConnection QueryConnectionById(long connId)
         {
             NetServerConnection conn;
-            connLock.AcquireReaderLock(10000);
+            connLock.AcquireReaderLock(NetUtils.CT_LockTimeout);
             try
             {
                 connList.TryGetValue(connId, out conn);
@@ -595,7 +595,7 @@ namespace FenlaTra.Net
         {
             if (list != null)
             {
-                connLock.AcquireReaderLock(10000);
+                connLock.AcquireReaderLock(NetUtils.CT_LockTimeout);
                 try
                 {
                     foreach (KeyValuePair<long, NetServerConnection> pair in connList)

@@ -79,7 +79,7 @@ namespace FenlaTra.Net
             object[] argus = (object[])state;
             short cmd = (short)argus[1];
 
-            if (cmd == 3)
+            if (cmd == NetHeader.RES_IntervalResponse)
             {
                 if (success)
                 {
@@ -91,7 +91,7 @@ namespace FenlaTra.Net
                     LogInfo("发送心跳包响应异常[{0}]：{1}-{2}", argus[0], err.GetType().Name, err.Message);
                 }
             }
-            else if (cmd == 1)
+            else if (cmd == NetHeader.RES_Success)
             {
                 if (success)
                 {
@@ -103,7 +103,7 @@ namespace FenlaTra.Net
                     LogInfo("发送结果异常[{0}]：{1}。异常信息：{2}-{3}", argus[0], argus[2], err.GetType().Name, err.Message);
                 }
             }
-            else if (cmd == 2)
+            else if (cmd == NetHeader.RES_Fails)
             {
                 if (success)
                 {
@@ -116,7 +116,7 @@ namespace FenlaTra.Net
                     LogInfo("发送失败结果异常[{0}]：{1}-{2}。异常信息：{3}-{4}", argus[0], oldErr != null ? oldErr.GetType().Name : string.Empty, oldErr != null ? oldErr.Message : argus[2], err.GetType().Name, err.Message);
                 }
             }
-            else if (cmd == 4)
+            else if (cmd == NetHeader.RES_Message)
             {
                 var msg = (NetMessage)argus[2];
                 if (success)
@@ -143,7 +143,7 @@ namespace FenlaTra.Net
             }
 
             Socket s = this.Socket;
-            var data = SerializeObject(0, 0, StartupResult.CreateConnectResult(connId, connCheck));
+            var data = SerializeObject(0, NetHeader.RES_Inited, StartupResult.CreateConnectResult(connId, connCheck));
             s.BeginSend(data.CreateArraySegments(), SocketFlags.None, NetAsyncWork.Create(DoSendStartupResultAsync, data), s);
         }
 
@@ -191,9 +191,9 @@ namespace FenlaTra.Net
 
         protected override void OnDataReceived(NetHeader header, bool isDeserializeSuccess, object result)
         {
-            if (header.Command == 1)
+            if (header.Command == NetHeader.CMD_Command)
             {
-                short resultCmd = 2;
+                short resultCmd = NetHeader.RES_Fails;
                 object resultObject = null;
                 bool resultByNetwork = false;
                 if (result is NetCommand)
@@ -208,7 +208,7 @@ namespace FenlaTra.Net
                             this,
                             cmd.Service, cmd.Method, cmd.Argument,
                             out resultByNetwork);
-                        resultCmd = 1;
+                        resultCmd = NetHeader.RES_Success;
                     }
                     catch (Exception err)
                     {
@@ -238,11 +238,11 @@ namespace FenlaTra.Net
                     InnerSendResult(header.Id, resultCmd, resultObject, false);
                 }
             }
-            else if (header.Command == 3)
+            else if (header.Command == NetHeader.CMD_Interval)
             {
                 LogInfo("接收到心跳包[{0}]。", header.Id);
 
-                InnerSendResult(header.Id, 3, null, true);
+                InnerSendResult(header.Id, NetHeader.RES_IntervalResponse, null, true);
             }
         }
 
@@ -271,7 +271,7 @@ namespace FenlaTra.Net
         public object GetPropertyValue(string key)
         {
             object result = null;
-            propertiesLock.AcquireReaderLock(10000);
+            propertiesLock.AcquireReaderLock(NetUtils.CT_LockTimeout);
             try
             {
                 if (dicProperties != null)
@@ -290,7 +290,7 @@ namespace FenlaTra.Net
         public void SetPropertyValue(string key, object value)
         {
             object oldValue = null;
-            propertiesLock.AcquireWriterLock(10000);
+            propertiesLock.AcquireWriterLock(NetUtils.CT_LockTimeout);
             try
             {
                 if (value != null)
@@ -340,7 +340,7 @@ namespace FenlaTra.Net
             msg.Tag = tag;
             msg.Message = message;
 
-            InnerSendResult(0, 4, msg, false);
+            InnerSendResult(0, NetHeader.RES_Message, msg, false);
         }
 
     }

@@ -19,7 +19,7 @@ namespace FenlaTra.Net
             // write lock. Later calls only take the read lock.
             if (dicMethods == null)
             {
-                methodLock.AcquireWriterLock(10000);
+                methodLock.AcquireWriterLock(NetUtils.CT_LockTimeout);
                 try
                 {
                     if (dicMethods == null)
@@ -53,7 +53,7 @@ namespace FenlaTra.Net
                 }
             }
 
-            methodLock.AcquireReaderLock(10000);
+            methodLock.AcquireReaderLock(NetUtils.CT_LockTimeout);
             try
             {
                 dicMethods.TryGetValue(method, out methodObj);

@@ -471,7 +471,7 @@ namespace FenlaTra.Net {
 			Type type = value.GetType();
 			int typeCode = WriteType(dest, type);
 			switch (typeCode) {
-			case 1:
+			case (int)TypeCode.Object:
 				ProtoBuf.Serializer.Serialize(dest, value);
 				break;
 			case (int)TypeCode.Boolean:
@@ -638,7 +638,7 @@ namespace FenlaTra.Net {
 
 			Type type = null;
 			switch (typeCode) {
-			case 1:
+			case (int)TypeCode.Object:
 				string typeName = ReadString(src);
 				type = GetType(typeName);
 				if (type == null) {
@@ -647,37 +647,37 @@ namespace FenlaTra.Net {
 				break;
 			default:
 				throw new Exception("读取到错误的类型标识：" + typeCode);
-			case 3:
+			case (int)TypeCode.Boolean:
 				type = typeof(bool);
 				break;
-			case 4:
+			case (int)TypeCode.Char:
 				type = typeof(char);
 				break;
-			case 6:
+			case (int)TypeCode.Byte:
 				type = typeof(byte);
 				break;
-			case 7:
+			case (int)TypeCode.Int16:
 				type = typeof(short);
 				break;
-			case 9:
+			case (int)TypeCode.Int32:
 				type = typeof(int);
 				break;
-			case 11:
+			case (int)TypeCode.Int64:
 				type = typeof(long);
 				break;
-			case 13:
+			case (int)TypeCode.Single:
 				type = typeof(float);
 				break;
-			case 14:
+			case (int)TypeCode.Double:
 				type = typeof(double);
 				break;
-			case 15:
+			case (int)TypeCode.Decimal:
 				type = typeof(decimal);
 				break;
-			case 16:
+			case (int)TypeCode.DateTime:
 				type = typeof(DateTime);
 				break;
-			case 18:
+			case (int)TypeCode.String:
 				type = typeof(string);
 				break;
 			}
