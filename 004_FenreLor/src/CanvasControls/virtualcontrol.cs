@@ -525,14 +525,9 @@ namespace FenreLor.CanvasControls
                 {
                     if (this.Radius > 0)
                     {
-                        // The radius is applied inside GetRoundRectangle; this size and the brush
-                        // below are not used.
-                        Size radius = new Size(this.Radius * 2, this.Radius * 2);
-                        using (SolidBrush brush = new SolidBrush(backcolor))
-                        {
-                            e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-                            FillRoundRectangle(e.Graphics, this.ClientRectangleInContainer, backcolor, Radius);
-                        }
+                        // The radius is applied inside GetRoundRectangle.
+                        e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+                        FillRoundRectangle(e.Graphics, this.ClientRectangleInContainer, backcolor, Radius);
                     }
                     else
                     {

@@ -288,12 +288,8 @@ namespace FenreLor.Controls
                         // two steps would wipe out the shape.
                         Color baseColor = ThemeManager.GetColor("BackColor", BaseStyle, this.BackColor);
                         e.Graphics.Clear(baseColor);
-                        var rs = new Size(Radius * 2, Radius * 2);
-                        using (var bsh = new SolidBrush(calculatedBackColor))
-                        {
-                            e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
-                            FillRoundRectangle(e.Graphics, this.ClientRectangle, calculatedBackColor, Radius);
-                        }
+                        e.Graphics.SmoothingMode = SmoothingMode.AntiAlias;
+                        FillRoundRectangle(e.Graphics, this.ClientRectangle, calculatedBackColor, Radius);
                     }
                     else
                     {

@@ -124,11 +124,9 @@ namespace FenreLor.Controls
         protected override void OnPaintBackground(PaintEventArgs e) { 
             try
             {
-                Color lcolor = this.BackColor;
-
                 // The theme lookup falls back to the control's own BackColor when the style has no
                 // entry.
-                lcolor = (ThemeManager.GetColor("BackColor", Style, this.BackColor));
+                Color lcolor = (ThemeManager.GetColor("BackColor", Style, this.BackColor));
                 // Only paint the BackColor if the alpha is 255 and if the BackgroundImage 
                 // is NULL. If the BackgroundImage is not NULL then the Paint event will 
                 // paint the image, don't bother painting here.
@@ -185,7 +183,6 @@ namespace FenreLor.Controls
                 }
 
                 Color lBorderColor = (ThemeManager.GetColor("BorderColor", Style, this.BackColor));
-                int lBorderWidth = Border.Left;
                 // Each side uses its own width from Border; a side with width 0 is not drawn.
                 ControlPaint.DrawBorder(e.Graphics, this.ClientRectangle, lBorderColor, Border.Left, BorderStyle, lBorderColor, Border.Top, BorderStyle, lBorderColor, Border.Right, BorderStyle, lBorderColor, Border.Bottom, BorderStyle);
                 this.OnPaintForeground(e);

@@ -90,8 +90,6 @@ namespace FenreLor.Layouts
             int columnInRow = 0;
             float left = 0;
             float top = 0;
-            float startLeft = location.X;
-            float startTop = location.Y;
 
             float emptyWidth = 0;
 
