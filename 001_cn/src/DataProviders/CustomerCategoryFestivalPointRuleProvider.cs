@@ -16,7 +16,7 @@ namespace DataProviders
         public static List<CustomerCategoryFestivalPointRule> getCustomerCategoryFestivalPointRules()
         {
             String sql = "select * from CustomerCategoryFestivalPointRule";
-            List<CustomerCategoryFestivalPointRule> busiFestivalValuesList = new List<CustomerCategoryFestivalPointRule>();
+            List<CustomerCategoryFestivalPointRule> festivalPointRules = new List<CustomerCategoryFestivalPointRule>();
             // Only SQLiteException is caught and logged. In that case the rows read so far are
             // returned, so a failure can yield a partial list. Conversion errors are not caught
             // and propagate to the caller.
@@ -32,7 +32,7 @@ namespace DataProviders
                         if (!DBNull.Value.Equals(dataReader["EndDate"])) customerCategoryFestivalPointRule.EndDate = Convert.ToDateTime(dataReader["EndDate"]);
                         // Multiple is converted via its string form before parsing it to decimal.
                         if (!DBNull.Value.Equals(dataReader["Multiple"])) customerCategoryFestivalPointRule.Multiple = Convert.ToDecimal(dataReader["Multiple"].ToString());
-                        busiFestivalValuesList.Add(customerCategoryFestivalPointRule);
+                        festivalPointRules.Add(customerCategoryFestivalPointRule);
                     }
                 }
 
@@ -41,7 +41,7 @@ namespace DataProviders
             {
                 LoggerFactory.GetLogger().ErrorAsync("获取CustomerCategoryFestivalPointRule失败：" + ex.ToString());
             }
-            return busiFestivalValuesList;
+            return festivalPointRules;
         }
         #endregion
     }

@@ -12,12 +12,12 @@ namespace DataProviders
 		{
             // The reader returned below keeps this connection, so it is not disposed here; the
             // caller disposes the returned reader.
-            DBThreadConnection tc = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000);
+            DBThreadConnection threadConnection = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000);
 			// Only the command is disposed on return; the reader handed back still owns the
 			// connection.
-			using (SQLiteCommand command = tc.SetCommand(safeSql, values))
+			using (SQLiteCommand command = threadConnection.SetCommand(safeSql, values))
 			{
-                return new DBThreadDataReader(tc, command);
+                return new DBThreadDataReader(threadConnection, command);
 			}
 		}
 
@@ -25,17 +25,17 @@ namespace DataProviders
         {
             // Unlike GetReader, the table is fully loaded before the connection is disposed, so
             // the result outlives it.
-            using (DBThreadConnection tc = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000))
+            using (DBThreadConnection threadConnection = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000))
             {
-                return tc.GetDataTable(safeSql, values);
+                return threadConnection.GetDataTable(safeSql, values);
             }
         }
 
         internal static TEntity GetEntity<TEntity>(System.Func<DataRow, TEntity> creator, string safeSql, params SQLiteParameter[] values) where TEntity : new()
 		{
-			using (DBThreadConnection tc = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000))
+			using (DBThreadConnection threadConnection = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000))
 			{
-				DataTable dt = tc.GetDataTable(safeSql, values);
+				DataTable dt = threadConnection.GetDataTable(safeSql, values);
                 // Returns the first row mapped by creator, or the default when the table has no
                 // rows.
                 return dt.FirstOrDefault<TEntity>(creator, true);
@@ -44,9 +44,9 @@ namespace DataProviders
 
 		internal static List<TEntity> GetEntities<TEntity>(System.Func<DataRow, TEntity> creator, string safeSql, params SQLiteParameter[] values) where TEntity : new()
 		{
-			using (DBThreadConnection tc = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000))
+			using (DBThreadConnection threadConnection = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000))
 			{
-				DataTable dt = tc.GetDataTable(safeSql, values);
+				DataTable dt = threadConnection.GetDataTable(safeSql, values);
 				// Maps every row through creator; an empty table yields an empty list.
 				return dt.ToObjects<TEntity>(creator, true);
 			}

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 namespace DataProviders
 {
 	/// <summary>
-	/// Each rule lookup goes through HasCacheData keyed by method name and arguments, so identical
+	/// Each rule lookup goes through GetOrAddCached keyed by method name and arguments, so identical
 	/// calls reuse the first result.
 	/// </summary>
 	public class DefaultPromotionDataProvider : AbstractDataProvider
@@ -23,7 +23,7 @@ namespace DataProviders
 		/// <param name="key">缓存键</param>
 		/// <param name="callback">回调方法</param>
 		/// <returns></returns>
-		private TResult HasCacheData<TResult>(string key, Func<TResult> callback) where TResult : class
+		private TResult GetOrAddCached<TResult>(string key, Func<TResult> callback) where TResult : class
 		{
 			// A new PromotionCache is created per call, so any sharing between calls depends on
 			// its own storage.
@@ -46,7 +46,7 @@ namespace DataProviders
 
 		public override IList<PromotionGift> getPromotionGifts(int? userId, DateTime? date, long? promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionGifts", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionGifts", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionGiftProvider.QueryPromotionProductGift(userId, date, promotionCouponUid);
 			});
@@ -54,7 +54,7 @@ namespace DataProviders
 
 		public override IList<PromotionProductDiscountGroup> getPromotionProductDiscounts(int? userId, DateTime? date, long? promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionProductDiscounts", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionProductDiscounts", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionProudctDiscountProvider.QueryPromotionProudctDiscount(userId, date, promotionCouponUid);
 			});
@@ -62,7 +62,7 @@ namespace DataProviders
 
 		public override IList<PromotionProductRedemption> getPromotionProductRedemptions(int? userId, DateTime? date, long? promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionProductRedemptions", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionProductRedemptions", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionProductRedemptionProvider.QueryPromotionProductRedemption(userId, date, promotionCouponUid);
 			});
@@ -70,7 +70,7 @@ namespace DataProviders
 
 		public override IList<PromotionSecondProductHalfPriceGroup> getPromotionSecondProductHalfPriceGroups(int? userId, DateTime? date, long? promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionSecondProductHalfPriceGroups", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionSecondProductHalfPriceGroups", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionSecondProductHalfPriceGroupProvider.QueryPromotionSecondProductHalfPriceGroup(userId, date, promotionCouponUid);
 			});
@@ -78,7 +78,7 @@ namespace DataProviders
 
 		public override IList<PromotionComboGroup> getPromotionComboGroups(int? userId, DateTime? date, long? promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionComboGroups", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionComboGroups", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionComboProvider.QueryPromotionComboGroup(userId, date, promotionCouponUid);
 			});
@@ -86,7 +86,7 @@ namespace DataProviders
 
 		public override IList<PromotionCashBack> getPromotionCashBacks(int? userId, DateTime? date, long? promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionCashBacks", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionCashBacks", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionCashBackProvider.QueryPromotionCashBacks(userId, date, promotionCouponUid);
 			});
@@ -94,7 +94,7 @@ namespace DataProviders
 
 		public override IList<PromotionProductRedemptionGroup> getPromotionProductRedemptionGroups(int? userId, DateTime? date, long? promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionProductRedemptionGroups", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionProductRedemptionGroups", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionProductRedemptionNewProvider.QueryPromotionProductRedemptionGroups(userId, date, promotionCouponUid);
 			});
@@ -102,7 +102,7 @@ namespace DataProviders
 
 		public override IList<PromotionGradientDiscount> getPromotionGradientDiscounts(int? userId, DateTime? date, long? promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionGradientDiscounts", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionGradientDiscounts", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionGradientDiscountProvider.queryPromotionGradientDiscounts(userId, date, promotionCouponUid);
 			});
@@ -110,7 +110,7 @@ namespace DataProviders
 
 		public override IList<PromotionCoupon> getPromotionCoupons(int? userId, DateTime? date, long? promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionCoupons", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionCoupons", "userId", userId, "date", date, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionCouponProvider.QueryPromotionCoupon(userId, date, promotionCouponUid);
 			});
@@ -118,7 +118,7 @@ namespace DataProviders
 
 		public override IList<CashCouponRule> getCashCouponRules(int? userId, DateTime? date, long? uid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getCashCouponRules", "userId", userId, "date", date, "uid", uid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getCashCouponRules", "userId", userId, "date", date, "uid", uid), () =>
 			{
 				return CashCouponRuleProvider.getCashCouponRules(userId, date, uid);
 			});
@@ -126,7 +126,7 @@ namespace DataProviders
 
 		public override IList<ShoppingCardRule> getShoppingCardRules(int? userId, DateTime? date, long? uid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getShoppingCardRules", "userId", userId, "date", date, "uid", uid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getShoppingCardRules", "userId", userId, "date", date, "uid", uid), () =>
 			{
 				return ShoppingCardRuleProvider.getShoppingCardRules(userId, date, uid);
 			});
@@ -134,7 +134,7 @@ namespace DataProviders
 
 		public override List<PromotionRule> getPromotionRules(int? userId, DateTime? date, long? uid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionRule", "userId", userId, "date", date, "uid", uid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionRule", "userId", userId, "date", date, "uid", uid), () =>
 			{
 				return PromotionProvider.getPromotionRules(userId, date, uid);
 			});
@@ -151,7 +151,7 @@ namespace DataProviders
 
 		public override CustomerPointRule getCustomerPointRule(int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getCustomerPointRule", "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getCustomerPointRule", "userId", userId), () =>
 			{
 				return CustomerPointRuleProvider.QueryCustomerPointRule();
 			});
@@ -159,7 +159,7 @@ namespace DataProviders
 
 		public override IList<CustomerPointExchangeAmount> getCustomerPointExchangeAmount(int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getCustomerPointExchangeAmount", "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getCustomerPointExchangeAmount", "userId", userId), () =>
 			{
 				return CustomerPointRuleProvider.QueryCustomerPointExchangeAmount();
 			});
@@ -169,7 +169,7 @@ namespace DataProviders
 		{
 			// Both the rule uid and userId are in the key so different rules never share a cached
 			// list.
-			return HasCacheData(PromotionCache.FormatKey("getCustomerPointExchangeProducts", "customerPointRuleUid", customerPointRuleUid,"userId",userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getCustomerPointExchangeProducts", "customerPointRuleUid", customerPointRuleUid,"userId",userId), () =>
 			{
 				return CustomerPointRuleProvider.QueryCustomerPointExchangeProducts(customerPointRuleUid);
 			});
@@ -177,7 +177,7 @@ namespace DataProviders
 
 		public override IList<long?> getPromotionProductUids(int? userId, long promotionCouponUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionProductUids", "userId", userId, "promotionCouponUid", promotionCouponUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionProductUids", "userId", userId, "promotionCouponUid", promotionCouponUid), () =>
 			{
 				return PromotionProductProvider.QueryPromotionProductUids(promotionCouponUid);
 			});
@@ -185,7 +185,7 @@ namespace DataProviders
 
 		public override IList<CategoryPointRule> getCategoryPointRules(int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getCategoryPointRules", "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getCategoryPointRules", "userId", userId), () =>
 			{
 				return CustomerPointRuleProvider.QueryCategoryPointRules(userId);
 			});
@@ -193,7 +193,7 @@ namespace DataProviders
 
 		public override PromotionProductSelectionRule getPromotionProductSelectionRule(long? promotionProductSelectionRuleUid, int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionProductSelectionRule", "promotionProductSelectionRuleUid", promotionProductSelectionRuleUid, "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionProductSelectionRule", "promotionProductSelectionRuleUid", promotionProductSelectionRuleUid, "userId", userId), () =>
 			{
 				return PromotionProductSelectionRuleProvider.getPromotionProductSelectionRule(promotionProductSelectionRuleUid);
 			});
@@ -229,7 +229,7 @@ namespace DataProviders
 
 		public override CustomerManagement getCustomerManagement(int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getCustomerManagement", "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getCustomerManagement", "userId", userId), () =>
 			{
 				return CustomerManagementProvider.getCustomerManagement();
 			});
@@ -237,7 +237,7 @@ namespace DataProviders
 
 		public override CustomerCategoryPointRule getCustomerCategoryPointRule(int? userId, long customerCategoryUid)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getCustomerCategoryPointRule", "userId", userId, "customerCategoryUid", customerCategoryUid), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getCustomerCategoryPointRule", "userId", userId, "customerCategoryUid", customerCategoryUid), () =>
 			{
 				return CustomerCategoryPointRuleProvider.getCustomerCategoryPointRule(customerCategoryUid);
 			});
@@ -245,7 +245,7 @@ namespace DataProviders
 
 		public override IList<CustomerCategoryFestivalPointRule> getCustomerCategoryFestivalPointRules(int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getCustomerCategoryFestivalPointRules", "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getCustomerCategoryFestivalPointRules", "userId", userId), () =>
 			{
 				return CustomerCategoryFestivalPointRuleProvider.getCustomerCategoryFestivalPointRules();
 			});
@@ -253,7 +253,7 @@ namespace DataProviders
 
 		public override IList<PromotionRuleCustomerCategory> getPromotionRuleCustomerCategories(int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionRuleCustomerCategories", "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionRuleCustomerCategories", "userId", userId), () =>
 			{
 				return PromotionRuleCustomerCategoryProvider.queryPromotionRuleCustomerCategories();
 			});
@@ -261,7 +261,7 @@ namespace DataProviders
 
 		public override IList<SceneMarketingRule> getSceneMarketingRules(DateTime date, int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getSceneMarketingRules", "userId", userId, "date", date), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getSceneMarketingRules", "userId", userId, "date", date), () =>
 			{
 				return SceneMarketingProductSelectionRuleProvider.getSceneMarketingRules(date);
 			});
@@ -279,7 +279,7 @@ namespace DataProviders
 
 		public override IList<SettlementRuleSelect> getSettlementRuleSelects(int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getSettlementRuleSelects", "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getSettlementRuleSelects", "userId", userId), () =>
 			{
 				return SettlementRuleSelectProvider.QuerySettlementRuleSelects();
 			});
@@ -287,7 +287,7 @@ namespace DataProviders
 
 		public override IList<SettlementRule> getSettlementRules(int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getSettlementRules", "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getSettlementRules", "userId", userId), () =>
 			{
 				return SettlementRuleProvider.QuerySettlementRules(userId);
 			});
@@ -295,7 +295,7 @@ namespace DataProviders
 
 		public override List<PromotionStackableRule> getPromotionStackableRules(int? userId)
 		{
-			return HasCacheData(PromotionCache.FormatKey("getPromotionStackableRules", "userId", userId), () =>
+			return GetOrAddCached(PromotionCache.FormatKey("getPromotionStackableRules", "userId", userId), () =>
 			{
 				return PromotionStackableRuleProvider.QueryPromotionStackableRules(userId);
 			});

@@ -28,7 +28,7 @@ namespace DataProviders
 
 			// ToDictionary throws on a duplicate CustomerPassProductUid, which would drop every
 			// item through the catch below.
-			var dic = lstPassProduct.ToDictionary(it => it.CustomerPassProductUid);
+			var passesByUid = lstPassProduct.ToDictionary(it => it.CustomerPassProductUid);
 			// The query is not filtered by customer; items whose pass is not in the dictionary are
 			// read and discarded.
 			string sql = "SELECT c.* FROM customerpassproductitem c WHERE c.availableTimes > 0 ";
@@ -47,10 +47,10 @@ namespace DataProviders
 						passProductItem.AvailableTimes = Convert.ToInt32(reader["availableTimes"]);
 						// Both fields start from the same stored count.
 						passProductItem.TotalAvailableTimes = Convert.ToInt32(reader["availableTimes"]);
-						PassProduct p = null;
-						if (dic.TryGetValue(passProductItem.CustomerPassProductUid, out p))
+						PassProduct pass = null;
+						if (passesByUid.TryGetValue(passProductItem.CustomerPassProductUid, out pass))
 						{
-							p.Items.Add(passProductItem);
+							pass.Items.Add(passProductItem);
 						}
 					}
 				}

@@ -39,10 +39,10 @@ namespace DataProviders
             // The most expensive combo comes first, and ties fall back to the rule uid.
             sqlSafe += "order by pcg.comboPrice desc,pr.uid asc ";
             
-            var list = LoadPromotionComboGroup(sqlSafe, param, userId);
-            initPromotionCombo(userId, list);
+            var groups = LoadPromotionComboGroup(sqlSafe, param, userId);
+            initPromotionCombo(userId, groups);
             
-            return list;
+            return groups;
         }
 
 
@@ -52,7 +52,7 @@ namespace DataProviders
         /// </summary>
         private static IList<PromotionComboGroup> LoadPromotionComboGroup(string sqlSafe, List<SQLiteParameter> param, int? userId)
         {
-            var promotons = new List<PromotionComboGroup>();
+            var groups = new List<PromotionComboGroup>();
             try
             {
                 using (var reader = DBHelper.GetReader(sqlSafe, param.ToArray()))
@@ -87,11 +87,11 @@ namespace DataProviders
                         if (DBNull.Value != reader["customerLimitTimes"]) group.PromotionRule.CustomerLimitTimes = Convert.ToInt32(reader["customerLimitTimes"]);
                         if (DBNull.Value != reader["promotionCouponUid"]) group.PromotionCoupon.Uid = Convert.ToInt64(reader["promotionCouponUid"]);
                         if (DBNull.Value != reader["ShoppingCardRuleUid"]) group.ShoppingCardRule.Uid = Convert.ToInt64(reader["ShoppingCardRuleUid"]);
-                        promotons.Add(group);
+                        groups.Add(group);
                     }
                 }
 
-                return promotons;
+                return groups;
             }
             catch (Exception ex)
             {
@@ -126,8 +126,8 @@ namespace DataProviders
             sqlSafe += ") order by pop.packageOrder asc";
 
             var param = new List<SQLiteParameter>();
-            var list = LoadPromotionCombo(sqlSafe, param, userId);
-            if(list.Count <= 0)
+            var packagesByGroupUid = LoadPromotionCombo(sqlSafe, param, userId);
+            if(packagesByGroupUid.Count <= 0)
             {
                 return;
             }
@@ -135,7 +135,7 @@ namespace DataProviders
             foreach(var group in groups)
             {
                 List<PromotionOptionPackage> packageList;
-                if(list.TryGetValue(group.Uid, out packageList))
+                if(packagesByGroupUid.TryGetValue(group.Uid, out packageList))
                 {
                     group.PromotionOptionPackages = packageList;
                 }
@@ -150,7 +150,7 @@ namespace DataProviders
         private static Dictionary<long, List<PromotionOptionPackage>> LoadPromotionCombo(string sqlSafe, List<SQLiteParameter> param, int? userId)
         {
             var promotionOptionDict = new Dictionary<long, List<PromotionOptionPackage>>();
-            var options = new Dictionary<long, PromotionOptionPackage>();
+            var packagesByUid = new Dictionary<long, PromotionOptionPackage>();
             try
             {
                 using (var reader = DBHelper.GetReader(sqlSafe, param.ToArray()))
@@ -162,30 +162,30 @@ namespace DataProviders
                         {
                             packageUid = Convert.ToInt64(reader["packageUid"]);
                         }
-                        PromotionOptionPackage packages = null;
+                        PromotionOptionPackage package = null;
                         // A missing or zero package uid is treated as having no package.
                         if (packageUid > 0)
                         {
                             // The package is registered under its group only when it is first
                             // seen. Later rows for the same package just add products to it.
-                            if (!options.TryGetValue(packageUid, out packages))
+                            if (!packagesByUid.TryGetValue(packageUid, out package))
                             {
-                                packages = new PromotionOptionPackage();
-                                packages.Uid = packageUid;
+                                package = new PromotionOptionPackage();
+                                package.Uid = packageUid;
                                 if (DBNull.Value != reader["packageOptionQuantity"])
                                 {
-                                    packages.OptionQuantity = Convert.ToDecimal(reader["packageOptionQuantity"]);
+                                    package.OptionQuantity = Convert.ToDecimal(reader["packageOptionQuantity"]);
                                 }
-                                options[packageUid] = packages;
+                                packagesByUid[packageUid] = package;
 
                                 long comboGroupUid = Convert.ToInt64(reader["promotionComboGroupUid"]);
-                                List<PromotionOptionPackage> curOption;
-                                if (!promotionOptionDict.TryGetValue(comboGroupUid, out curOption))
+                                List<PromotionOptionPackage> groupPackages;
+                                if (!promotionOptionDict.TryGetValue(comboGroupUid, out groupPackages))
                                 {
-                                    curOption = new List<PromotionOptionPackage>();
-                                    promotionOptionDict[comboGroupUid] = curOption;
+                                    groupPackages = new List<PromotionOptionPackage>();
+                                    promotionOptionDict[comboGroupUid] = groupPackages;
                                 }
-                                curOption.Add(packages);
+                                groupPackages.Add(package);
                                 
                             }
                         }
@@ -193,17 +193,17 @@ namespace DataProviders
                         {
                             // A row without a package gets a fresh package every time, so two such
                             // rows in one group give two separate entries.
-                            packages = new PromotionOptionPackage();
-                            packages.Uid = packageUid;
-                            packages.OptionQuantity = 1;
+                            package = new PromotionOptionPackage();
+                            package.Uid = packageUid;
+                            package.OptionQuantity = 1;
                             long comboGroupUid = Convert.ToInt64(reader["promotionComboGroupUid"]);
-                            List<PromotionOptionPackage> curOption;
-                            if (!promotionOptionDict.TryGetValue(comboGroupUid, out curOption))
+                            List<PromotionOptionPackage> groupPackages;
+                            if (!promotionOptionDict.TryGetValue(comboGroupUid, out groupPackages))
                             {
-                                curOption = new List<PromotionOptionPackage>();
-                                promotionOptionDict[comboGroupUid] = curOption;
+                                groupPackages = new List<PromotionOptionPackage>();
+                                promotionOptionDict[comboGroupUid] = groupPackages;
                             }
-                            curOption.Add(packages);
+                            groupPackages.Add(package);
                         }
                         
                         PromotionCombo combo = new PromotionCombo();
@@ -213,7 +213,7 @@ namespace DataProviders
                         if (DBNull.Value != reader["productQuantity"]) combo.ProductQuantity = Convert.ToDecimal(reader["productQuantity"]);
                         if (DBNull.Value != reader["additionMoney"]) combo.AdditionMoney = Convert.ToDecimal(reader["additionMoney"]);
 
-                        packages.PromotionCombos.Add(combo);
+                        package.PromotionCombos.Add(combo);
 
                     }
                 }

@@ -24,7 +24,7 @@ namespace DataProviders
             {
                 // The check and the assignment are not locked, so two threads calling at once can
                 // both query the database.
-                _currentPromotionOptionPackages = getPromotionOptionPackagesByUids();
+                _currentPromotionOptionPackages = loadPromotionOptionPackages();
             }
             return _currentPromotionOptionPackages.Values.ToList();
         }
@@ -40,30 +40,30 @@ namespace DataProviders
             }
         }
 
-        private static Dictionary<long, PromotionOptionPackage> getPromotionOptionPackagesByUids()
+        private static Dictionary<long, PromotionOptionPackage> loadPromotionOptionPackages()
         {
             Dictionary<long, PromotionOptionPackage> promotionOptionPackages = new Dictionary<long, PromotionOptionPackage>();
 
 
-            string query1Sql = "select * from promotionOptionPackage order by packageOrder asc";
+            string sql = "select * from promotionOptionPackage order by packageOrder asc";
 
             try
             {
-                PromotionOptionPackage tmpObject = null;
+                PromotionOptionPackage package = null;
 
-                using (var reader1 = DBHelper.GetReader(query1Sql))
+                using (var reader = DBHelper.GetReader(sql))
                 {
-                    while (reader1.Read())
+                    while (reader.Read())
                     {
-                        tmpObject = new PromotionOptionPackage();
+                        package = new PromotionOptionPackage();
                         //	`uid` INTEGER NOT NULL,
-                        if (DBNull.Value != reader1["uid"]) tmpObject.Uid = Convert.ToInt64(reader1["uid"]);
+                        if (DBNull.Value != reader["uid"]) package.Uid = Convert.ToInt64(reader["uid"]);
                         //	`optionQuantity` decimal(8,1)
-                        if (DBNull.Value != reader1["optionQuantity"]) tmpObject.OptionQuantity = Convert.ToDecimal(reader1["optionQuantity"]);
+                        if (DBNull.Value != reader["optionQuantity"]) package.OptionQuantity = Convert.ToDecimal(reader["optionQuantity"]);
 
                         // Add throws on a duplicate uid, and a row with a null uid is keyed as 0,
                         // which then aborts the whole load.
-                        promotionOptionPackages.Add(tmpObject.Uid, tmpObject);
+                        promotionOptionPackages.Add(package.Uid, package);
                     }
                 }
             }

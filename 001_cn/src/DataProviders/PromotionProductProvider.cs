@@ -38,29 +38,29 @@ namespace DataProviders
                         if ("promotioncombo".Equals(type, StringComparison.CurrentCultureIgnoreCase))
                         {
                             sql = "select productUid from promotioncombo where promotionRuleUid = @promotionRuleUid";
-                            using (var reader2 = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
+                            using (var itemReader = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
                             {
-                                while (reader2.Read())
+                                while (itemReader.Read())
                                 {
-                                    promotionProductUids.Add(Convert.ToInt64(reader2["productUid"]));
+                                    promotionProductUids.Add(Convert.ToInt64(itemReader["productUid"]));
                                 }
                             }
                         }
                         else if ("promotiongift".Equals(type, StringComparison.CurrentCultureIgnoreCase))
                         {
                             sql = "select giftProductsAndCount from promotiongift where promotionRuleUid = @promotionRuleUid";
-                            using (var reader3 = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
+                            using (var itemReader = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
                             {
-                                while (reader3.Read())
+                                while (itemReader.Read())
                                 {
                                     // Gift and redemption rows hold the products and counts packed
                                     // in one text column, and BasketItemUtil.parseBasketItems
                                     // turns that text into items; only the product uids are kept,
                                     // the counts are dropped.
-                                    IList<BasketItem> giftItems = BasketItemUtil.parseBasketItems(Convert.ToString(reader3["giftProductsAndCount"]));
-                                    foreach (var tmp in giftItems)
+                                    IList<BasketItem> giftItems = BasketItemUtil.parseBasketItems(Convert.ToString(itemReader["giftProductsAndCount"]));
+                                    foreach (var item in giftItems)
                                     {
-                                        promotionProductUids.Add(tmp.ProductUid);
+                                        promotionProductUids.Add(item.ProductUid);
                                     }
                                 }
                             }
@@ -70,27 +70,27 @@ namespace DataProviders
                             // The join condition is written in the WHERE clause, so rows without a
                             // matching discount row drop out and this works as an inner join.
                             sql = "SELECT pi.entityKey FROM promotionProductSelectionRuleItem pi LEFT JOIN promotionproductdiscount p " + " WHERE p.promotionRuleUid = @promotionRuleUid AND p.promotionProductSelectionRuleUid = pi.productSelectionRuleUid";
-                            using (var reader3 = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
+                            using (var itemReader = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
                             {
-                                while (reader3.Read())
+                                while (itemReader.Read())
                                 {
                                     // A product uid can appear more than once when several
                                     // selection rows list it; the list is not deduplicated.
-                                    promotionProductUids.Add(Convert.ToInt64(reader3["entityKey"]));
+                                    promotionProductUids.Add(Convert.ToInt64(itemReader["entityKey"]));
                                 }
                             }
                         }
                         else if ("promotionproductredemption".Equals(type, StringComparison.CurrentCultureIgnoreCase))
                         {
                             sql = "select redemptionProductsAndCount from promotionproductredemption where promotionRuleUid = @promotionRuleUid";
-                            using (var reader3 = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
+                            using (var itemReader = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
                             {
-                                while (reader3.Read())
+                                while (itemReader.Read())
                                 {
-                                    IList<BasketItem> giftItems = BasketItemUtil.parseBasketItems(Convert.ToString(reader3["redemptionProductsAndCount"]));
-                                    foreach (var tmp in giftItems)
+                                    IList<BasketItem> redemptionItems = BasketItemUtil.parseBasketItems(Convert.ToString(itemReader["redemptionProductsAndCount"]));
+                                    foreach (var item in redemptionItems)
                                     {
-                                        promotionProductUids.Add(tmp.ProductUid);
+                                        promotionProductUids.Add(item.ProductUid);
                                     }
                                 }
                             }
@@ -98,11 +98,11 @@ namespace DataProviders
                         else if ("promotionsecondproducthalfprice".Equals(type, StringComparison.CurrentCultureIgnoreCase))
                         {
                             sql = "select productUid from promotionsecondproducthalfprice where promotionRuleUid = @promotionRuleUid";
-                            using (var reader3 = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
+                            using (var itemReader = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
                             {
-                                while (reader3.Read())
+                                while (itemReader.Read())
                                 {
-                                    promotionProductUids.Add(Convert.ToInt64(reader3["productUid"]));
+                                    promotionProductUids.Add(Convert.ToInt64(itemReader["productUid"]));
                                 }
                             }
                         }
@@ -111,11 +111,11 @@ namespace DataProviders
                             // Cash-back rules resolve their products through the product selection
                             // rule items, the same way product discounts do.
                             sql = "SELECT pi.entityKey FROM promotionProductSelectionRuleItem pi LEFT JOIN promotionCashBack p " + " WHERE p.promotionRuleUid = @promotionRuleUid AND p.promotionProductSelectionRuleUid = pi.productSelectionRuleUid";
-                            using (var reader3 = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
+                            using (var itemReader = DBHelper.GetReader(sql, new SQLiteParameter("@promotionRuleUid", promotionRuleUid)))
                             {
-                                while (reader3.Read())
+                                while (itemReader.Read())
                                 {
-                                    promotionProductUids.Add(Convert.ToInt64(reader3["entityKey"]));
+                                    promotionProductUids.Add(Convert.ToInt64(itemReader["entityKey"]));
                                 }
                             }
                         }

@@ -68,36 +68,36 @@ namespace DataProviders
                 {
                     while (reader.Read())
                     {
-                        PromotionProductRedemptionGroup obj = new PromotionProductRedemptionGroup();
-                        obj.Uid = Convert.ToInt64(reader["uid"]);
-                        if (DBNull.Value != reader["requireTotalAmount"]) obj.RequireTotalAmount = Convert.ToDecimal(reader["requireTotalAmount"]);
-                        if (DBNull.Value != reader["redemptionPrice"]) obj.RedemptionPrice = Convert.ToDecimal(reader["redemptionPrice"]);
-                        if (DBNull.Value != reader["promotionProductSelectionRuleUid"]) obj.PromotionProductSelectionRuleUid = Convert.ToInt64(reader["promotionProductSelectionRuleUid"]);
-                        if (DBNull.Value != reader["limitTimes"]) obj.LimitTimes = Convert.ToInt32(reader["limitTimes"]);
+                        PromotionProductRedemptionGroup group = new PromotionProductRedemptionGroup();
+                        group.Uid = Convert.ToInt64(reader["uid"]);
+                        if (DBNull.Value != reader["requireTotalAmount"]) group.RequireTotalAmount = Convert.ToDecimal(reader["requireTotalAmount"]);
+                        if (DBNull.Value != reader["redemptionPrice"]) group.RedemptionPrice = Convert.ToDecimal(reader["redemptionPrice"]);
+                        if (DBNull.Value != reader["promotionProductSelectionRuleUid"]) group.PromotionProductSelectionRuleUid = Convert.ToInt64(reader["promotionProductSelectionRuleUid"]);
+                        if (DBNull.Value != reader["limitTimes"]) group.LimitTimes = Convert.ToInt32(reader["limitTimes"]);
                         // Only a stored value of 1 counts as true; any other number is read as
                         // false.
-                        if (DBNull.Value != reader["isWholeMulti"]) obj.IsWholeMulti = Convert.ToInt32(reader["isWholeMulti"]) == 1;
+                        if (DBNull.Value != reader["isWholeMulti"]) group.IsWholeMulti = Convert.ToInt32(reader["isWholeMulti"]) == 1;
 
-                        if (DBNull.Value != reader["promotionRuleUid"]) obj.PromotionRule.Uid = Convert.ToInt64(reader["promotionRuleUid"]);
-                        if (DBNull.Value != reader["useType"]) obj.PromotionRule.UseType = Convert.ToInt32(reader["useType"]);
-                        if (DBNull.Value != reader["enjoyCustomerDiscount"]) obj.PromotionRule.EnjoyCustomerDiscount = Convert.ToInt32(reader["enjoyCustomerDiscount"]) == 1;
-                        if (DBNull.Value != reader["forCustomer"]) obj.PromotionRule.ForCustomer = Convert.ToInt32(reader["forCustomer"]);
-                        if (DBNull.Value != reader["CronExpression"]) obj.PromotionRule.CronExpression = Convert.ToString(reader["CronExpression"]);
-                        if (DBNull.Value != reader["StartDateTime"]) obj.PromotionRule.StartDateTime = Convert.ToDateTime(reader["StartDateTime"]);
-                        if (DBNull.Value != reader["EndDateTime"]) obj.PromotionRule.EndDateTime = Convert.ToDateTime(reader["EndDateTime"]);
-                        if (DBNull.Value != reader["ExcludeDateTime"]) obj.PromotionRule.ExcludeDateTime = Convert.ToString(reader["ExcludeDateTime"]);
-                        if (DBNull.Value != reader["name"]) obj.PromotionRule.Name = Convert.ToString(reader["name"]);
-                        if (DBNull.Value != reader["paymethods"]) obj.PromotionRule.Paymethods = Convert.ToString(reader["paymethods"]);
+                        if (DBNull.Value != reader["promotionRuleUid"]) group.PromotionRule.Uid = Convert.ToInt64(reader["promotionRuleUid"]);
+                        if (DBNull.Value != reader["useType"]) group.PromotionRule.UseType = Convert.ToInt32(reader["useType"]);
+                        if (DBNull.Value != reader["enjoyCustomerDiscount"]) group.PromotionRule.EnjoyCustomerDiscount = Convert.ToInt32(reader["enjoyCustomerDiscount"]) == 1;
+                        if (DBNull.Value != reader["forCustomer"]) group.PromotionRule.ForCustomer = Convert.ToInt32(reader["forCustomer"]);
+                        if (DBNull.Value != reader["CronExpression"]) group.PromotionRule.CronExpression = Convert.ToString(reader["CronExpression"]);
+                        if (DBNull.Value != reader["StartDateTime"]) group.PromotionRule.StartDateTime = Convert.ToDateTime(reader["StartDateTime"]);
+                        if (DBNull.Value != reader["EndDateTime"]) group.PromotionRule.EndDateTime = Convert.ToDateTime(reader["EndDateTime"]);
+                        if (DBNull.Value != reader["ExcludeDateTime"]) group.PromotionRule.ExcludeDateTime = Convert.ToString(reader["ExcludeDateTime"]);
+                        if (DBNull.Value != reader["name"]) group.PromotionRule.Name = Convert.ToString(reader["name"]);
+                        if (DBNull.Value != reader["paymethods"]) group.PromotionRule.Paymethods = Convert.ToString(reader["paymethods"]);
                         // Modes are stored as one comma-separated text value; "a,b" becomes the
                         // list [a, b].
-                        if (DBNull.Value != reader["modes"]) obj.PromotionRule.Modes = Convert.ToString(reader["modes"]).Split(',').ToList();
-                        if (DBNull.Value != reader["type"]) obj.PromotionRule.Type = Convert.ToString(reader["type"]);
-                        if (DBNull.Value != reader["userId"]) obj.PromotionRule.UserId = Convert.ToInt64(reader["userId"]);
-                        if (DBNull.Value != reader["customerLimitTimes"]) obj.PromotionRule.CustomerLimitTimes = Convert.ToInt32(reader["customerLimitTimes"]);
+                        if (DBNull.Value != reader["modes"]) group.PromotionRule.Modes = Convert.ToString(reader["modes"]).Split(',').ToList();
+                        if (DBNull.Value != reader["type"]) group.PromotionRule.Type = Convert.ToString(reader["type"]);
+                        if (DBNull.Value != reader["userId"]) group.PromotionRule.UserId = Convert.ToInt64(reader["userId"]);
+                        if (DBNull.Value != reader["customerLimitTimes"]) group.PromotionRule.CustomerLimitTimes = Convert.ToInt32(reader["customerLimitTimes"]);
 
-                        if (DBNull.Value != reader["promotionCouponUid"]) obj.PromotionCoupon.Uid = Convert.ToInt64(reader["promotionCouponUid"]);
-                        if (DBNull.Value != reader["ShoppingCardRuleUid"]) obj.ShoppingCardRule.Uid = Convert.ToInt64(reader["ShoppingCardRuleUid"]);
-                        groups.Add(obj);
+                        if (DBNull.Value != reader["promotionCouponUid"]) group.PromotionCoupon.Uid = Convert.ToInt64(reader["promotionCouponUid"]);
+                        if (DBNull.Value != reader["ShoppingCardRuleUid"]) group.ShoppingCardRule.Uid = Convert.ToInt64(reader["ShoppingCardRuleUid"]);
+                        groups.Add(group);
                     }
                 }
             }
@@ -125,27 +125,27 @@ namespace DataProviders
             string sql = "select pn.promotionProductRedemptionGroupUid, pn.uid,pn.productUid, pop.optionQuantity as packageOptionQuantity, pop.uid as packageUid ";
             sql += "from promotionproductredemptionnew pn inner join promotionoptionpackage pop on pn.promotionOptionPackageUid = pop.uid ";
             sql += "where pn.promotionProductRedemptionGroupUid in (";
-            foreach (var promotionCombos in groups)
+            foreach (var group in groups)
             {
                 // The group uids are long values taken from the database, so they are joined
                 // straight into the IN list instead of being passed as parameters.
-                sql += promotionCombos.Uid + ",";
+                sql += group.Uid + ",";
             }
             // Removes the trailing comma; for uids 5 and 7 the list ends as "in (5,7)".
             sql = sql.Substring(0, sql.Length - 1);
             sql += ")";
-            var detailsGroup = LoadPromotionProductRedemptionDetails(sql, new List<SQLiteParameter>(), userId);
-            if (detailsGroup.Count <= 0)
+            var packagesByGroupUid = LoadPromotionProductRedemptionDetails(sql, new List<SQLiteParameter>(), userId);
+            if (packagesByGroupUid.Count <= 0)
             {
                 return;
             }
             foreach (var group in groups)
             {
-                List<PromotionOptionPackage> opPackages;
+                List<PromotionOptionPackage> packages;
                 // Groups that have no detail rows keep their PromotionOptionPackages as they were.
-                if (detailsGroup.TryGetValue(group.Uid, out opPackages))
+                if (packagesByGroupUid.TryGetValue(group.Uid, out packages))
                 {
-                    group.PromotionOptionPackages = opPackages;
+                    group.PromotionOptionPackages = packages;
                 }
             }
         }
@@ -164,11 +164,11 @@ namespace DataProviders
             // package uid is created once, so every row that shares a package adds its product to
             // the same object.
             Dictionary<long, List<PromotionOptionPackage>> promotionOptionPackageGroups = new Dictionary<long, List<PromotionOptionPackage>>();
-            Dictionary<long, PromotionOptionPackage> promotionopackages = new Dictionary<long, PromotionOptionPackage>();
+            Dictionary<long, PromotionOptionPackage> packagesByUid = new Dictionary<long, PromotionOptionPackage>();
             try
             {
-                PromotionOptionPackage opackage = null;
-                PromotionProductRedemptionNew pprnew = null;
+                PromotionOptionPackage package = null;
+                PromotionProductRedemptionNew redemption = null;
 
                 using (var reader = DBHelper.GetReader(sqlSafe, param.ToArray()))
                 {
@@ -187,15 +187,15 @@ namespace DataProviders
                             // A package is added to its group's list only on its first row. If the
                             // same package uid showed up under a second group, it would not be
                             // listed there.
-                            if (!promotionopackages.TryGetValue(packageUid, out opackage))
+                            if (!packagesByUid.TryGetValue(packageUid, out package))
                             {
-                                opackage = new PromotionOptionPackage();
-                                opackage.Uid = packageUid;
+                                package = new PromotionOptionPackage();
+                                package.Uid = packageUid;
                                 if (DBNull.Value != reader["packageOptionQuantity"])
                                 {
-                                    opackage.OptionQuantity = Convert.ToDecimal(reader["packageOptionQuantity"]);
+                                    package.OptionQuantity = Convert.ToDecimal(reader["packageOptionQuantity"]);
                                 }
-                                promotionopackages[packageUid] = opackage;
+                                packagesByUid[packageUid] = package;
                                 long groupUid = Convert.ToInt64(reader["promotionProductRedemptionGroupUid"]);
                                 List<PromotionOptionPackage> packages;
                                 if (!promotionOptionPackageGroups.TryGetValue(groupUid, out packages))
@@ -203,16 +203,16 @@ namespace DataProviders
                                     packages = new List<PromotionOptionPackage>();
                                     promotionOptionPackageGroups[groupUid] = packages;
                                 }
-                                packages.Add(opackage);
+                                packages.Add(package);
                             }
                         }
                         else
                         { //选项组
-                            opackage = new PromotionOptionPackage();
-                            opackage.Uid = packageUid;
+                            package = new PromotionOptionPackage();
+                            package.Uid = packageUid;
                             // A row with no package is treated as a one-item choice of quantity 1,
                             // and a new package object is made for every such row.
-                            opackage.OptionQuantity = 1;
+                            package.OptionQuantity = 1;
                             // This query never selects the column promotionComboGroupUid, so
                             // reaching this branch would throw on this read.
                             long groupUid = Convert.ToInt64(reader["promotionComboGroupUid"]);
@@ -222,15 +222,15 @@ namespace DataProviders
                                 packages = new List<PromotionOptionPackage>();
                                 promotionOptionPackageGroups[groupUid] = packages;
                             }
-                            packages.Add(opackage);
+                            packages.Add(package);
                         }
-                        pprnew = new PromotionProductRedemptionNew();
-                        pprnew.PromotionOptionPackageUid = packageUid;
-                        if (DBNull.Value != reader["uid"]) pprnew.Uid = Convert.ToInt64(reader["uid"]);
-                        if (DBNull.Value != reader["productUid"]) pprnew.ProductUid = Convert.ToInt64(reader["productUid"]);
-                        // opackage is always the object set in the branch above it, whether it was
+                        redemption = new PromotionProductRedemptionNew();
+                        redemption.PromotionOptionPackageUid = packageUid;
+                        if (DBNull.Value != reader["uid"]) redemption.Uid = Convert.ToInt64(reader["uid"]);
+                        if (DBNull.Value != reader["productUid"]) redemption.ProductUid = Convert.ToInt64(reader["productUid"]);
+                        // package is always the object set in the branch above it, whether it was
                         // just created or found in the dictionary.
-                        opackage.PromotionProductRedemptions.Add(pprnew);
+                        package.PromotionProductRedemptions.Add(redemption);
                     }
                 }
 

@@ -63,32 +63,32 @@ namespace DataProviders
                 {
                     while (reader.Read())
                     {
-                        PromotionProductRedemption obj = new PromotionProductRedemption();
-                        if (DBNull.Value != reader["redemptionPrice"]) obj.RedemptionPrice = Convert.ToDecimal(reader["redemptionPrice"]);
+                        PromotionProductRedemption redemption = new PromotionProductRedemption();
+                        if (DBNull.Value != reader["redemptionPrice"]) redemption.RedemptionPrice = Convert.ToDecimal(reader["redemptionPrice"]);
                         // The text is kept as it is and not parsed here; parsing it is left to the
                         // consumer.
-                        if (DBNull.Value != reader["redemptionProductsAndCount"]) obj.RedemptionProductsAndCount = (reader["redemptionProductsAndCount"]).ToString();
-                        if (DBNull.Value != reader["requireTotalAmount"]) obj.RequireTotalAmount = Convert.ToDecimal(reader["requireTotalAmount"]);
+                        if (DBNull.Value != reader["redemptionProductsAndCount"]) redemption.RedemptionProductsAndCount = (reader["redemptionProductsAndCount"]).ToString();
+                        if (DBNull.Value != reader["requireTotalAmount"]) redemption.RequireTotalAmount = Convert.ToDecimal(reader["requireTotalAmount"]);
 
-                        if (DBNull.Value != reader["promotionRuleUid"]) obj.PromotionRule.Uid = Convert.ToInt64(reader["promotionRuleUid"]);
-                        if (DBNull.Value != reader["useType"]) obj.PromotionRule.UseType = Convert.ToInt32(reader["useType"]);
-                        if (DBNull.Value != reader["forCustomer"]) obj.PromotionRule.ForCustomer = Convert.ToInt32(reader["forCustomer"]);
-                        if (DBNull.Value != reader["CronExpression"]) obj.PromotionRule.CronExpression = Convert.ToString(reader["CronExpression"]);
-                        if (DBNull.Value != reader["StartDateTime"]) obj.PromotionRule.StartDateTime = Convert.ToDateTime(reader["StartDateTime"]);
-                        if (DBNull.Value != reader["EndDateTime"]) obj.PromotionRule.EndDateTime = Convert.ToDateTime(reader["EndDateTime"]);
-                        if (DBNull.Value != reader["ExcludeDateTime"]) obj.PromotionRule.ExcludeDateTime = Convert.ToString(reader["ExcludeDateTime"]);
-                        if (DBNull.Value != reader["name"]) obj.PromotionRule.Name = Convert.ToString(reader["name"]);
-                        if (DBNull.Value != reader["paymethods"]) obj.PromotionRule.Paymethods = Convert.ToString(reader["paymethods"]);
+                        if (DBNull.Value != reader["promotionRuleUid"]) redemption.PromotionRule.Uid = Convert.ToInt64(reader["promotionRuleUid"]);
+                        if (DBNull.Value != reader["useType"]) redemption.PromotionRule.UseType = Convert.ToInt32(reader["useType"]);
+                        if (DBNull.Value != reader["forCustomer"]) redemption.PromotionRule.ForCustomer = Convert.ToInt32(reader["forCustomer"]);
+                        if (DBNull.Value != reader["CronExpression"]) redemption.PromotionRule.CronExpression = Convert.ToString(reader["CronExpression"]);
+                        if (DBNull.Value != reader["StartDateTime"]) redemption.PromotionRule.StartDateTime = Convert.ToDateTime(reader["StartDateTime"]);
+                        if (DBNull.Value != reader["EndDateTime"]) redemption.PromotionRule.EndDateTime = Convert.ToDateTime(reader["EndDateTime"]);
+                        if (DBNull.Value != reader["ExcludeDateTime"]) redemption.PromotionRule.ExcludeDateTime = Convert.ToString(reader["ExcludeDateTime"]);
+                        if (DBNull.Value != reader["name"]) redemption.PromotionRule.Name = Convert.ToString(reader["name"]);
+                        if (DBNull.Value != reader["paymethods"]) redemption.PromotionRule.Paymethods = Convert.ToString(reader["paymethods"]);
                         // A stored value "a,b" becomes the list [a, b]; an empty string gives a
                         // list with one empty entry.
-                        if (DBNull.Value != reader["modes"]) obj.PromotionRule.Modes = Convert.ToString(reader["modes"]).Split(',').ToList();
-                        if (DBNull.Value != reader["type"]) obj.PromotionRule.Type = Convert.ToString(reader["type"]);
-                        if (DBNull.Value != reader["userId"]) obj.PromotionRule.UserId = Convert.ToInt64(reader["userId"]);
-                        if (DBNull.Value != reader["customerLimitTimes"]) obj.PromotionRule.CustomerLimitTimes = Convert.ToInt32(reader["customerLimitTimes"]);
+                        if (DBNull.Value != reader["modes"]) redemption.PromotionRule.Modes = Convert.ToString(reader["modes"]).Split(',').ToList();
+                        if (DBNull.Value != reader["type"]) redemption.PromotionRule.Type = Convert.ToString(reader["type"]);
+                        if (DBNull.Value != reader["userId"]) redemption.PromotionRule.UserId = Convert.ToInt64(reader["userId"]);
+                        if (DBNull.Value != reader["customerLimitTimes"]) redemption.PromotionRule.CustomerLimitTimes = Convert.ToInt32(reader["customerLimitTimes"]);
 
-                        if (DBNull.Value != reader["promotionCouponUid"]) obj.PromotionCoupon.Uid = Convert.ToInt64(reader["promotionCouponUid"]);
-                        if (DBNull.Value != reader["ShoppingCardRuleUid"]) obj.ShoppingCardRule.Uid = Convert.ToInt64(reader["ShoppingCardRuleUid"]);
-                        promotionProductRedemptions.Add(obj);
+                        if (DBNull.Value != reader["promotionCouponUid"]) redemption.PromotionCoupon.Uid = Convert.ToInt64(reader["promotionCouponUid"]);
+                        if (DBNull.Value != reader["ShoppingCardRuleUid"]) redemption.ShoppingCardRule.Uid = Convert.ToInt64(reader["ShoppingCardRuleUid"]);
+                        promotionProductRedemptions.Add(redemption);
                     }
                 }
                 return promotionProductRedemptions;

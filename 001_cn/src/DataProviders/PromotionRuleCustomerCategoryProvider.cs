@@ -28,15 +28,15 @@ namespace DataProviders
                 {
                     while (reader.Read())
                     {
-                        PromotionRuleCustomerCategory purchaseShoppingCardPromotion = new PromotionRuleCustomerCategory();
+                        PromotionRuleCustomerCategory ruleCustomerCategory = new PromotionRuleCustomerCategory();
 
                         if (!System.DBNull.Value.Equals(reader["ruleUid"]))
-                            purchaseShoppingCardPromotion.PromotionRuleUid = Convert.ToInt64(reader["ruleUid"]);
+                            ruleCustomerCategory.PromotionRuleUid = Convert.ToInt64(reader["ruleUid"]);
                         // uid is read without a null check and throws if the column holds null.
-                        purchaseShoppingCardPromotion.Uid = Convert.ToInt64(reader["uid"]);
+                        ruleCustomerCategory.Uid = Convert.ToInt64(reader["uid"]);
                         if (!System.DBNull.Value.Equals(reader["CustomerCategoryUid"]))
-                            purchaseShoppingCardPromotion.CustomerCategoryUid = Convert.ToInt64(reader["CustomerCategoryUid"]);
-                        list.Add(purchaseShoppingCardPromotion);
+                            ruleCustomerCategory.CustomerCategoryUid = Convert.ToInt64(reader["CustomerCategoryUid"]);
+                        list.Add(ruleCustomerCategory);
                     }
                 }
                 return list;

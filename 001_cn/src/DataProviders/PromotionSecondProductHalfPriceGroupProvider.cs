@@ -61,13 +61,13 @@ namespace DataProviders
                 {
                     while (reader.Read())
                     {
-                        long psphpgUid = Convert.ToInt64(reader["promotionSecondProductHalfPriceGroupUid"]);
+                        long groupUid = Convert.ToInt64(reader["promotionSecondProductHalfPriceGroupUid"]);
                         PromotionSecondProductHalfPriceGroup group = null;
 
-                        if (!groupDic.TryGetValue(psphpgUid, out group))
+                        if (!groupDic.TryGetValue(groupUid, out group))
                         {
                             group = new PromotionSecondProductHalfPriceGroup();
-                            group.Uid = psphpgUid;
+                            group.Uid = groupUid;
                             // secondProductDiscount is read without a null check, so a null value
                             // throws and aborts the whole load.
                             group.SecondProductDiscount = Convert.ToDecimal(reader["secondProductDiscount"]);
@@ -127,17 +127,17 @@ namespace DataProviders
                             // The list is created only once per group, so products from later rows
                             // go into the same list.
                             group.PromotionSecondProductHalfPrices = new List<PromotionSecondProductHalfPrice>();
-                            groupDic.Add(psphpgUid, group);
+                            groupDic.Add(groupUid, group);
                             groups.Add(group);
                         }
 
                         // A group with no products still appears, with an empty list.
                         if (!System.DBNull.Value.Equals(reader["productUid"]))//断首行数据中没数据的情况：中间插入，空首行,
                         {
-                            PromotionSecondProductHalfPrice discount = new PromotionSecondProductHalfPrice();
-                            discount.ProductUid = Convert.ToInt64(reader["productUid"]);
+                            PromotionSecondProductHalfPrice halfPriceProduct = new PromotionSecondProductHalfPrice();
+                            halfPriceProduct.ProductUid = Convert.ToInt64(reader["productUid"]);
 
-                            group.PromotionSecondProductHalfPrices.Add(discount);
+                            group.PromotionSecondProductHalfPrices.Add(halfPriceProduct);
                         }
 
                     }

@@ -28,7 +28,7 @@ namespace DataProviders
 
         private static List<PromotionStackableRule> LoadPromotionStackableRules(string sqlSafe, List<SQLiteParameter> param)
         {
-            Dictionary<long, PromotionStackableRule> dic = new Dictionary<long, PromotionStackableRule>();
+            Dictionary<long, PromotionStackableRule> rulesByUid = new Dictionary<long, PromotionStackableRule>();
             List<PromotionStackableRule> list = new List<PromotionStackableRule>();
             try
             {
@@ -39,12 +39,12 @@ namespace DataProviders
                         // Sets are listed in row order, since the query has no order by clause.
                         long uid = Convert.ToInt64(reader["uid"]);
                         PromotionStackableRule rule;
-                        if (!dic.TryGetValue(uid, out rule))
+                        if (!rulesByUid.TryGetValue(uid, out rule))
                         {
                             rule = new PromotionStackableRule();
                             rule.Uid = uid;
                             rule.Name = Convert.ToString(reader["name"]);
-                            dic[uid] = rule;
+                            rulesByUid[uid] = rule;
                             list.Add(rule);
                         }
                         // A duplicate item row adds the same rule uid twice; null values throw.

@@ -34,48 +34,48 @@ namespace DataProviders
                 param.Add(new SQLiteParameter("@Uid", uid));
             }
 
-            return LoadPromotionCoupons(sql, param);
+            return LoadShoppingCardRules(sql, param);
         }
 
-        private static IList<ShoppingCardRule> LoadPromotionCoupons(string sqlSafe, List<SQLiteParameter> param)
+        private static IList<ShoppingCardRule> LoadShoppingCardRules(string sqlSafe, List<SQLiteParameter> param)
         {
-            List<ShoppingCardRule> sqlResults = new List<ShoppingCardRule>();
+            List<ShoppingCardRule> rules = new List<ShoppingCardRule>();
 
             using (DBThreadDataReader reader = DBHelper.GetReader(sqlSafe, param.ToArray()))
             {
                 while (reader.Read())
                 {
-                    ShoppingCardRule sc = new ShoppingCardRule();
+                    ShoppingCardRule cardRule = new ShoppingCardRule();
 
                     // Every column is checked for DBNull, so missing values keep the
                     // ShoppingCardRule defaults.
                     if (DBNull.Value != reader["uid"])
-                        sc.Uid = Convert.ToInt64(reader["uid"]);
+                        cardRule.Uid = Convert.ToInt64(reader["uid"]);
                     if (DBNull.Value != reader["name"])
-                        sc.Name = Convert.ToString(reader["name"]);
+                        cardRule.Name = Convert.ToString(reader["name"]);
                     if (DBNull.Value != reader["durationInDays"])
-                        sc.DurationInDays = Convert.ToInt32(reader["durationInDays"]);
+                        cardRule.DurationInDays = Convert.ToInt32(reader["durationInDays"]);
                     if (DBNull.Value != reader["enable"])
-                        sc.Enable = Convert.ToInt32(reader["enable"]);
+                        cardRule.Enable = Convert.ToInt32(reader["enable"]);
                     if (DBNull.Value != reader["payLimit"])
-                        sc.PayLimit = Convert.ToDecimal(reader["payLimit"]);
+                        cardRule.PayLimit = Convert.ToDecimal(reader["payLimit"]);
 
                     // These aliased columns are null when no promotion rule joined, and then
                     // PromotionRule keeps its defaults.
                     if (DBNull.Value != reader["promotionRuleUid"])
-                        sc.PromotionRule.Uid = Convert.ToInt64(reader["promotionRuleUid"]);
+                        cardRule.PromotionRule.Uid = Convert.ToInt64(reader["promotionRuleUid"]);
                     if (DBNull.Value != reader["promotionRuleType"])
-                        sc.PromotionRule.Type = Convert.ToString(reader["promotionRuleType"]);
+                        cardRule.PromotionRule.Type = Convert.ToString(reader["promotionRuleType"]);
                     if (DBNull.Value != reader["promotionRuleName"])
-                        sc.PromotionRule.Name = Convert.ToString(reader["promotionRuleName"]);
+                        cardRule.PromotionRule.Name = Convert.ToString(reader["promotionRuleName"]);
                     if (DBNull.Value != reader["promotionRuleUseType"])
-                        sc.PromotionRule.UseType = Convert.ToInt32(reader["promotionRuleUseType"]);
+                        cardRule.PromotionRule.UseType = Convert.ToInt32(reader["promotionRuleUseType"]);
 
-                    sqlResults.Add(sc);
+                    rules.Add(cardRule);
                 }
             }
 
-            return sqlResults;
+            return rules;
         }
     }
 }
