@@ -51,9 +51,9 @@ namespace BelteNia.Comm.Serialize
         private const decimal MAX_INT = 2147483647;
         private const decimal MAX_LONG = 9223372036854775807;
         private const char CT_CH_SPACE = ' ';
-        private const char CT_CH_SPACE1 = '\r';
-        private const char CT_CH_SPACE2 = '\n';
-        private const char CT_CH_SPACE3 = '\t';
+        private const char CT_CH_CR = '\r';
+        private const char CT_CH_LF = '\n';
+        private const char CT_CH_TAB = '\t';
         private const BindingFlags propFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.GetProperty | BindingFlags.SetProperty;
         private const BindingFlags instFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.CreateInstance;
         private static Dictionary<Type, StringDictionary<JsonFieldAttribute>> typeDic = new Dictionary<Type, StringDictionary<JsonFieldAttribute>>();
@@ -250,11 +250,11 @@ namespace BelteNia.Comm.Serialize
                                 bufferList[firstBufferIndex] = new char[BUFSIZE];
                             }
                             char[] destBuffer;
-                            int first, last;
+                            int first, count;
                             if (addBuffer)
                             {
                                 destBuffer = bufferList[firstBufferIndex];
-                                first = 0; last = BUFSIZE;
+                                first = 0; count = BUFSIZE;
                             }
                             else
                             {
@@ -262,17 +262,17 @@ namespace BelteNia.Comm.Serialize
                                 // bufferLast up to its end.
                                 destBuffer = bufferList[firstBufferIndex - 1];
                                 first = bufferLast % BUFSIZE + 1;
-                                last = BUFSIZE - first;
+                                count = BUFSIZE - first;
                             }
                             // A zero-length read means the stream is exhausted, and this is the
                             // only way this helper reports end of input.
-                            int l = reader.Read(destBuffer, first, last);
-                            if (l == 0)
+                            int readCount = reader.Read(destBuffer, first, count);
+                            if (readCount == 0)
                             {
                                 ch = '\0';
                                 return false;
                             }
-                            bufferLast += l;
+                            bufferLast += readCount;
                         }
                     }
                 }
@@ -308,13 +308,13 @@ namespace BelteNia.Comm.Serialize
                         }
                         // Read only into the free tail after bufferLast, so pending characters are
                         // never overwritten.
-                        int l = reader.Read(buffer, bufferLast + 1, buffer.Length - 1 - bufferLast);
-                        if (l == 0)
+                        int readCount = reader.Read(buffer, bufferLast + 1, buffer.Length - 1 - bufferLast);
+                        if (readCount == 0)
                         {
                             ch = '\0';
                             return false;
                         }
-                        bufferLast += l;
+                        bufferLast += readCount;
                     }
                 }
                 int index, offset;
@@ -515,9 +515,9 @@ namespace BelteNia.Comm.Serialize
             int l = 0;
             if (values != null)
             {
-                IJsonFieldsWriter jjw = jsonArray as IJsonFieldsWriter;
+                IJsonFieldsWriter fieldsWriter = jsonArray as IJsonFieldsWriter;
                 l = values.Length;
-                if (jjw != null) jjw.BeforeWriteFields(this);
+                if (fieldsWriter != null) fieldsWriter.BeforeWriteFields(this);
                 for (int i = 0; i < l; i++)
                 {
                     if (i > 0)
@@ -527,7 +527,7 @@ namespace BelteNia.Comm.Serialize
                     WriteIndent(writer);
                     WriteValue(writer, values[i], additions);
                 }
-                if (jjw != null) jjw.AfterWriteFields(this);
+                if (fieldsWriter != null) fieldsWriter.AfterWriteFields(this);
             }
             UseIndent(false);
             // An empty array closes on the same line, giving [].
@@ -578,15 +578,15 @@ namespace BelteNia.Comm.Serialize
                         {
                             if (proxyType.Extends(typeof(IJsonArrayProxy)))
                             {
-                                IJsonArrayProxy proxy1 = CreateInstance(proxyType) as IJsonArrayProxy;
-                                proxy1.Instance = value;
-                                value = proxy1;
+                                IJsonArrayProxy arrayProxy = CreateInstance(proxyType) as IJsonArrayProxy;
+                                arrayProxy.Instance = value;
+                                value = arrayProxy;
                             }
                             else
                             {
-                                IJsonObjectProxy proxy1 = CreateInstance(proxyType) as IJsonObjectProxy;
-                                proxy1.Instance = value;
-                                value = proxy1;
+                                IJsonObjectProxy objectProxy = CreateInstance(proxyType) as IJsonObjectProxy;
+                                objectProxy.Instance = value;
+                                value = objectProxy;
                             }
                         }
                         if (value is IJsonArray)
@@ -828,7 +828,7 @@ namespace BelteNia.Comm.Serialize
             Dictionary<string, object> oldValues = valueDic;
             writer.Write('{');
             UseIndent(true);
-            int c = 0;
+            int memberCount = 0;
             try
             {
                 if (!(value is JsonObject) && (serializeFlag & JsonSerializeFlag.WriteClassType) == JsonSerializeFlag.WriteClassType)
@@ -837,7 +837,7 @@ namespace BelteNia.Comm.Serialize
                     WriteAttrName(writer, "class");
                     writer.Write(':');
                     WriteString(writer, GetTypeString(value.GetType(), additions, true));
-                    c++;
+                    memberCount++;
                 }
                 // Cleared so that GetPropValues or GetProperties fills a fresh dictionary for this
                 // object alone.
@@ -852,11 +852,11 @@ namespace BelteNia.Comm.Serialize
                 }
                 if (valueDic != null)
                 {
-                    IJsonFieldsWriter jjw = value as IJsonFieldsWriter;
-                    if (jjw != null) jjw.BeforeWriteFields(this);
+                    IJsonFieldsWriter fieldsWriter = value as IJsonFieldsWriter;
+                    if (fieldsWriter != null) fieldsWriter.BeforeWriteFields(this);
                     foreach (KeyValuePair<string, object> pair in valueDic)
                     {
-                        if (c > 0)
+                        if (memberCount > 0)
                         {
                             writer.Write(',');
                         }
@@ -864,16 +864,16 @@ namespace BelteNia.Comm.Serialize
                         WriteAttrName(writer, pair.Key);
                         writer.Write(':');
                         WriteValue(writer, pair.Value, additions);
-                        c++;
+                        memberCount++;
                     }
-                    if (jjw != null) jjw.AfterWriteFields(this);
+                    if (fieldsWriter != null) fieldsWriter.AfterWriteFields(this);
                 }
             }
             finally
             {
                 UseIndent(false);
                 // Objects with zero or one member close on the same line as their last member.
-                if (c > 1) WriteIndent(writer);
+                if (memberCount > 1) WriteIndent(writer);
                 writer.Write('}');
                 valueDic = oldValues;
             }
@@ -883,10 +883,10 @@ namespace BelteNia.Comm.Serialize
         {
             // With IgnoreQuoteName set, member names are written bare. The name text is written as
             // given.
-            bool useQuotato = (serializeFlag & JsonSerializeFlag.IgnoreQuoteName) == 0;
-            if (useQuotato) writer.Write('"');
+            bool useQuotes = (serializeFlag & JsonSerializeFlag.IgnoreQuoteName) == 0;
+            if (useQuotes) writer.Write('"');
             writer.Write(attrName);
-            if (useQuotato) writer.Write('"');
+            if (useQuotes) writer.Write('"');
         }
 
         private object SaveArrayValues(object[] newValues)
@@ -941,9 +941,9 @@ namespace BelteNia.Comm.Serialize
                     switch (ch)
                     {
                         case CT_CH_SPACE:
-                        case CT_CH_SPACE1:
-                        case CT_CH_SPACE2:
-                        case CT_CH_SPACE3:
+                        case CT_CH_CR:
+                        case CT_CH_LF:
+                        case CT_CH_TAB:
                             break;
                         case ',':
                             if (valueFirst)
@@ -1012,14 +1012,14 @@ namespace BelteNia.Comm.Serialize
                 switch (ch)
                 {
                     case CT_CH_SPACE:
-                    case CT_CH_SPACE1:
-                    case CT_CH_SPACE2:
-                    case CT_CH_SPACE3:
+                    case CT_CH_CR:
+                    case CT_CH_LF:
+                    case CT_CH_TAB:
                         break;
                     default:
                         if (ch == '/')
                         {
-                            CheckSkinComment(helper, ch);
+                            CheckSkipComment(helper, ch);
                         }
                         else
                         {
@@ -1043,33 +1043,33 @@ namespace BelteNia.Comm.Serialize
             StringBuilder builder = null;
             // 0 means no quote has been seen yet, 1 means inside single quotes, 2 means inside
             // double quotes. The other quote kind inside a string is kept as a literal character.
-            int escaped = 0;
+            int quoteKind = 0;
             char ch;
             while (helper.NextChar(out ch))
             {
                 switch (ch)
                 {
                     case '"':
-                        if (escaped == 1)
+                        if (quoteKind == 1)
                         {
                             goto delegateChar;
                         }
-                        if (escaped == 2)
+                        if (quoteKind == 2)
                         {
                             goto exit1;
                         }
-                        escaped = 2;
+                        quoteKind = 2;
                         break;
                     case '\'':
-                        if (escaped == 1)
+                        if (quoteKind == 1)
                         {
                             goto exit1;
                         }
-                        if (escaped == 2)
+                        if (quoteKind == 2)
                         {
                             goto delegateChar;
                         }
-                        escaped = 1;
+                        quoteKind = 1;
                         break;
                     default:
                         if (ch == '\\')
@@ -1343,7 +1343,7 @@ namespace BelteNia.Comm.Serialize
             }
             else if (value <= 99999999999999)
             {
-                int secode = (int)(value % 100);
+                int second = (int)(value % 100);
                 value /= 100;
                 int minute = (int)(value % 100);
                 value /= 100;
@@ -1354,7 +1354,7 @@ namespace BelteNia.Comm.Serialize
                 int month = (int)(value % 100);
                 value /= 100;
                 int year = (int)(value % 10000);
-                return new DateTime(year, month, day, hour, minute, secode);
+                return new DateTime(year, month, day, hour, minute, second);
             }
             throw new JsonSerializeException(false, "错误的时间值：{0}", value);
         }
@@ -1603,9 +1603,9 @@ namespace BelteNia.Comm.Serialize
                 switch (ch)
                 {
                     case CT_CH_SPACE:
-                    case CT_CH_SPACE1:
-                    case CT_CH_SPACE2:
-                    case CT_CH_SPACE3:
+                    case CT_CH_CR:
+                    case CT_CH_LF:
+                    case CT_CH_TAB:
                         if (exists) goto exit1;
                         helper.AcceptOffset();
                         break;
@@ -1767,7 +1767,7 @@ namespace BelteNia.Comm.Serialize
                             return str;
                         }
                     case '/':
-                        CheckSkinComment(helper, ch);
+                        CheckSkipComment(helper, ch);
                         break;
                     default:
                         if ((ch >= 'a' && ch <= 'z') || (ch >= 'A' && ch <= 'Z'))
@@ -1785,8 +1785,8 @@ namespace BelteNia.Comm.Serialize
         /// </summary>
         private object ReadEnum(DeserializeHelper helper, IDefinedTypeList additions)
         {
-            string type = ReadAttrName(helper, true);
-            Type enumType = GetTypeFromString(null, type, additions);
+            string typeName = ReadAttrName(helper, true);
+            Type enumType = GetTypeFromString(null, typeName, additions);
             if (!enumType.IsEnum)
             {
                 throw new JsonSerializeException(false, "类型“{0}”不是枚举。", enumType.ToString());
@@ -1799,7 +1799,7 @@ namespace BelteNia.Comm.Serialize
             return Enum.Parse(enumType, value, true);
         }
 
-        private void CheckSkinComment(DeserializeHelper helper, char ch)
+        private void CheckSkipComment(DeserializeHelper helper, char ch)
         {
             if (ch == '/')
             {
@@ -1818,7 +1818,7 @@ namespace BelteNia.Comm.Serialize
                 if (commentType > 0)
                 {
                     helper.AcceptOffset();
-                    SkinComment(helper, commentType == 2);
+                    SkipComment(helper, commentType == 2);
                 }
                 else
                 {
@@ -1827,10 +1827,10 @@ namespace BelteNia.Comm.Serialize
             }
         }
 
-        private void SkinComment(DeserializeHelper helper, bool enter)
+        private void SkipComment(DeserializeHelper helper, bool isLineComment)
         {
             char ch;
-            if (enter)
+            if (isLineComment)
             {
                 while (helper.NextChar(out ch) && ch != '\n')
                 {
@@ -2001,12 +2001,12 @@ namespace BelteNia.Comm.Serialize
         /// </summary>
         private static StringDictionary<JsonFieldAttribute> GetJsonProperties(Type type)
         {
-            bool defaultAttr = true;
+            bool mapAllProperties = true;
             JsonSerializableAttribute[] attr = type.GetCustomAttributes(typeof(JsonSerializableAttribute), true) as JsonSerializableAttribute[];
             JsonSerializableAttribute typeAttr = (attr != null && attr.Length > 0 ? attr[0] : null);
             if (typeAttr != null)
             {
-                defaultAttr = attr[0].AllProperties;
+                mapAllProperties = attr[0].AllProperties;
             }
             PropertyInfo[] pis = type.GetProperties(propFlags);
             int l = pis.Length;
@@ -2029,7 +2029,7 @@ namespace BelteNia.Comm.Serialize
                                 jf.Name = GetName(typeAttr != null && typeAttr.FirstSmallLetter, pi.Name);
                             }
                         }
-                        else if (defaultAttr)
+                        else if (mapAllProperties)
                         {
                             jf = new JsonFieldAttribute(GetName(typeAttr != null && typeAttr.FirstSmallLetter, pi.Name));
                         }
@@ -2052,9 +2052,9 @@ namespace BelteNia.Comm.Serialize
         /// <summary>
         /// Lowers only an ASCII first capital. For example, "Name" gives "name".
         /// </summary>
-        private static string GetName(bool isSmallLeterFirst, string name)
+        private static string GetName(bool isSmallLetterFirst, string name)
         {
-            if (isSmallLeterFirst && name != null && name.Length > 0)
+            if (isSmallLetterFirst && name != null && name.Length > 0)
             {
                 char ch = name[0];
                 if (ch >= 'A' && ch <= 'Z')

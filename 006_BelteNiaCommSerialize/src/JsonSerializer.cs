@@ -152,9 +152,9 @@ namespace BelteNia.Comm.Serialize
         {
             Type defaultType;
             IJsonObjectCreator creator;
-            IDefinedTypeList defaultTypes;
-            JsonSerializeInfo info = CreateSerializeInfo(options, out defaultType, out creator, out defaultTypes);
-            return info.Deserialize(srcStream, defaultType, creator, defaultTypes);
+            IDefinedTypeList additionTypes;
+            JsonSerializeInfo info = CreateSerializeInfo(options, out defaultType, out creator, out additionTypes);
+            return info.Deserialize(srcStream, defaultType, creator, additionTypes);
         }
 
         /// <summary>
@@ -249,10 +249,10 @@ namespace BelteNia.Comm.Serialize
         public static object Deserialize(string src, JsonSerializeOptions options)
         {
             Type defaultType;
-            IDefinedTypeList defaultTypes;
+            IDefinedTypeList additionTypes;
             IJsonObjectCreator creator;
-            JsonSerializeInfo info = CreateSerializeInfo(options, out defaultType, out creator, out defaultTypes);
-            return info.Deserialize(src, defaultType, creator, defaultTypes);
+            JsonSerializeInfo info = CreateSerializeInfo(options, out defaultType, out creator, out additionTypes);
+            return info.Deserialize(src, defaultType, creator, additionTypes);
         }
 
         /// <summary>
