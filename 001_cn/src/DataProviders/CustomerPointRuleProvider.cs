@@ -70,9 +70,8 @@ namespace DataProviders
             List<CustomerPointExchangeProduct> customerPointExchangeProductList = new List<CustomerPointExchangeProduct>();
             try
             {
-                StringBuilder sb = new StringBuilder();
-                sb.Append("select * from CustomerPointExchangeProduct");
-                using (DBThreadDataReader dataReader = DBHelper.GetReader(sb.ToString()))
+                string sql = "select * from CustomerPointExchangeProduct";
+                using (DBThreadDataReader dataReader = DBHelper.GetReader(sql))
                 {
 
                     while (dataReader.Read())

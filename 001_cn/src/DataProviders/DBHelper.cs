@@ -35,10 +35,9 @@ namespace DataProviders
 		{
 			using (DBThreadConnection threadConnection = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000))
 			{
-				DataTable dt = threadConnection.GetDataTable(safeSql, values);
                 // Returns the first row mapped by creator, or the default when the table has no
                 // rows.
-                return dt.FirstOrDefault<TEntity>(creator, true);
+                return threadConnection.GetDataTable(safeSql, values).FirstOrDefault<TEntity>(creator, true);
 			}
 		}
 
@@ -46,9 +45,8 @@ namespace DataProviders
 		{
 			using (DBThreadConnection threadConnection = DBThreadConnection.GetThreadConnection(Databases.AllData, 5000))
 			{
-				DataTable dt = threadConnection.GetDataTable(safeSql, values);
 				// Maps every row through creator; an empty table yields an empty list.
-				return dt.ToObjects<TEntity>(creator, true);
+				return threadConnection.GetDataTable(safeSql, values).ToObjects<TEntity>(creator, true);
 			}
 		}
 	}

@@ -220,9 +220,8 @@ namespace DataProviders
 			string json = serializeToJson(data);
 			if (json != null && json.Length > 0)
 			{
-				string msg = "peltalin-promotion log message: ";
 				// Debug output is written at error level.
-				LoggerFactory.GetLogger().ErrorAsync(msg + json);
+				LoggerFactory.GetLogger().ErrorAsync("peltalin-promotion log message: " + json);
 			
 			}
 		}

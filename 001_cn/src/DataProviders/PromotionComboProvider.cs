@@ -125,8 +125,7 @@ namespace DataProviders
             // packageOrder, so they sort first.
             sqlSafe += ") order by pop.packageOrder asc";
 
-            var param = new List<SQLiteParameter>();
-            var packagesByGroupUid = LoadPromotionCombo(sqlSafe, param, userId);
+            var packagesByGroupUid = LoadPromotionCombo(sqlSafe, new List<SQLiteParameter>(), userId);
             if(packagesByGroupUid.Count <= 0)
             {
                 return;
