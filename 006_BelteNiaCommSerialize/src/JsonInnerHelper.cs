@@ -84,7 +84,7 @@ namespace BelteNia.Comm.Serialize
                             value = (short)0;
                             break;
                         case TypeCode.Int32:
-                            value = (int)0;
+                            value = 0;
                             break;
                         case TypeCode.Int64:
                             value = (long)0;
@@ -118,7 +118,7 @@ namespace BelteNia.Comm.Serialize
                                 int intValue;
                                 // A one-character digit string maps to a boolean, so "0" gives
                                 // false and "5" true; "10" goes to ToBoolean and throws.
-                                if (strValue != null && strValue.Length == 1 && Int32.TryParse((string)value, out intValue))
+                                if (strValue != null && strValue.Length == 1 && Int32.TryParse(strValue, out intValue))
                                 {
                                     value = (intValue != 0);
                                 }

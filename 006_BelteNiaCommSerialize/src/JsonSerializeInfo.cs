@@ -1120,8 +1120,7 @@ namespace BelteNia.Comm.Serialize
         private object ReadNumber(DeserializeHelper helper, Type type)
         {
             decimal value = 0;
-            int dotCount;
-            dotCount = 0;
+            int dotCount = 0;
             bool negative = false;
             char ch;
             bool success = false;
@@ -1268,8 +1267,7 @@ namespace BelteNia.Comm.Serialize
                 return negative ? -value : value;
             }
             object convertValue;
-            TypeCode code = Type.GetTypeCode(type);
-            switch (code)
+            switch (Type.GetTypeCode(type))
             {
                 case TypeCode.Byte:
                     convertValue = (byte)value;
@@ -2023,7 +2021,6 @@ namespace BelteNia.Comm.Serialize
                         JsonFieldAttribute jf = jfa != null && jfa.Length > 0 ? jfa[0] : null;
                         if (jfa != null && jfa.Length > 0)
                         {
-                            jf = jfa[0];
                             if (string.IsNullOrEmpty(jf.Name))
                             {
                                 jf.Name = GetName(typeAttr != null && typeAttr.FirstSmallLetter, pi.Name);
@@ -2075,14 +2072,14 @@ namespace BelteNia.Comm.Serialize
             bool inReadLock = false;
             try
             {
-                typeLock.AcquireReaderLock(-1);
+                typeLock.AcquireReaderLock(Timeout.Infinite);
                 inReadLock = true;
                 if (!typeDic.TryGetValue(type, out dic))
                 {
                     typeLock.ReleaseReaderLock();
                     inReadLock = false;
                     StringDictionary<JsonFieldAttribute> props = GetJsonProperties(type);
-                    typeLock.AcquireWriterLock(-1);
+                    typeLock.AcquireWriterLock(Timeout.Infinite);
                     try
                     {
                         if (!typeDic.TryGetValue(type, out dic))
