@@ -92,8 +92,7 @@ namespace cn.dalrerio.peltalin.checkout.domain
         /// </summary>
         public override int couponToTimes()
         {
-            int? a = couponUsageNum;
-            return a.HasValue ? a.GetValueOrDefault() : int.MaxValue;
+            return couponUsageNum ?? int.MaxValue;
         }
     }
 }

@@ -305,9 +305,7 @@ namespace cn.dalrerio.peltalin.checkout.domain
         /// </summary>
         public bool isOpenIncome()
         {
-            int? a = countAmountInUse;
-            int b = 1;
-            return a.GetValueOrDefault() == (b) && a.HasValue;
+            return countAmountInUse == 1;
         }
     }
 }

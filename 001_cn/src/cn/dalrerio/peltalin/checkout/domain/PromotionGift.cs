@@ -297,8 +297,7 @@ namespace cn.dalrerio.peltalin.checkout.domain
         /// </summary>
         public override int couponToTimes()
         {
-            int? a = limitTimes;
-            return a.HasValue ? a.GetValueOrDefault() : int.MaxValue;
+            return limitTimes ?? int.MaxValue;
         }
     }
 }

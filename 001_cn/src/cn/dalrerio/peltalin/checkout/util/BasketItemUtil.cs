@@ -171,7 +171,7 @@ namespace cn.dalrerio.peltalin.checkout.util {
             // Batch differs when the values differ or only one of them is null. Lines with
             // different batches merge only if the first line allows merge and split. In SPLIT mode
             // nothing merges.
-            if (batchUid1.GetValueOrDefault() != batchUid2.GetValueOrDefault() || !batchUid1.HasValue != !batchUid2.HasValue) {
+            if (batchUid1 != batchUid2) {
                 if (basketItem1.DisableMergeAndSplit == 1) {
                     return false;
                 }

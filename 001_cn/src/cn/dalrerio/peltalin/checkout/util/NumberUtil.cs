@@ -105,9 +105,7 @@ namespace cn.dalrerio.peltalin.checkout.util
             // ceiling(123.1)/100 = 1.24. A null num is treated as 0.
             decimal i = decimal.Parse(Math.Pow(10, digit).ToString());
             num = Math.Ceiling(i * num.GetValueOrDefault());
-            decimal? d = num;
-            decimal decimal2 = i;
-            return d == null ? null : new decimal?(d.GetValueOrDefault() / decimal2);
+            return num / i;
         }
 
         /// <summary>

@@ -73,10 +73,9 @@ namespace cn.dalrerio.peltalin.checkout.util
 
         public static string getMd5Str32(string str)
         {
-            string cl = str;
             MD5 md5 = MD5.Create();//实例化一个md5对像
             // 加密后是一个字节类型的数组，这里要注意编码UTF8/Unicode等的选择　
-            byte[] s = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(cl));
+            byte[] s = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(str));
             // Each byte is formatted with "X2", padded to two hex digits, so the result is always
             // 32 characters.
             string pwd = string.Join("", Array.ConvertAll(s, x => x.ToString("X2")));

@@ -496,7 +496,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
                 // The goods part is built first because the surcharge part is computed as the
                 // original minus the goods part.
                 DiscountComposite sellDc = addSellDiscountComposite(discountComposite, totalMoney);
-                DiscountComposite adu = addAdditionalDiscountComposite(discountComposite, sellDc);
+                addAdditionalDiscountComposite(discountComposite, sellDc);
             }
             else
             {
@@ -565,9 +565,6 @@ namespace cn.dalrerio.peltalin.checkout.vo
         /// </summary>
         private DiscountComposite addSellDiscountComposite(DiscountComposite dc, decimal? totalMoney)
         {
-            // Default rate of 1, used when the basket total is zero, so the goods part takes the
-            // whole amount.
-            int goodsNum = 1;
             if (dc.DiscountMode != DiscountMode.Enjoy_Promotion)
             {
                 return null;
@@ -578,7 +575,9 @@ namespace cn.dalrerio.peltalin.checkout.vo
             // the discount was computed on.
             ndc.CredentialMoney = getSellMoneyAfterDiscount();
             ndc.CredentialPrice = getSellPriceAfterDiscount();
-            decimal? rate = new decimal(goodsNum);
+            // Default rate of 1, used when the basket total is zero, so the goods part takes the
+            // whole amount.
+            decimal? rate = decimal.One;
             if (totalMoney.GetValueOrDefault().CompareTo(decimal.Zero) != 0)
             {
                 // Goods share of the line total. Example: goods money 80 plus enjoying surcharges
@@ -1150,8 +1149,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
             decimal? taxPrice;
             if (sellPriceContainsTaxFee)
             {
-                decimal? price = getTotalPrice(discountMode);
-                decimal? totalPriceWithTax = price;
+                decimal? totalPriceWithTax = getTotalPrice(discountMode);
                 decimal? rate = (taxFeeRate / new decimal(100)) + decimal.One;
                 decimal? priceWithoutTax = totalPriceWithTax / rate;
                 taxPrice = totalPriceWithTax - priceWithoutTax;
@@ -1175,8 +1173,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
             decimal? taxPrice;
             if (sellPriceContainsTaxFee)
             {
-                decimal? price = getTotalOriginalPrice(discountMode);
-                decimal? totalPriceWithTax = price;
+                decimal? totalPriceWithTax = getTotalOriginalPrice(discountMode);
                 decimal? rate = (taxFeeRate / new decimal(100)) + decimal.One;
                 decimal? priceWithoutTax = totalPriceWithTax / rate;
                 taxPrice = totalPriceWithTax - priceWithoutTax;
@@ -1318,8 +1315,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
             decimal? taxPrice;
             if (sellPriceContainsTaxFee)
             {
-                decimal? price = getTotalAdditionalPrice(discountMode, additionalPriceKey);
-                decimal? totalPriceWithTax = price;
+                decimal? totalPriceWithTax = getTotalAdditionalPrice(discountMode, additionalPriceKey);
                 decimal? rate = (taxFeeRate / new decimal(100)) + decimal.One;
                 decimal? priceWithoutTax = totalPriceWithTax / rate;
                 taxPrice = totalPriceWithTax - priceWithoutTax;
@@ -1577,8 +1573,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
         /// </summary>
         public object Clone()
         {
-            BasketItem thisserializeObject = (BasketItem)MemberwiseClone();
-            return thisserializeObject;
+            return MemberwiseClone();
         }
 
         /// <summary>

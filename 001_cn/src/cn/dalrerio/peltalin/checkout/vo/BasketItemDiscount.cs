@@ -256,8 +256,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
                 List<DiscountComposite> discountComposites = new List<DiscountComposite>();
                 foreach (BasketItem basketItem in basketItems)
                 {
-                    IList<DiscountComposite> _discountComposites = basketItem.groupDiscountComposites();
-                    discountComposites.AddRange(_discountComposites);
+                    discountComposites.AddRange(basketItem.groupDiscountComposites());
                 }
 
                 return discountComposites;
@@ -311,14 +310,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 
                 Nullable<decimal> totalSellMoneyAfterDiscount = BasketItemUtil.totalSellMoneyAfterDiscount(basketItems);
 
-                if (totalSellMoneyAfterDiscount.HasValue && totalSellMoney.HasValue)
-                {
-                    return new Nullable<decimal>((totalSellMoneyAfterDiscount.GetValueOrDefault() / (totalSellMoney.GetValueOrDefault()) * 100));
-                }
-                else
-                {
-                    return null;
-                }
+                return totalSellMoneyAfterDiscount / totalSellMoney * 100;
             }
         }
 
@@ -377,12 +369,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
                 {
                     Nullable<decimal> totalAdditionalPriceWithTax = basketItem.getTotalAdditionalPriceWithTax(null, null);
                     Nullable<decimal> totalAdditionalTaxPrice = basketItem.getTotalAdditionalTaxPrice(null, null);
-                    if (totalAdditionalPriceWithTax.HasValue && totalAdditionalTaxPrice.HasValue)
-                    {
-                        return new Nullable<decimal>(totalAdditionalPriceWithTax.GetValueOrDefault() - totalAdditionalTaxPrice.GetValueOrDefault());
-                    }
-
-                    return null;
+                    return totalAdditionalPriceWithTax - totalAdditionalTaxPrice;
                 }
             }
 

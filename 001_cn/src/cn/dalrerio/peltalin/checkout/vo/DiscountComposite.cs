@@ -631,8 +631,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 
             // This is a shallow copy: the clone shares the same group and basket item objects. It
             // is not added to either list unless bind() is called.
-            DiscountComposite newComposite = (DiscountComposite)this.MemberwiseClone();
-            return newComposite;
+            return this.MemberwiseClone();
         }
 
         /**

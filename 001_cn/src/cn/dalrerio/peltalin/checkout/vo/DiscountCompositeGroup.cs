@@ -113,7 +113,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
             foreach (ExpectedMatchedRuleItem item in expectedRuleItems)
             {
                 //规则必须是用一个对象
-                if ((object)item.ExpectedRuleItem == (object)tgExpectedRuleItem.ExpectedRuleItem)
+                if (item.ExpectedRuleItem == tgExpectedRuleItem.ExpectedRuleItem)
                 {
                     // The stored entry is changed in place, so the caller's object is counted in
                     // but never kept.
@@ -201,7 +201,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
         /// </summary>
         public object Clone()
         {
-            return (DiscountCompositeGroup)MemberwiseClone();
+            return MemberwiseClone();
         }
     }
 }

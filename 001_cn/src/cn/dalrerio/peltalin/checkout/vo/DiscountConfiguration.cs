@@ -181,7 +181,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 
             // This is a ceiling division. Example: 5 uses with couponToTimes 2 gives 3 coupons.
             // couponToTimes must not be 0.
-            int usedPromotionRuleCount = usedCount / (int)configuration.couponToTimes();
+            int usedPromotionRuleCount = usedCount / configuration.couponToTimes();
             if (usedCount % configuration.couponToTimes() != 0)
             {
                 usedPromotionRuleCount++;

@@ -54,7 +54,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 		/// </summary>
 		public virtual bool isSame(GroupPage groupPage)
 		{
-            if (!((groupPromotionRuleUid == null ? 0 : groupPromotionRuleUid) == (groupPage.GroupPromotionRuleUid == null ? 0 : groupPage.GroupPromotionRuleUid)))
+            if (groupPromotionRuleUid.GetValueOrDefault() != groupPage.GroupPromotionRuleUid.GetValueOrDefault())
             {
                 return false;
             }

@@ -125,14 +125,12 @@ namespace PosCheckout.cn.dalrerio.peltalin.checkout.discount.rule
 				if (!(totalMoney.GetValueOrDefault().CompareTo(default(decimal)) == 0))
 				{
 					decimal? quantity = basketItem.Quantity;
-					decimal? num2 = num;
-					decimal? num3 = totalMoney;
 					// When the remaining amount cannot cover the whole line, the quantity is cut
 					// down. The division is rounded up to the quantity's own decimal digits, so
 					// the cut line can cost more than what is left. For example, 25 left with
 					// price 10 and quantity 3 gives 2.5, which rounds up to 3 at 0 digits. The
 					// remainder then becomes -5 and the loop stops.
-					if (num2.GetValueOrDefault() < num3.GetValueOrDefault() && num2 != null & num3 != null)
+					if (num < totalMoney)
 					{
 						decimal? totalPrice = basketItem.getTotalPrice(new DiscountMode?(DiscountMode.Enjoy_Promotion));
 						int decimalDigit = NumberUtil.getDecimalDigit(basketItem.Quantity);
