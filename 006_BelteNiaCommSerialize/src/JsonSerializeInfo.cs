@@ -727,8 +727,7 @@ namespace BelteNia.Comm.Serialize
                 for (int i = 0; i < l; i++)
                 {
                     char ch = value[i];
-                    // Existing comment lists the escape kinds: 0 none, 1 backslash before the
-                    // char, 2 \r, 3 \n, 4 \t.
+                    // Escape kinds: 0 none, 1 backslash before the char, 2 \r, 3 \n, 4 \t.
                     int escapeType = 0;// 0无转义 1\ 2\r 3\n 4\t
                     switch (ch)
                     {

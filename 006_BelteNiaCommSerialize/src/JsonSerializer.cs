@@ -135,7 +135,7 @@ namespace BelteNia.Comm.Serialize
         /// </summary>
         /// <param name="srcStream">要解析的Json数据所在的流。</param>
         /// <returns>转换后的对象。</returns>
-        /// <exception cref="JsonException">Json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">Json解析错误。</exception>
         public static object Deserialize(Stream srcStream)
         {
             return Deserialize(srcStream, null);
@@ -147,7 +147,7 @@ namespace BelteNia.Comm.Serialize
         /// <param name="srcStream">要解析的Json数据所在的流。</param>
         /// <param name="options">反序列化选项。</param>
         /// <returns>反序列化后的对象。</returns>
-        /// <exception cref="JsonException">json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">json解析错误。</exception>
         public static object Deserialize(Stream srcStream, JsonSerializeOptions options)
         {
             Type defaultType;
@@ -162,7 +162,7 @@ namespace BelteNia.Comm.Serialize
         /// </summary>
         /// <param name="srcStream">要解析的Json数据所在的流。</param>
         /// <returns>转换后的对象的类型。</returns>
-        /// <exception cref="JsonException">Json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">Json解析错误。</exception>
         public static T Deserialize<T>(Stream srcStream)
         {
             return Deserialize<T>(srcStream, null);
@@ -174,7 +174,7 @@ namespace BelteNia.Comm.Serialize
         /// <param name="srcStream">要解析的Json数据所在的流。</param>
         /// <param name="options">反序列化选项。</param>
         /// <returns>反序列化后的对象。</returns>
-        /// <exception cref="JsonException">json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">json解析错误。</exception>
         public static T Deserialize<T>(Stream srcStream, JsonSerializeOptions options)
         {
             if (options == null)
@@ -200,7 +200,7 @@ namespace BelteNia.Comm.Serialize
         /// <exception cref="System.IO.DirectoryNotFoundException">目录不存在。</exception>
         /// <exception cref="System.IO.IOException">发生一般性I/O错误。</exception>
         /// <exception cref="System.UnauthorizedAccessException">无权限对该文件进行读操作。</exception>
-        /// <exception cref="JsonException">Json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">Json解析错误。</exception>
         public static object DeserializeFile(string path)
         {
             return DeserializeFile(path, null);
@@ -216,7 +216,7 @@ namespace BelteNia.Comm.Serialize
         /// <exception cref="System.IO.DirectoryNotFoundException">目录不存在。</exception>
         /// <exception cref="System.IO.IOException">发生一般性I/O错误。</exception>
         /// <exception cref="System.UnauthorizedAccessException">无权限对该文件进行读操作。</exception>
-        /// <exception cref="JsonException">Json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">Json解析错误。</exception>
         public static object DeserializeFile(string path, JsonSerializeOptions options)
         {
             // FileShare.ReadWrite allows reading a file that another process is still writing.
@@ -233,7 +233,7 @@ namespace BelteNia.Comm.Serialize
         /// </summary>
         /// <param name="src">要解析的Json字符串。</param>
         /// <returns>转换后的对象的类型。</returns>
-        /// <exception cref="JsonException">Json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">Json解析错误。</exception>
         public static object Deserialize(string src)
         {
             return Deserialize(src, null);
@@ -245,7 +245,7 @@ namespace BelteNia.Comm.Serialize
         /// <param name="src">要解析的Json字符串。</param>
         /// <param name="options">反序列化选项。</param>
         /// <returns>反序列化后的对象。</returns>
-        /// <exception cref="JsonException">Json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">Json解析错误。</exception>
         public static object Deserialize(string src, JsonSerializeOptions options)
         {
             Type defaultType;
@@ -260,7 +260,7 @@ namespace BelteNia.Comm.Serialize
         /// </summary>
         /// <param name="src">要解析的Json字符串。</param>
         /// <returns>转换后的对象的类型。</returns>
-        /// <exception cref="JsonException">Json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">Json解析错误。</exception>
         public static T Deserialize<T>(string src, JsonSerializeOptions options)
         {
             if (options == null)
@@ -275,7 +275,7 @@ namespace BelteNia.Comm.Serialize
         /// </summary>
         /// <param name="src">要解析的Json字符串。</param>
         /// <returns>转换后的对象的类型。</returns>
-        /// <exception cref="JsonException">Json解析错误。</exception>
+        /// <exception cref="JsonSerializeException">Json解析错误。</exception>
         public static T Deserialize<T>(string src)
         {
             return Deserialize<T>(src, null);
