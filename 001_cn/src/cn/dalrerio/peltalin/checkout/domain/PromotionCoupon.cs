@@ -1,4 +1,5 @@
 using System;
+using cn.dalrerio.peltalin.checkout.vo;
 
 namespace cn.dalrerio.peltalin.checkout.domain
 {
@@ -283,7 +284,7 @@ namespace cn.dalrerio.peltalin.checkout.domain
             // It fails when RequiredAmount is strictly greater than totalAmount; a null
             // RequiredAmount counts as 0, so any non-negative total passes. For example, RequiredAmount
             // 100 with a total of 80 fails, and a total of 100 passes.
-            if ((totalAmount != null) && (this.PrintingRequireAmount != 0) && (this.RequiredAmount.GetValueOrDefault().CompareTo(totalAmount) > 0))
+            if ((totalAmount != null) && (this.PrintingRequireAmount != (int)YesOrNoEnum.NO) && (this.RequiredAmount.GetValueOrDefault().CompareTo(totalAmount) > 0))
             {
                 return false;
             }

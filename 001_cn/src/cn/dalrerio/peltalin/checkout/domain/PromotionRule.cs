@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using cn.dalrerio.peltalin.checkout.vo;
 namespace cn.dalrerio.peltalin.checkout.domain
 {
 	/// <summary>
@@ -247,12 +248,12 @@ namespace cn.dalrerio.peltalin.checkout.domain
         /// </summary>
         public bool isInitByCoupon()
         {
-            return 1 == useType;
+            return (int)PromotionUseType.COMMON_COUPON_USE == useType;
         }
 
         public bool isInitByPromotion()
         {
-            return this.useType == 0;
+            return this.useType == (int)PromotionUseType.PROMOTION_USE;
         }
 
         public bool isPrivilegeCard()

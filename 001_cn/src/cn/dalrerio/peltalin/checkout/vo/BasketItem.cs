@@ -705,7 +705,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
             int mType = discountModel.MatchType;
             // MatchType is switched to 2 only for the matching done here and is put back at the
             // end, so the caller's model returns with its own value.
-            discountModel.MatchType = 2;
+            discountModel.MatchType = DiscountModel.MODEL_IS_MATCH;
             if (hasDiscountModel(discountModel))
             {
                 bool pushStop = false;

@@ -133,7 +133,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 
             // If either side is type 0 or 2, the rule uids must also be equal. The default
             // configuration may have no rule, so this can throw.
-            if (this.matchType == 0 || model.matchType == 0 || this.matchType == 2 || model.matchType == 2)
+            if (this.matchType == 0 || model.matchType == 0 || this.matchType == MODEL_IS_MATCH || model.matchType == MODEL_IS_MATCH)
             {
                 if (this.PromotionRuleConfiguration.PromotionRule.Uid != model.PromotionRuleConfiguration.PromotionRule.Uid)
                 {
