@@ -29,10 +29,10 @@ namespace cn.dalrerio.peltalin.checkout.discount
 			sortPrices = new List<decimal>();
 			foreach (BasketItem basketItem in context.Basket.BasketItems)
 			{
-				decimal item = getBasketItemPrice(basketItem);
-				if (!sortPrices.Contains(item))
+				decimal price = getBasketItemPrice(basketItem);
+				if (!sortPrices.Contains(price))
 				{
-					sortPrices.Add(item);
+					sortPrices.Add(price);
 				}
 			}
 			sortPrices.Sort();
@@ -58,14 +58,14 @@ namespace cn.dalrerio.peltalin.checkout.discount
 			Dictionary<decimal, List<BasketItem>> basketItemDict = new Dictionary<decimal, List<BasketItem>>();
 			foreach (BasketItem basketItem in basketItems)
 			{
-				decimal item = getBasketItemPrice(basketItem);
-				List<BasketItem> value;
-				if (!basketItemDict.TryGetValue(item, out value))
+				decimal price = getBasketItemPrice(basketItem);
+				List<BasketItem> itemsAtPrice;
+				if (!basketItemDict.TryGetValue(price, out itemsAtPrice))
 				{
-					value = new List<BasketItem>();
-					basketItemDict[item] = value;
+					itemsAtPrice = new List<BasketItem>();
+					basketItemDict[price] = itemsAtPrice;
 				}
-				value.Add(basketItem);
+				itemsAtPrice.Add(basketItem);
 			}
 			List<decimal> sortPrices = getSortPrices();
 			basketItems.Clear();
@@ -87,12 +87,12 @@ namespace cn.dalrerio.peltalin.checkout.discount
 
 		private void addSortBasketItem(List<BasketItem> sortBasketItems, Dictionary<decimal, List<BasketItem>> basketItemDict, decimal price)
 		{
-			List<BasketItem> value;
-			if (!basketItemDict.TryGetValue(price, out value))
+			List<BasketItem> itemsAtPrice;
+			if (!basketItemDict.TryGetValue(price, out itemsAtPrice))
 			{
 				return;
 			}
-			sortBasketItems.AddRange(value);
+			sortBasketItems.AddRange(itemsAtPrice);
 		}
 	}
 }

@@ -63,13 +63,13 @@ namespace cn.dalrerio.peltalin.checkout.discount
 
             triggerPromotion(context);
 
-            bool invoke = discountResult.PretreatCalculator.invoke(context, promotionCalculator);
+            bool triggered = discountResult.PretreatCalculator.invoke(context, promotionCalculator);
 
             // Removes customer discounts added only for this pass from items that did not have one
             // before.
             this.removeCustomerDiscount(oldSetDiscountBasketItems, hasCustomerBasketItems);
 
-            return invoke;
+            return triggered;
         }
 
 		/// <summary>

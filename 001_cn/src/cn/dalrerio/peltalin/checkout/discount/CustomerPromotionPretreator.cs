@@ -52,24 +52,24 @@ namespace cn.dalrerio.peltalin.checkout.discount
         private bool doNotEnjoyCustomer(DiscountPretreatorContext context, PromotionDSLRule promotionCalculator)
         {
             DiscountResult discountResult = context.DiscountResult;
-            bool invoke = discountResult.PretreatCalculator.invoke(context, promotionCalculator);
-            if (!invoke)
+            bool triggered = discountResult.PretreatCalculator.invoke(context, promotionCalculator);
+            if (!triggered)
             {
-                return invoke;
+                return triggered;
             }
 
             IList<BasketItem> trgBasketItems = getTrgBasketItems(context);
 
             if (trgBasketItems.Count <= 0)
             {
-                return invoke;
+                return triggered;
             }
 
             IList<BasketItem> customerBasketItems = doCustomerDiscount(context, trgBasketItems);
 
             if (customerBasketItems.Count <= 0)
             {
-                return invoke;
+                return triggered;
             }
 
             // Returning false after compareOptimal means the promotion was undone because the
@@ -79,7 +79,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 				return false;
             }
 
-            return invoke;
+            return triggered;
         }
 
         /// <summary>

@@ -31,13 +31,13 @@ namespace cn.dalrerio.peltalin.checkout.discount
                     buildDiscountComposite(discountGroups, basketItem);
                 }
 
-                IList<BasketItemDiscountGroup> basketItemDiscountGroup = new List<BasketItemDiscountGroup>();
-                foreach (DiscountGroup discountComposite in discountGroups.getDatas())
+                IList<BasketItemDiscountGroup> basketItemDiscountGroups = new List<BasketItemDiscountGroup>();
+                foreach (DiscountGroup discountGroup in discountGroups.getDatas())
                 {
-                    BasketItemDiscountGroup itemDiscountGroup = discountComposite.BasketItemDiscountGroup;
-                    basketItemDiscountGroup.Add(itemDiscountGroup);
+                    BasketItemDiscountGroup itemDiscountGroup = discountGroup.BasketItemDiscountGroup;
+                    basketItemDiscountGroups.Add(itemDiscountGroup);
                 }
-                return basketItemDiscountGroup;
+                return basketItemDiscountGroups;
             }
 
         }

@@ -847,13 +847,13 @@ namespace cn.dalrerio.peltalin.checkout.discount
 			foreach (DiscountConfiguration discountConfiguration in discountConfigurations)
 			{
 				Dictionary<ShoppingCard, decimal> discountsMoney = discountConfiguration.getUsedShoppingCardUnpayMoneys();
-				decimal suffix;
+				decimal unpaidMoney;
 				// A card that one configuration did not use adds 0 to the total.
-				if (!discountsMoney.TryGetValue(shoppingCard, out suffix))
+				if (!discountsMoney.TryGetValue(shoppingCard, out unpaidMoney))
 				{
-					suffix = 0;
+					unpaidMoney = 0;
 				}
-				total = total + suffix;
+				total = total + unpaidMoney;
 			}
 			return total;
 		}

@@ -250,17 +250,17 @@ namespace cn.dalrerio.peltalin.checkout.discount
             //循环计算，每计算一次则清理一张代金券
             for (int i = maxLimitPromotionCashCouponCount - 1; i >= 1; i--)
             {
-                int cleanCouponCount = 0;
+                int keptCouponCount = 0;
                 List<CashCoupon> newCashCoupons = new List<CashCoupon>();
                 foreach (CashCoupon newCashCoupon in orgCashCoupons)
                 {
                     if (newCashCoupon.CashCouponRule.Uid == configuration.Configuration.CashCouponRule.Uid)
                     {
-                        if (cleanCouponCount >= i)
+                        if (keptCouponCount >= i)
                         {
                             continue;
                         }
-                        cleanCouponCount++;
+                        keptCouponCount++;
                     }
                     newCashCoupons.Add(newCashCoupon);
                 }
@@ -299,17 +299,17 @@ namespace cn.dalrerio.peltalin.checkout.discount
             //循环计算，每计算一次则清理一张储值卡
             for (int i = maxLimitPromotionCouponCount - 1; i >= 1; i--)
             {
-                int cleanCouponCount = 0;
+                int keptCouponCount = 0;
                 List<Coupon> newCoupons = new List<Coupon>();
                 foreach (Coupon newCoupon in orgCoupons)
                 {
                     if (newCoupon.PromotionCoupon.Uid == configuration.Configuration.PromotionCoupon.Uid)
                     {
-                        if (cleanCouponCount >= i)
+                        if (keptCouponCount >= i)
                         {
                             continue;
                         }
-                        cleanCouponCount++;
+                        keptCouponCount++;
                     }
                     newCoupons.Add(newCoupon);
                 }
@@ -749,14 +749,14 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 }
                 else if (handler is PromotionRuleDiscountHandler) //非会员方式的组合优惠和组合方案
                 {
-                    PromotionRuleDiscountHandler promotionTypeDiscountHandler = (PromotionRuleDiscountHandler)handler;
-                    bool effecy = promotionTypeDiscountHandler.calculate(tmpResult, false);
+                    PromotionRuleDiscountHandler promotionRuleDiscountHandler = (PromotionRuleDiscountHandler)handler;
+                    bool effecy = promotionRuleDiscountHandler.calculate(tmpResult, false);
                     if (!effecy)
                     {
                         continue;
                     }
-                    ExpectedMatchingRuleItem ruleItem = selectGroup.initRuleTypeExpect(context, promotionTypeDiscountHandler.DiscountRule.getDiscountModelType(), promotionTypeDiscountHandler.Promotion.PromotionRule.Uid, null);
-                    ruleItem.RuleName = promotionTypeDiscountHandler.Promotion.PromotionRule.Name;
+                    ExpectedMatchingRuleItem ruleItem = selectGroup.initRuleTypeExpect(context, promotionRuleDiscountHandler.DiscountRule.getDiscountModelType(), promotionRuleDiscountHandler.Promotion.PromotionRule.Uid, null);
+                    ruleItem.RuleName = promotionRuleDiscountHandler.Promotion.PromotionRule.Name;
                     ruleItem.Selected = false;
                     ruleItem.Display = true;
                     selectGroup.ExpectedRuleItems.Add(ruleItem);

@@ -356,12 +356,12 @@ namespace cn.dalrerio.peltalin.checkout.discount
             {
                 useMoney = decimal.Zero;
             }
-            decimal? outPretreatMoney = default(decimal?);
-            if (!basketItemExt.TryGetValue(basketItem, out outPretreatMoney))
+            decimal? extMoney = default(decimal?);
+            if (!basketItemExt.TryGetValue(basketItem, out extMoney))
             {
-                outPretreatMoney = decimal.Zero;
+                extMoney = decimal.Zero;
             }
-            return basketItem.getTotalMoneyWithTax((DiscountMode?)null) - useMoney + outPretreatMoney;
+            return basketItem.getTotalMoneyWithTax((DiscountMode?)null) - useMoney + extMoney;
         }
 
     }

@@ -36,16 +36,16 @@ namespace cn.dalrerio.peltalin.checkout.discount
 			DiscountResult discountResult = context.DiscountResult;
             // The next pretreator in the chain runs first; expectation checks only apply to a
             // promotion it actually triggered.
-            bool invoke = discountResult.PretreatCalculator.invoke(context, promotionCalculator);
-			if (!invoke)
+            bool triggered = discountResult.PretreatCalculator.invoke(context, promotionCalculator);
+			if (!triggered)
 			{
-				return invoke;
+				return triggered;
 			}
 
 			// With nothing to check, the triggered promotion is accepted as-is.
 			if (!isCheckExpectedDiscount(context))
 			{
-				return invoke;
+				return triggered;
 			}
 
 			ExpectDiscountContext resultExpectContext = DiscountExpectation.Instance.getExpectContext(discountContext, discountResult, discountContext.HandlerContext.AdjustableHandlers, expectContext.ExpectedRuleItems);

@@ -27,8 +27,8 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             DiscountModel discountModel = new DiscountModel(getDiscountModelType());
             discountModel.PromotionRuleConfiguration.PromotionRule.Uid = passProduct.PromotionRuleUid.GetValueOrDefault();
             discountModel.PromotionRuleConfiguration.CustomerPassProduct.Uid = passProduct.CustomerPassProductUid;
-            DiscountCompositeGroup pmtCompGroup = new DiscountCompositeGroup(discountModel);
-            return pmtCompGroup;
+            DiscountCompositeGroup discountCompositeGroup = new DiscountCompositeGroup(discountModel);
+            return discountCompositeGroup;
         }
 
         /// <summary>
@@ -153,11 +153,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                     decimal? discount = NumberUtil.getRateAfterRound(passPrice / basketItem.SellPrice * defaultScale);
                     decimal? credentialPrice = basketItem.getSellPriceAfterDiscount();
                     decimal? credentialMoney = basketItem.getSellMoneyAfterDiscount();
-                    decimal? discountPrice = NumberUtil.getPriceAfterRound(credentialPrice * discount / 100);
-                    decimal? discountMoney = NumberUtil.getMoneyAfterRound(discountPrice * basketItem.Quantity);
+                    decimal? payPrice = NumberUtil.getPriceAfterRound(credentialPrice * discount / 100);
+                    decimal? payMoney = NumberUtil.getMoneyAfterRound(payPrice * basketItem.Quantity);
                     discountComposite.Discount = discount;
-                    discountComposite.DiscountPrice = credentialPrice - discountPrice;
-                    discountComposite.DiscountMoney = credentialMoney - discountMoney;
+                    discountComposite.DiscountPrice = credentialPrice - payPrice;
+                    discountComposite.DiscountMoney = credentialMoney - payMoney;
                     discountComposite.CredentialPrice = credentialPrice;
                     discountComposite.CredentialMoney = credentialMoney;
                     
@@ -168,13 +168,13 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                     discountComposite.CalculateType = CalculateType.Price;
                     decimal? credentialPrice = basketItem.getSellPriceAfterDiscount();
                     decimal? credentialMoney = basketItem.getSellMoneyAfterDiscount();
-                    decimal? discountPrice = NumberUtil.getPriceAfterRound(passPrice);
-                    decimal? discountMoney = NumberUtil.getMoneyAfterRound(passPrice*basketItem.Quantity);
+                    decimal? payPrice = NumberUtil.getPriceAfterRound(passPrice);
+                    decimal? payMoney = NumberUtil.getMoneyAfterRound(passPrice*basketItem.Quantity);
                     // For an unpriced item, the pass's per-use price becomes the price to pay, and
                     // the difference from the current price is the discount.
                     discountComposite.Discount = 100;
-                    discountComposite.DiscountPrice = credentialPrice - discountPrice;
-                    discountComposite.DiscountMoney = credentialMoney - discountMoney;
+                    discountComposite.DiscountPrice = credentialPrice - payPrice;
+                    discountComposite.DiscountMoney = credentialMoney - payMoney;
                     discountComposite.CredentialPrice = credentialPrice;
                     discountComposite.CredentialMoney = credentialMoney;
                     basketItem.addDiscountComposite(discountComposite);
@@ -258,8 +258,8 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             // 33.33 per use and 33.34 for the last.
             if (leftCurrentTimes == 0)
             {   //最后一笔
-                decimal? lastPrice = passPrice * (times - 1);
-                return passMoney - lastPrice;
+                decimal? earlierUsesPrice = passPrice * (times - 1);
+                return passMoney - earlierUsesPrice;
             }
             return passPrice;
         }

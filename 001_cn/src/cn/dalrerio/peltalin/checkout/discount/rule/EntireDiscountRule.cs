@@ -97,14 +97,14 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             }
             // Discounted total, rounded once at whole-order level. Example: total 99.99 at 85
             // gives 84.99 after rounding, so the amount taken off is 15.00.
-            var discountMoney = NumberUtil.getMoneyAfterRound(totalMoney * context.EntireDiscount / 100); // 按整单折扣计算后的金额
-            var moneyWithoutDiscount = totalMoney - discountMoney; // 整单折扣减免的金额
+            var moneyAfterDiscount = NumberUtil.getMoneyAfterRound(totalMoney * context.EntireDiscount / 100); // 按整单折扣计算后的金额
+            var reductionMoney = totalMoney - moneyAfterDiscount; // 整单折扣减免的金额
             var discount = context.EntireDiscount;
 
             var moneyExceptVirtualFix = getMoneyExceptVirtualFix(basketItems, DiscountMode.Enjoy_Promotion);
             // Fixed-price items are left out only when the non-fixed items can absorb the whole
             // reduction. Otherwise they stay in, so the reduction can still be spread.
-            if (moneyWithoutDiscount <= moneyExceptVirtualFix)
+            if (reductionMoney <= moneyExceptVirtualFix)
             {
                 // 剔除线下固定价商品
                 for (var i = (basketItems.Count - 1); i >= 0; i--)
@@ -119,7 +119,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 // After fixed-price items are dropped, the rate is worked out again so the smaller
                 // base still yields the same reduction. Example: reduction 15 over a remaining 60
                 // gives (60-15)/60*100 = 75.
-                discount = NumberUtil.getRateAfterRound((totalMoney - moneyWithoutDiscount) / totalMoney * 100);
+                discount = NumberUtil.getRateAfterRound((totalMoney - reductionMoney) / totalMoney * 100);
             }
 
             // With doCal false the method only reports that the rule applies, and nothing is
@@ -156,10 +156,10 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 discountedMoney = discountedMoney + money;
                 // Once the running sum reaches the total, this is the last item with money,
                 // because the loop skips zero-money items. It takes the exact remainder so that
-                // rounding leftovers never make the parts differ from moneyWithoutDiscount.
+                // rounding leftovers never make the parts differ from reductionMoney.
                 if (discountedMoney.Value.CompareTo(totalMoney) == 0)
                 {
-                    discountComposite.DiscountMoney = moneyWithoutDiscount - discountedDiscountMoney;
+                    discountComposite.DiscountMoney = reductionMoney - discountedDiscountMoney;
                 }
                 else
                 {
@@ -486,9 +486,9 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 // Scales the target from the tax-inclusive base to the pre-tax eligible money.
                 // Example: eligible 100, tax-inclusive 110, target 88 gives a discounted 80, so
                 // the reduction is 20.
-                var disableTotalMoney = (entirePriceForCal * totalMoneyExceptDisableEntireMoney) / totalMoneyForEntire;
-                var discountMoney = NumberUtil.getMoneyAfterRound(disableTotalMoney);
-                return (totalMoneyExceptDisableEntireMoney - discountMoney);
+                var targetEligibleMoney = (entirePriceForCal * totalMoneyExceptDisableEntireMoney) / totalMoneyForEntire;
+                var roundedTargetEligibleMoney = NumberUtil.getMoneyAfterRound(targetEligibleMoney);
+                return (totalMoneyExceptDisableEntireMoney - roundedTargetEligibleMoney);
             }
         }
 

@@ -84,7 +84,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             // rate 10 gives -10.00.
             decimal discountMoney = decimal.MinusOne * totalMoney * additionalItem.Rate.Value / 100;
             discountMoney = NumberUtil.getMoneyAfterRound(discountMoney).Value;
-            decimal vle = decimal.Zero;
+            decimal allocatedDiscountMoney = decimal.Zero;
             decimal basketItemTotalMoney = decimal.Zero;
             foreach (BasketItem basketItem in result.DiscountBasketItems)
             {
@@ -101,13 +101,13 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 // over three items of 33.33, 33.33, 33.34 gives -3.33, -3.33, then -3.34.
                 if (basketItemTotalMoney.CompareTo(totalMoney) == 0)
                 {
-                    itemDiscountMoney = discountMoney - vle;
+                    itemDiscountMoney = discountMoney - allocatedDiscountMoney;
                 }
                 else
                 {
                     itemDiscountMoney = NumberUtil.getMoneyAfterRound(discountMoney * itemTotalMoney / totalMoney).Value;
                 }
-                vle += itemDiscountMoney;
+                allocatedDiscountMoney += itemDiscountMoney;
                 addDiscount(discountComositeGrp, basketItem, itemDiscountMoney);
             }
             return true;
@@ -139,10 +139,10 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             decimal credentialPrice = basketItem.getTotalPrice(discountMode).Value;
             decimal itemQuantity = basketItem.Quantity.Value;
 
-            // Despite the name, this is the amount still payable after the discount, used to
-            // derive the rate kept on the composite.
-            decimal discountMoney = credentialMoney - itemDiscountMoney;//上一次优惠后剩余需要支付的费用
-            decimal discount = NumberUtil.getRateAfterRound(discountMoney / credentialMoney).Value;
+            // The amount still payable after the discount, used to derive the rate kept on the
+            // composite.
+            decimal payableMoney = credentialMoney - itemDiscountMoney;//上一次优惠后剩余需要支付的费用
+            decimal discount = NumberUtil.getRateAfterRound(payableMoney / credentialMoney).Value;
             // Per-unit discount price is the share divided by quantity, so a zero quantity here
             // would throw.
             decimal discountPrice = NumberUtil.getPriceAfterRound(itemDiscountMoney / itemQuantity).Value;

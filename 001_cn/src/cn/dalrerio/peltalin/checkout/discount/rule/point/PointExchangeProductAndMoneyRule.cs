@@ -69,28 +69,28 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
             bool toReturn = false;
 
             foreach (
-                CustomerPointExchangeProductAndMoney cpepam in customerPointExchangeProductAndMonies)
+                CustomerPointExchangeProductAndMoney exchangeRule in customerPointExchangeProductAndMonies)
             {
                 // Begin and end are inclusive, and both dates are expected to be set.
-                if (cpepam.BeginDateTime.Value.CompareTo(context.DiscountDate) > 0)
+                if (exchangeRule.BeginDateTime.Value.CompareTo(context.DiscountDate) > 0)
                 {
                     continue;
                 }
 
-                if (cpepam.EndDateTime.Value.CompareTo(context.DiscountDate) < 0)
+                if (exchangeRule.EndDateTime.Value.CompareTo(context.DiscountDate) < 0)
                 {
                     continue;
                 }
 
                 // An empty or missing category list means the rule is open to every category.
-                if (cpepam.CustomerCategoryUids != null && cpepam.CustomerCategoryUids.Count > 0
-                    && !cpepam.CustomerCategoryUids.Contains(context.Customer.CustomerCategoryUid))
+                if (exchangeRule.CustomerCategoryUids != null && exchangeRule.CustomerCategoryUids.Count > 0
+                    && !exchangeRule.CustomerCategoryUids.Contains(context.Customer.CustomerCategoryUid))
                 {
                     continue;
                 }
 
                 ExpectedMatchedRuleItem expectedMatchedRuleItem = context.ExpectedRule
-                    .matchExpectedMatchGoodsType(true, getDiscountModelType(), cpepam.PointExchangeRuleUid,
+                    .matchExpectedMatchGoodsType(true, getDiscountModelType(), exchangeRule.PointExchangeRuleUid,
                         availableBasketItems, result.getExpectedMatchedRuleItemCount());
                 if (expectedMatchedRuleItem == null)
                 {
@@ -108,27 +108,27 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 
                 DiscountCompositeGroup discountCompositeGroup = initDiscountCompositeGroup(context);
                 discountCompositeGroup.DiscountModel.PromotionRuleConfiguration.CustomerPointExchangeRule.Uid =
-                    cpepam.PointExchangeRuleUid;
+                    exchangeRule.PointExchangeRuleUid;
                 discountCompositeGroup.addUseCount(1);
                 discountCompositeGroup.addExpectedRuleItem(new ExpectedMatchedRuleItem(
                     expectedMatchedRuleItem.ExpectedRuleItem, 1));
 
                 // A copy is used so that the matched items are not changed while the real basket
                 // items are split.
-                IList<BasketItem> basketItemsToEnjoyCPEPAMR = BasketItemUtil.deepcopy(expectedMatchedRuleItem
+                IList<BasketItem> basketItemsToExchange = BasketItemUtil.deepcopy(expectedMatchedRuleItem
                     .ExpectedRuleItem.BasketItems);
 
-                foreach (BasketItem basketItem in basketItemsToEnjoyCPEPAMR)
+                foreach (BasketItem basketItem in basketItemsToExchange)
                 {
                     // The point cost of all wanted units is checked against the balance left after
                     // points spent by earlier items and rules.
-                    decimal? requiredPoint = cpepam.RequirePoint.Value * basketItem.Quantity;
+                    decimal? requiredPoint = exchangeRule.RequirePoint.Value * basketItem.Quantity;
                     if (requiredPoint.GetValueOrDefault().CompareTo(customerTotalPoint) > 0)
                     {
                         continue;
                     }
 
-                    doBasketItemDiscounts(basketItem, cpepam, result, availableBasketItems, discountCompositeGroup);
+                    doBasketItemDiscounts(basketItem, exchangeRule, result, availableBasketItems, discountCompositeGroup);
                     customerTotalPoint = customerTotalPoint - requiredPoint.GetValueOrDefault();
                 }
             }
@@ -140,10 +140,10 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
         /// Spreads the wanted quantity over basket lines of the same product, newest first, until
         /// it is all exchanged or the lines run out.
         /// </summary>
-        private void doBasketItemDiscounts(BasketItem basketItemToExchange, CustomerPointExchangeProductAndMoney item,
+        private void doBasketItemDiscounts(BasketItem basketItemToExchange, CustomerPointExchangeProductAndMoney exchangeRule,
             DiscountResult discountResult, IList<BasketItem> availableBasketItems, DiscountCompositeGroup discountCompositeGroup)
         {
-            decimal? amountLeftToExchange = basketItemToExchange.Quantity;
+            decimal? quantityLeftToExchange = basketItemToExchange.Quantity;
             for (int index = availableBasketItems.Count - 1; index >= 0; index--) 
             {
                 BasketItem availableBasketItem = availableBasketItems[index];
@@ -152,13 +152,13 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
                     continue;
                 }
 
-                BasketItem tempBasketItem = buildBasketItemDiscountComposite(availableBasketItem, amountLeftToExchange, item, discountResult, discountCompositeGroup);
+                BasketItem tempBasketItem = buildBasketItemDiscountComposite(availableBasketItem, quantityLeftToExchange, exchangeRule, discountResult, discountCompositeGroup);
                 // Removing the split item keeps a later exchange rule from claiming the same
                 // quantity.
                 availableBasketItems.Remove(tempBasketItem);
 
-                amountLeftToExchange = amountLeftToExchange - tempBasketItem.Quantity;
-                if (amountLeftToExchange <= 0)
+                quantityLeftToExchange = quantityLeftToExchange - tempBasketItem.Quantity;
+                if (quantityLeftToExchange <= 0)
                 {
                     break;
                 }
@@ -166,7 +166,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
         }
 
         private BasketItem buildBasketItemDiscountComposite(BasketItem basketItem,
-            decimal? maxQuantity, CustomerPointExchangeProductAndMoney item, DiscountResult discountResult, DiscountCompositeGroup discountCompositeGroup)
+            decimal? maxQuantity, CustomerPointExchangeProductAndMoney exchangeRule, DiscountResult discountResult, DiscountCompositeGroup discountCompositeGroup)
         {
             // Caps the quantity at what the line holds: wanting 3 from a line of 2 exchanges 2,
             // and the caller carries on with the remaining 1.
@@ -180,38 +180,38 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
             decimal? totalMoney = NumberUtil.getMoneyAfterRound(totalPrice * maxQuantity);
             // The cash the member still pays is the required money per unit times the quantity: 2
             // units at 5 gives 10.
-            decimal? discountMoney = NumberUtil.getMoneyAfterRound(item.RequireMoney * maxQuantity);
+            decimal? cashMoney = NumberUtil.getMoneyAfterRound(exchangeRule.RequireMoney * maxQuantity);
 
-            DiscountComposite itemDiscountComposite = new DiscountComposite(discountCompositeGroup, resultBasketItem);
-            itemDiscountComposite.DiscountMode = DiscountMode.Enjoy_Promotion;
-            itemDiscountComposite.CalculateType = CalculateType.Money;
-            itemDiscountComposite.DiscountType = DiscountType.CUSTOMER_POINT_EXCHANGE_MONEY_DISCOUNT;
-            itemDiscountComposite.Quantity = maxQuantity;
+            DiscountComposite moneyDiscountComposite = new DiscountComposite(discountCompositeGroup, resultBasketItem);
+            moneyDiscountComposite.DiscountMode = DiscountMode.Enjoy_Promotion;
+            moneyDiscountComposite.CalculateType = CalculateType.Money;
+            moneyDiscountComposite.DiscountType = DiscountType.CUSTOMER_POINT_EXCHANGE_MONEY_DISCOUNT;
+            moneyDiscountComposite.Quantity = maxQuantity;
             // Discount is the share still paid in cash; a zero total counts as 100 so there is no
             // division by zero. With a total of 40 and cash of 10 it gives 25.
-            itemDiscountComposite.Discount = (totalMoney.GetValueOrDefault() != decimal.Zero) ? NumberUtil.getRateAfterRound(discountMoney/totalMoney*100) : 100;
-            itemDiscountComposite.DiscountMoney = totalMoney - discountMoney;
-            itemDiscountComposite.DiscountPrice = totalPrice - item.RequireMoney;
-            itemDiscountComposite.CredentialPrice = totalPrice;
-            itemDiscountComposite.CredentialMoney = totalMoney;
+            moneyDiscountComposite.Discount = (totalMoney.GetValueOrDefault() != decimal.Zero) ? NumberUtil.getRateAfterRound(cashMoney/totalMoney*100) : 100;
+            moneyDiscountComposite.DiscountMoney = totalMoney - cashMoney;
+            moneyDiscountComposite.DiscountPrice = totalPrice - exchangeRule.RequireMoney;
+            moneyDiscountComposite.CredentialPrice = totalPrice;
+            moneyDiscountComposite.CredentialMoney = totalMoney;
             // Whatever is not paid in cash is counted as money covered by points.
-            itemDiscountComposite.MoneyFromCustomerPoint = itemDiscountComposite.DiscountMoney;
-            resultBasketItem.addDiscountComposite(itemDiscountComposite);
+            moneyDiscountComposite.MoneyFromCustomerPoint = moneyDiscountComposite.DiscountMoney;
+            resultBasketItem.addDiscountComposite(moneyDiscountComposite);
 
             // A second composite on the same item records the points used while taking nothing
             // more off the price, so money and points are booked apart.
-            DiscountComposite itemDiscountComposite2 = new DiscountComposite(discountCompositeGroup, resultBasketItem);
-            itemDiscountComposite2.DiscountMode = DiscountMode.Enjoy_Promotion;
-            itemDiscountComposite2.CalculateType = CalculateType.Money;
-            itemDiscountComposite2.DiscountType = DiscountType.CUSTOMER_POINT_EXCHANGE_PRODUCT_DISCOUNT;
-            itemDiscountComposite2.Quantity = maxQuantity;
-            itemDiscountComposite2.Discount = 100;
-            itemDiscountComposite2.DiscountPrice = decimal.Zero;
-            itemDiscountComposite2.DiscountMoney = decimal.Zero;
-            itemDiscountComposite2.CredentialPrice = totalPrice;
-            itemDiscountComposite2.CredentialMoney = totalMoney;
-            itemDiscountComposite2.CustomerPoint = NumberUtil.getPointAfterRound(item.RequirePoint * maxQuantity);
-            resultBasketItem.addDiscountComposite(itemDiscountComposite2);
+            DiscountComposite pointDiscountComposite = new DiscountComposite(discountCompositeGroup, resultBasketItem);
+            pointDiscountComposite.DiscountMode = DiscountMode.Enjoy_Promotion;
+            pointDiscountComposite.CalculateType = CalculateType.Money;
+            pointDiscountComposite.DiscountType = DiscountType.CUSTOMER_POINT_EXCHANGE_PRODUCT_DISCOUNT;
+            pointDiscountComposite.Quantity = maxQuantity;
+            pointDiscountComposite.Discount = 100;
+            pointDiscountComposite.DiscountPrice = decimal.Zero;
+            pointDiscountComposite.DiscountMoney = decimal.Zero;
+            pointDiscountComposite.CredentialPrice = totalPrice;
+            pointDiscountComposite.CredentialMoney = totalMoney;
+            pointDiscountComposite.CustomerPoint = NumberUtil.getPointAfterRound(exchangeRule.RequirePoint * maxQuantity);
+            resultBasketItem.addDiscountComposite(pointDiscountComposite);
 
             return resultBasketItem;
         }

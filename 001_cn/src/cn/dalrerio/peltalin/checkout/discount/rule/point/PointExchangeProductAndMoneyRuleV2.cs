@@ -377,10 +377,10 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 							discountType = DiscountType.CUSTOMER_POINT_EXCHANGE_MONEY_DISCOUNT;
 						}
 
-						decimal? discountPrice = basketItem.getTotalPrice(DiscountMode.Enjoy_Promotion);
-						decimal? discountedMoney = credentialMoney - discountMoney;
-						decimal? discountedPrice = NumberUtil.getPriceAfterRound(discountedMoney / quantity);
-						decimal? discountedPriceFinal = discountPrice - discountedPrice;
+						decimal? credentialPrice = basketItem.getTotalPrice(DiscountMode.Enjoy_Promotion);
+						decimal? cashMoney = credentialMoney - discountMoney;
+						decimal? cashPrice = NumberUtil.getPriceAfterRound(cashMoney / quantity);
+						decimal? discountPrice = credentialPrice - cashPrice;
 
 						decimal? discountValue;
 						if (credentialMoney.GetValueOrDefault() != 0)
@@ -404,12 +404,12 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 
 						composite.Quantity = quantity;
 
-						composite.DiscountPrice = discountedPriceFinal;
+						composite.DiscountPrice = discountPrice;
 
 						composite.Discount = discountValue;
 						composite.DiscountMoney = discountMoney;
 						composite.CredentialMoney = credentialMoney;
-						composite.CredentialPrice = discountPrice;
+						composite.CredentialPrice = credentialPrice;
 						// Points are recorded per split item as the points per exchange multiplied
 						// by the number of times.
 						composite.CustomerPoint = ruleItem.PointToExchange * exchangeTimes;

@@ -174,19 +174,19 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion
                     continue;
                 }
 
-                bool addCoupon = false;
+                bool alreadyLoaded = false;
                 foreach (var item in items)
                 {
                     // Skips coupons whose promotion is already in the list so the same promotion
                     // is never added twice.
                     if (item.PromotionCoupon.Uid == coupon.PromotionCoupon.Uid)
                     {
-                        addCoupon = true;
+                        alreadyLoaded = true;
                         break;
                     }
                 }
 
-                if (addCoupon)
+                if (alreadyLoaded)
                 {
                     continue;
                 }

@@ -215,7 +215,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.galtebex
         private bool parseToConsumeProduct(IList<IList<SelectBasketItem>> redemptionProductMutil, IList<SelectBasketItem> consumeProducts,
                                            IList<BasketItem> consumeBasketItems, decimal? remainRequireTotalAmount)
         {
-            int redemptionTimes = 1;
+            int minUseCount = 1;
             for (int i = redemptionProductMutil.Count - 1; i >= 0; i--)
             {
                 IList<SelectBasketItem> selectBasketItems = redemptionProductMutil[i];
@@ -232,9 +232,9 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.galtebex
                     // upperLimit is the smallest quantity that covers the remaining amount,
                     // rounded up to the quantity's decimal places. E.g. 25 remaining at unit price
                     // 10 with whole quantities gives 3. A zero unit price falls back to
-                    // redemptionTimes, which is 1.
+                    // minUseCount, which is 1.
                     decimal? upperLimit = unitPrice.Value.CompareTo((decimal)0) != 0 ?
-                            NumberUtil.ceiling(remainRequireTotalAmount / unitPrice, decimalDigit) : redemptionTimes;
+                            NumberUtil.ceiling(remainRequireTotalAmount / unitPrice, decimalDigit) : minUseCount;
                     if (selectBasketItem.UseQuantity.GetValueOrDefault().CompareTo(upperLimit) >= 0)
                     {
                         // This mutates the SelectBasketItem held inside the redemption set, so
@@ -699,20 +699,20 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.galtebex
             for (int i = 0; i <= splitBasketItems.Count - 1; i++)
             {
                 SelectBasketItem selectBasketItem = splitBasketItems[i];
-                decimal? availableBasketItems = getTotalAvailableBasketItems(addSchemes);
-                if ((selectBasketItem.UseQuantity + availableBasketItems) < optionQuantity)
+                decimal? selectedQuantity = getTotalAvailableBasketItems(addSchemes);
+                if ((selectBasketItem.UseQuantity + selectedQuantity) < optionQuantity)
                 {
                     addSchemes.Add(selectBasketItem);
                     continue;
                 }
 
-                if ((selectBasketItem.UseQuantity + availableBasketItems) == optionQuantity)
+                if ((selectBasketItem.UseQuantity + selectedQuantity) == optionQuantity)
                 {
                     addSchemes.Add(selectBasketItem);
                     return addSchemes;
                 }
 
-                selectBasketItem.UseQuantity = optionQuantity - availableBasketItems;
+                selectBasketItem.UseQuantity = optionQuantity - selectedQuantity;
                 addSchemes.Add(selectBasketItem);
                 return addSchemes;
             }
@@ -956,23 +956,23 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.galtebex
             }
             // An item stays only if it qualifies toward the threshold or its product appears in
             // one of the option packages.
-            List<long> canFilter = new List<long>();
+            List<long> keptProductUids = new List<long>();
             PromotionProductSelectionRule promotionProductSelectionRule = DataProviderManager.DataProvider.getPromotionProductSelectionRule(
                 promotionProductRedemptionGroup.PromotionProductSelectionRuleUid, context.UserId);
             List<long> productUids = PromotionProductSelectionFilter.filter(basketItems, promotionProductSelectionRule).Select(i => i.ProductUid).ToList();
-            canFilter.AddRange(productUids);
+            keptProductUids.AddRange(productUids);
             foreach (PromotionOptionPackage optionPackage in promotionProductRedemptionGroup.PromotionOptionPackages)
             {
                 foreach (var productRedemption in optionPackage.PromotionProductRedemptions)
                 {
-                    canFilter.Add(productRedemption.ProductUid);
+                    keptProductUids.Add(productRedemption.ProductUid);
                 }
             }
 
             for (int i = basketItems.Count - 1; i >= 0; i--)
             {
                 BasketItem basketItem = basketItems[i];
-                if (!canFilter.Contains(basketItem.ProductUid))
+                if (!keptProductUids.Contains(basketItem.ProductUid))
                 {
                     basketItems.RemoveAt(i);
                 }

@@ -406,12 +406,12 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             for (int size = items.Count - 1; size >= 0; size--)
             {
 
-                PromotionCashBack PromotionCashBack = (PromotionCashBack)items[size];
+                PromotionCashBack promotionCashBack = (PromotionCashBack)items[size];
 
-                IList<BasketItem> subBasketItems = filterBasketItems(context, PromotionCashBack, context.Basket.BasketItems, null);
+                IList<BasketItem> subBasketItems = filterBasketItems(context, promotionCashBack, context.Basket.BasketItems, null);
                 if (subBasketItems.Count == 0)
                 {
-                    context.HandlerContext.addPromotionReason(new PromotionReason(PromotionCashBack, PromotionReasonType.BasketItem));
+                    context.HandlerContext.addPromotionReason(new PromotionReason(promotionCashBack, PromotionReasonType.BasketItem));
                     items.RemoveAt(size);
                 }
             }

@@ -398,18 +398,18 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                     new ExpectedMatchedRuleItem(expectedRuleItem, comboGroupSelect.UseCount));
             }
 
-            decimal? totalDiscountMoney = comboGroupSelect.getTotalDiscountedSellMoney();
-            decimal? result1 = getComboPrice(result, context, comboGroup, passProduct);
+            decimal? groupDiscountedSellMoney = comboGroupSelect.getTotalDiscountedSellMoney();
+            decimal? comboPrice = getComboPrice(result, context, comboGroup, passProduct);
             // The cap is the original sell money of the matched items minus the combo price, or
             // the pass-card per-use price. The cap never exceeds the current discounted money, so
             // items cannot go below zero. Example: original 120, combo price 80, discounted 100
             // gives a cap of 40.
-            decimal? maxDiscountMoney = comboGroupSelect.getTotalOriginalSellMoney() - result1;
-            if (maxDiscountMoney > totalDiscountMoney)
+            decimal? maxDiscountMoney = comboGroupSelect.getTotalOriginalSellMoney() - comboPrice;
+            if (maxDiscountMoney > groupDiscountedSellMoney)
             {
-                maxDiscountMoney = totalDiscountMoney;
+                maxDiscountMoney = groupDiscountedSellMoney;
             }
-            decimal? leftTotalDiscountMoney = totalDiscountMoney;
+            decimal? leftTotalDiscountMoney = groupDiscountedSellMoney;
             decimal? curMaxDiscountMoney = maxDiscountMoney;
             //在叠加到最后一轮会报分配优惠金额错误的问题;先把优惠金额分摊到各个优惠组(根据他们的优惠总金额得到权重)
             for (int index = 0; index < comboGroupSelect.SubItems.Count; index++)
@@ -431,11 +431,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                     // discounted sell money. Example: cap 30, package money 60 of total 100 gives
                     // 18.
                     decimal? discountMoney =
-                        totalDiscountMoney.GetValueOrDefault() == 0 ?
+                        groupDiscountedSellMoney.GetValueOrDefault() == 0 ?
                         0 :
                         NumberUtil.getMoneyAfterRound
                         (
-                            (maxDiscountMoney * totalDiscountedSellMoney / totalDiscountMoney)
+                            (maxDiscountMoney * totalDiscountedSellMoney / groupDiscountedSellMoney)
                         );
 
                     doPromotionOptionPackageSelect(context, result, discountCompositeGroup, selectPromotion, discountMoney);
@@ -463,23 +463,23 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 var optionPackage = (PromotionOptionPackage)promotionOptionPackage.Promotion;
                 key.Append(optionPackage.Uid);
                 IDictionary<String, decimal?> matchUse = new SortedDictionary<String, decimal?>();
-                foreach (var bp in promotionOptionPackage.SelectBasketItems)
+                foreach (var basketItemSelect in promotionOptionPackage.SelectBasketItems)
                 {
-                    String matchKey = bp.BasketItem.getMatchKey();
+                    String matchKey = basketItemSelect.BasketItem.getMatchKey();
                     decimal? use = 0;
                     if (!matchUse.TryGetValue(matchKey, out use))
                     {
                         use = 0;
                     }
-                    matchUse[matchKey] = use + bp.UseQuantity;
+                    matchUse[matchKey] = use + basketItemSelect.UseQuantity;
                 }
-                foreach (var ma in matchUse.Keys)
+                foreach (var matchKey in matchUse.Keys)
                 {
                     // Quantity is divided by the package use count, so the key reflects quantity
                     // per use.
-                    decimal? m = matchUse[ma] / promotionOptionPackage.UseCount;
-                    key.Append(m);
-                    key.Append(ma);
+                    decimal? quantityPerUse = matchUse[matchKey] / promotionOptionPackage.UseCount;
+                    key.Append(quantityPerUse);
+                    key.Append(matchKey);
                 }
             }
 
@@ -491,8 +491,8 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             SelectPromotion optionPackageSelect, decimal? discountMoney)
         {
 
-            decimal? totalDiscountMoney = optionPackageSelect.getTotalDiscountedSellMoney();
-            decimal? leftTotalSellMoney = totalDiscountMoney;
+            decimal? packageDiscountedSellMoney = optionPackageSelect.getTotalDiscountedSellMoney();
+            decimal? leftTotalSellMoney = packageDiscountedSellMoney;
             decimal? maxDiscountMoney = discountMoney;
             // Items are walked from last to first. The item that empties the remaining money
             // receives the leftover amount, so the item shares always add up to the package amount
@@ -512,9 +512,9 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                     // Share for this item, weighted by its discounted sell money against the
                     // package total. A zero package total gives zero, which avoids dividing by
                     // zero.
-                    var money = totalDiscountMoney.GetValueOrDefault() == 0 ?
+                    var money = packageDiscountedSellMoney.GetValueOrDefault() == 0 ?
                         0 :
-                        NumberUtil.getMoneyAfterRound(discountMoney * totalDiscountedSellMoney / totalDiscountMoney);
+                        NumberUtil.getMoneyAfterRound(discountMoney * totalDiscountedSellMoney / packageDiscountedSellMoney);
 
                     addDiscountComposites(result, discountCompositeGroup, basketItemSelect, money);
                     maxDiscountMoney -= money;
@@ -800,11 +800,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             // Per-use price is the pass price spread evenly over its times, rounded to money.
             var equalMoney = NumberUtil.getMoneyAfterRound(successPrice / times);
             //除去本次后剩余的次数
-            Int32 num = passProduct.TotalAvailableTimes
+            Int32 remainingTimesAfterThis = passProduct.TotalAvailableTimes
                 - result.getPassProductCount(passProduct) - 1;
             // The last remaining use takes the rounding remainder, so all uses add up to the pass
             // price. Example: price 100 over 3 uses gives 33.33, 33.33 and 33.34.
-            return num == 0 ? successPrice - equalMoney * (times - 1) : equalMoney;
+            return remainingTimesAfterThis == 0 ? successPrice - equalMoney * (times - 1) : equalMoney;
         }
 
         public override void sortPromotions(DiscountContext context,

@@ -306,7 +306,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 
 			// Turns SpecialAmount into a percentage of the original SellPrice. Example: a
 			// SellPrice of 20 with a special price of 15 gives 75. A zero SellPrice gives 100.
-			decimal? discountPriceGap = (tgBasketItem.SellPrice.GetValueOrDefault() != 0) ? cn.dalrerio.peltalin.checkout.util.NumberUtil.getRateAfterRound(promotionGradientDiscountItem.SpecialAmount / tgBasketItem.SellPrice.GetValueOrDefault() * 100) : (decimal?)100;
+			decimal? discountRate = (tgBasketItem.SellPrice.GetValueOrDefault() != 0) ? cn.dalrerio.peltalin.checkout.util.NumberUtil.getRateAfterRound(promotionGradientDiscountItem.SpecialAmount / tgBasketItem.SellPrice.GetValueOrDefault() * 100) : (decimal?)100;
 
 			decimal? discountPrice = null;
 			decimal? discountMoney = null;
@@ -315,7 +315,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 			// price is used directly.
 			if (tgBasketItem.hasAnyDiscountModel())
 			{
-				discountPrice = cn.dalrerio.peltalin.checkout.util.NumberUtil.getPriceAfterRound(credentialPrice * discountPriceGap / 100);
+				discountPrice = cn.dalrerio.peltalin.checkout.util.NumberUtil.getPriceAfterRound(credentialPrice * discountRate / 100);
 				discountMoney = cn.dalrerio.peltalin.checkout.util.NumberUtil.getMoneyAfterRound(discountPrice * tgBasketItem.Quantity);
 			}
 			else
@@ -331,7 +331,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 				CalculateType = cn.dalrerio.peltalin.checkout.vo.CalculateType.Price,
 				DiscountType = cn.dalrerio.peltalin.checkout.vo.DiscountType.PROMOTION_GRADIENT_DISCOUNT,
 				Quantity = tgBasketItem.Quantity,
-				Discount = discountPriceGap,
+				Discount = discountRate,
 				DiscountPrice = credentialPrice - discountPrice,
 				DiscountMoney = credentialMoney - discountMoney,
 				CredentialPrice = credentialPrice,

@@ -54,7 +54,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             DiscountResult result = pretreatorContext.DiscountResult;
             PromotionProductRedemption promotion = pretreatorContext.PromotionRule as PromotionProductRedemption;
             IList<BasketItem> basketItems = pretreatorContext.BasketItems;
-            ExpectedMatchingRuleItem excepted = pretreatorContext.ExpectedRuleItem;
+            ExpectedMatchingRuleItem expectedRuleItem = pretreatorContext.ExpectedRuleItem;
 
             // 换购的商品列表
             IList<RedemptionBasketItem> redemptionBasketItems = promotion.RedemptionItems;
@@ -96,9 +96,9 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 discountCompositeGroup.addUseCount(1);
 
                 //设置预期的匹配项
-                if (excepted != null)
+                if (expectedRuleItem != null)
                 {
-                    discountCompositeGroup.addExpectedRuleItem(new ExpectedMatchedRuleItem(excepted, 1));
+                    discountCompositeGroup.addExpectedRuleItem(new ExpectedMatchedRuleItem(expectedRuleItem, 1));
                 }
 
                 // 处理换购的商品的优惠

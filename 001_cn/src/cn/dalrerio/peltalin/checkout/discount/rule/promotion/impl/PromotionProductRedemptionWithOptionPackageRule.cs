@@ -71,10 +71,10 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 return false;
             }
 
-            IList<BasketItem> consumeBasketItems = filterRedemptionProducts(context, basketItems);
+            IList<BasketItem> redemptionCandidateItems = filterRedemptionProducts(context, basketItems);
             
-            IDictionary<long, IList<BasketItem>> consumeData = BasketItemUtil.groupItemsByProductUid(consumeBasketItems);
-            IList<SortData<BasketItem, SelectBasketItem>> redemptionProducts = getRedemptionProducts(context, result, promotionProductRedemptionGroup, consumeData, availableBasketItems);
+            IDictionary<long, IList<BasketItem>> redemptionCandidatesByProduct = BasketItemUtil.groupItemsByProductUid(redemptionCandidateItems);
+            IList<SortData<BasketItem, SelectBasketItem>> redemptionProducts = getRedemptionProducts(context, result, promotionProductRedemptionGroup, redemptionCandidatesByProduct, availableBasketItems);
             if (redemptionProducts == null || redemptionProducts.Count <= 0)
             {
                 context.HandlerContext.addPromotionReason(result, new PromotionReason(promotionProductRedemptionGroup, PromotionReasonType.BasketItem));
@@ -468,11 +468,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             foreach (BasketItem bi in availableBasketItems)
             {
                 decimal? useQuantity = getUseQuantity(bi, redemptionProducts);
-                decimal ? discountMoney;
+                decimal ? lineConsumeMoney;
                 decimal? price = bi.getTotalPrice(DiscountMode.Enjoy_Promotion);
-                decimal ? count = bi.Quantity - useQuantity;
-                discountMoney = NumberUtil.getMoneyAfterRound(price * count);
-                consumeAmount = consumeAmount + discountMoney;
+                decimal ? consumeQuantity = bi.Quantity - useQuantity;
+                lineConsumeMoney = NumberUtil.getMoneyAfterRound(price * consumeQuantity);
+                consumeAmount = consumeAmount + lineConsumeMoney;
             }
             return consumeAmount;
         }
