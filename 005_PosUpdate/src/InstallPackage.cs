@@ -17,8 +17,8 @@ namespace PosUpdate
 {
     public class InstallPackage
     {
-        private ISystemServices ISystem;
-        private IOwnerRepository IOwner;
+        private ISystemServices systemServices;
+        private IOwnerRepository ownerRepository;
 
         private string[] MigrateFiles = {"CelForXp", "comboImage", "printerImage", "productImages", "Plugins", "Audios", "Mwic_32.dll", "mwrf32.dll" };
         private ILog logger = LogManager.GetLogger(typeof(InstallPackage));
@@ -49,8 +49,8 @@ namespace PosUpdate
 
             logger.Info("复制组件完成, 耗时:" + (msec / 1000.0) + "秒");
 
-            ISystem = ObjectsContainer.GetObject<ISystemServices>(false);
-            IOwner = ObjectsContainer.GetObject<IOwnerRepository>(false);
+            systemServices = ObjectsContainer.GetObject<ISystemServices>(false);
+            ownerRepository = ObjectsContainer.GetObject<IOwnerRepository>(false);
 
             if (!UpdateDatabase(BackupPath, NewPath))
             {
@@ -65,28 +65,28 @@ namespace PosUpdate
 
             // A timestamp down to ten-thousandths of a second gives each run its own backup
             // folder, placed beside NewPath with a "_PreDB" suffix.
-            string outputDir = DateTime.Now.ToString("yyMMddHHmmssffff");
-            string DBDirectory = Path.Combine(NewPath + "_PreDB", outputDir);
+            string backupFolderName = DateTime.Now.ToString("yyMMddHHmmssffff");
+            string DBDirectory = Path.Combine(NewPath + "_PreDB", backupFolderName);
             Directory.CreateDirectory(DBDirectory);
 
             string DBFileName = "PosDB.db";
-            string fullPath = Path.Combine(BackupPath, "PosDB\\", DBFileName);
+            string oldDBFile = Path.Combine(BackupPath, "PosDB\\", DBFileName);
             DBDirectory = Path.Combine(DBDirectory, DBFileName);
 
-            if (!File.Exists(fullPath))
+            if (!File.Exists(oldDBFile))
             {
-                logger.Warn("文件不存在:" + fullPath);
+                logger.Warn("文件不存在:" + oldDBFile);
             }
             else
             {
-                if (SetupRenameDirectory(fullPath, DBDirectory))
+                if (SetupRenameDirectory(oldDBFile, DBDirectory))
                 {
                     logger.Info("备份旧数据库成功:" + DBDirectory);
                 }
                 else
                 {
                     // A failed backup is only logged and Init still returns true.
-                    logger.Warn("备份旧数据库失败." + fullPath + ", " + DBDirectory + "，会在升级脚本中再次尝试备份.");
+                    logger.Warn("备份旧数据库失败." + oldDBFile + ", " + DBDirectory + "，会在升级脚本中再次尝试备份.");
                 }
             }
 
@@ -164,12 +164,12 @@ namespace PosUpdate
             try
             {
                 //数据库没有的话初始化数据库
-                ISystem.IfNotExitCreateDB(Databases.Pos);
-                ISystem.IfNotExitCreateDB(Databases.Setup);
-                ISystem.IfNotExitCreateDB(Databases.Sync);
+                systemServices.IfNotExitCreateDB(Databases.Pos);
+                systemServices.IfNotExitCreateDB(Databases.Setup);
+                systemServices.IfNotExitCreateDB(Databases.Sync);
 
                 //检查现有数据库是否存在数据
-                Owner owner = IOwner.Get(true, OldDirectory);
+                Owner owner = ownerRepository.Get(true, OldDirectory);
                 // No owner record means the old install has no data, so the empty databases
                 // created above are the result.
                 if (owner == null)
@@ -248,7 +248,7 @@ namespace PosUpdate
             return IsSuccess;
         }
 
-        private void SyncUpdateSetup(ProgressStep step)
+        private void LogSyncProgress(ProgressStep step)
         {
             logger.Info(string.Format("{0} / {1}, {2} -> {3}", step.Value, step.Maximum, step.Message, step.MessageSource));
         }
@@ -282,7 +282,7 @@ namespace PosUpdate
 
             // Order matters: Pos, then Sync, then the version stamp in the owner record. A failure
             // stops before the stamp, so a later run sees the old version again.
-            if (!ISystem.UpdateDB(OldAppPath, NewAppPath, Databases.Pos))
+            if (!systemServices.UpdateDB(OldAppPath, NewAppPath, Databases.Pos))
             {
                 logger.Error("升级Pos库失败:" + OldAppPath + ", " + NewAppPath);
                 return false;
@@ -293,7 +293,7 @@ namespace PosUpdate
 
             logger.Info("升级Pos库完成, 耗时:" + (msec / 1000.0) + "秒");
 
-            if (!ISystem.UpdateDB(OldAppPath, NewAppPath, Databases.Sync))
+            if (!systemServices.UpdateDB(OldAppPath, NewAppPath, Databases.Sync))
             {
                 logger.Error("升级Sync库失败:" + OldAppPath + ", " + NewAppPath);
                 return false;
@@ -305,14 +305,14 @@ namespace PosUpdate
             logger.Info("升级Sync库完成, 耗时:" + (msec / 1000.0) + "秒");
 
             //应用程序版本升级
-            if (!IOwner.ModifyApplicationVersion(owner.Account, GetApplicationVersion()))
+            if (!ownerRepository.ModifyApplicationVersion(owner.Account, GetApplicationVersion()))
             {
                 logger.Error("升级数据库版本失败:" + OldAppPath + ", " + NewAppPath);
                 return false;
             }
 
             // Failing to pull sync data is logged but does not fail the upgrade.
-            if (!ISystem.UpgradeSyncData(OldAppPath, owner, SyncUpdateSetup))
+            if (!systemServices.UpgradeSyncData(OldAppPath, owner, LogSyncProgress))
             {
                 logger.Warn("升级拉取SYNC数据失败. 忽略错误继续运行.");
             }

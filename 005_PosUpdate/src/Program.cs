@@ -52,7 +52,7 @@ namespace PosUpdate
                 }
 
                 // Null when "-backup" is missing or has no value after it.
-                string backupPath = GetCmdArgs(ArgsKeyBackupPath);
+                string backupPath = GetCmdArgValue(ArgsKeyBackupPath);
 
                 InstallPackage install = new InstallPackage();
 
@@ -84,7 +84,7 @@ namespace PosUpdate
             return args[index].ToLower();
         }
 
-        private static string GetCmdArgs(string key)
+        private static string GetCmdArgValue(string key)
         {
             if (key == null)
             {
@@ -100,9 +100,9 @@ namespace PosUpdate
             // absent.
             for (int i = 0; i < args.Count() - 1; i++)
             {
-                string str = args[i].ToLower();
+                string arg = args[i].ToLower();
 
-                if (str.Equals(key))
+                if (arg.Equals(key))
                 {
                     return args[i + 1];
                 }
@@ -120,7 +120,7 @@ namespace PosUpdate
         /// <summary>
         /// 确保当前进程不会和PosUpdate.exe同时执行
         /// </summary>
-        private static bool CheckSingleProcess(bool KillMainProcess)
+        private static bool CheckSingleProcess(bool warnIfMainProcessRunning)
         {
             bool createdNew;
             // The "Global\\" prefix makes the mutex visible across sessions. Holding it in a
@@ -133,18 +133,18 @@ namespace PosUpdate
             {
                 string currentProcessName = Process.GetCurrentProcess().ProcessName;
 
-                Process[] processes1 = Process.GetProcessesByName(currentProcessName);
-                Process[] processes2 = Process.GetProcessesByName(MainProcessExeName);
+                Process[] updateProcesses = Process.GetProcessesByName(currentProcessName);
+                Process[] mainProcesses = Process.GetProcessesByName(MainProcessExeName);
 
-                if (processes2.Length != 0)
+                if (mainProcesses.Length != 0)
                 {
-                    if (KillMainProcess)
+                    if (warnIfMainProcessRunning)
                     {
                         logger.Error("主进程还在运行中,可能影响升级, 请检查.");
                     }
                 }
 
-                if (processes1.Length > 1)
+                if (updateProcesses.Length > 1)
                 {
                     logger.Error("同时运行多个更新进程, 请检查.");
                 }
