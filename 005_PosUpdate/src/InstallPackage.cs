@@ -360,12 +360,8 @@ namespace PosUpdate
                 return ApplicationVersion;
             }
 
-            Assembly assembly = typeof(InstallPackage).Assembly;
-            AssemblyName assemblyName = assembly.GetName();
-            Version version = assemblyName.Version;
-            string ret = version.ToString();
-            ApplicationVersion = ret;
-            return ret;
+            ApplicationVersion = typeof(InstallPackage).Assembly.GetName().Version.ToString();
+            return ApplicationVersion;
         }
 
         private void InitObjectMaps()

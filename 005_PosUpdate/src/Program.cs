@@ -113,8 +113,7 @@ namespace PosUpdate
 
         private static string GetModuleDirectory()
         {
-            string applicationFullPath = Application.ExecutablePath;
-            return Path.GetDirectoryName(applicationFullPath);
+            return Path.GetDirectoryName(Application.ExecutablePath);
         }
 
         /// <summary>
