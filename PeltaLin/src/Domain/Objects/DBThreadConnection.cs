@@ -29,16 +29,16 @@ namespace PeltaLin.Domain.Objects
         public static DBThreadConnection GetThreadConnection(Databases db, int timeout)
         {
             if (threadConnections == null) threadConnections = new Dictionary<Databases, DBThreadConnection>();
-            DBThreadConnection tc;
-            if (!threadConnections.TryGetValue(db, out tc))
+            DBThreadConnection threadConnection;
+            if (!threadConnections.TryGetValue(db, out threadConnection))
             {
                 SQLiteConnection connection = DatabaseFiles.Open(db);
                 connection.BusyTimeout = timeout;
-                tc = new DBThreadConnection(db, connection);
-                threadConnections[db] = tc;
+                threadConnection = new DBThreadConnection(db, connection);
+                threadConnections[db] = threadConnection;
             }
-            tc.references++;
-            return tc;
+            threadConnection.references++;
+            return threadConnection;
         }
 
         /// <summary>A command on this connection with the given parameters.</summary>

@@ -37,13 +37,13 @@ namespace PeltaLin.Domain.Services.Implementations
                     Execute(connection, "attach database @file as olddb", new SQLiteParameter("@file", oldFile));
                     using (SQLiteTransaction transaction = connection.BeginTransaction())
                     {
-                        List<string> newTables = Names(connection, "select name from main.sqlite_master where type = 'table'");
-                        foreach (string table in Names(connection, "select name from olddb.sqlite_master where type = 'table' and name not like 'sqlite%'"))
+                        List<string> newTables = ReadFirstColumn(connection, "select name from main.sqlite_master where type = 'table'");
+                        foreach (string table in ReadFirstColumn(connection, "select name from olddb.sqlite_master where type = 'table' and name not like 'sqlite%'"))
                         {
                             if (!newTables.Contains(table, StringComparer.OrdinalIgnoreCase))
-                                Execute(connection, Names(connection, "select sql from olddb.sqlite_master where type = 'table' and name = @name", new SQLiteParameter("@name", table))[0]);
-                            List<string> oldColumns = Names(connection, "select name from pragma_table_info(@name, 'olddb')", new SQLiteParameter("@name", table));
-                            string columns = string.Join(", ", Names(connection, "select name from pragma_table_info(@name, 'main')", new SQLiteParameter("@name", table))
+                                Execute(connection, ReadFirstColumn(connection, "select sql from olddb.sqlite_master where type = 'table' and name = @name", new SQLiteParameter("@name", table))[0]);
+                            List<string> oldColumns = ReadFirstColumn(connection, "select name from pragma_table_info(@name, 'olddb')", new SQLiteParameter("@name", table));
+                            string columns = string.Join(", ", ReadFirstColumn(connection, "select name from pragma_table_info(@name, 'main')", new SQLiteParameter("@name", table))
                                 .Where(c => oldColumns.Contains(c, StringComparer.OrdinalIgnoreCase)).Select(c => "\"" + c + "\""));
                             Execute(connection, "delete from main.\"" + table + "\"");
                             if (columns.Length > 0)
@@ -69,7 +69,7 @@ namespace PeltaLin.Domain.Services.Implementations
             return true;
         }
 
-        private static List<string> Names(SQLiteConnection connection, string sql, params SQLiteParameter[] values)
+        private static List<string> ReadFirstColumn(SQLiteConnection connection, string sql, params SQLiteParameter[] values)
         {
             var names = new List<string>();
             using (var cmd = new SQLiteCommand(sql, connection))
