@@ -33,7 +33,7 @@ namespace cn.dalrerio.peltalin.sync.entity
 		private long? _giftShoppingCardRuleUid;
 
 		/// <summary>
-		/// startDate and expiredDate are both optional; the shown code does not require that start
+		/// startDate and expiredDate are both optional; nothing here requires that start
 		/// comes before expiry.
 		/// </summary>
 		private DateTime? _startDate;

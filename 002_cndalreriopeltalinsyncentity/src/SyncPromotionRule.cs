@@ -4,7 +4,7 @@ using DalreRio.Ood.Kernel;
 namespace cn.dalrerio.peltalin.sync.entity
 {
     /// <summary>
-    /// Header of a promotion rule; the detail tables above refer back to it through
+    /// Header of a promotion rule; the detail tables refer back to it through
     /// promotionRuleUid. The type string decides which of those tables apply.
     /// </summary>
     public class SyncPromotionRule:Entity

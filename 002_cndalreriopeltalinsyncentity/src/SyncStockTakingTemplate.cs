@@ -16,7 +16,7 @@ namespace cn.dalrerio.peltalin.sync.entity
         public String name { get; set; }
         public Int16 enable { get; set; }
         /// <summary>
-        /// A string; its format is not shown here.
+        /// A string; its format is not defined here.
         /// </summary>
         public String productOrderBy { get; set; }
         public DateTime createdDatetime { get; set; }
