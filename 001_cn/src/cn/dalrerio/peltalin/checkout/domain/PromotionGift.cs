@@ -104,18 +104,18 @@ namespace cn.dalrerio.peltalin.checkout.domain
             {
                 return;
             }
-            string[] arrays = StringHelperClass.Split(giftSelectionAndCount, "|", true);
-            if (arrays.Length == 0)
+            string[] segments = StringHelperClass.Split(giftSelectionAndCount, "|", true);
+            if (segments.Length == 0)
             {
                 return;
             }
-            string[] array2 = StringHelperClass.Split(arrays[0], ":", true);
-            if (array2.Length <= 1)
+            string[] uidAndQuantity = StringHelperClass.Split(segments[0], ":", true);
+            if (uidAndQuantity.Length <= 1)
             {
                 return;
             }
-            this.giftSelectionRuleUid = Convert.ToInt64(array2[0]);
-            this.giftSelectionQuantity = decimal.Parse(array2[1]);
+            this.giftSelectionRuleUid = Convert.ToInt64(uidAndQuantity[0]);
+            this.giftSelectionQuantity = decimal.Parse(uidAndQuantity[1]);
         }
 
         private void initBasketSelectionAndCount()
@@ -124,18 +124,18 @@ namespace cn.dalrerio.peltalin.checkout.domain
             {
                 return;
             }
-            string[] arrays = StringHelperClass.Split(basketSelectionAndCount, "|", true);
-            if (arrays.Length == 0)
+            string[] segments = StringHelperClass.Split(basketSelectionAndCount, "|", true);
+            if (segments.Length == 0)
             {
                 return;
             }
-            string[] array2 = StringHelperClass.Split(arrays[0], ":", true);
-            if (array2.Length <= 1)
+            string[] uidAndQuantity = StringHelperClass.Split(segments[0], ":", true);
+            if (uidAndQuantity.Length <= 1)
             {
                 return;
             }
-            this.requireSelectionRuleUid = Convert.ToInt64(array2[0]);
-            this.requireSelectionQuantity = decimal.Parse(array2[1]);
+            this.requireSelectionRuleUid = Convert.ToInt64(uidAndQuantity[0]);
+            this.requireSelectionQuantity = decimal.Parse(uidAndQuantity[1]);
         }
 
         public virtual IDictionary<long, decimal> RequireItems
@@ -174,23 +174,23 @@ namespace cn.dalrerio.peltalin.checkout.domain
                 {
                     return minRequireQuantity;
                 }
-                decimal? a;
-                a = null;
+                decimal? minQuantity;
+                minQuantity = null;
 
-                foreach (decimal b in RequireItems.Values)
+                foreach (decimal quantity in RequireItems.Values)
                 {
 
-                    if (a == null)
+                    if (minQuantity == null)
                     {
-                        a = b;
+                        minQuantity = quantity;
                     }
-                    else if (b.CompareTo(a) < 0)
+                    else if (quantity.CompareTo(minQuantity) < 0)
                     {
-                        a = b;
+                        minQuantity = quantity;
                     }
                 }
 
-                minRequireQuantity = a;
+                minRequireQuantity = minQuantity;
                 return minRequireQuantity;
             }
         }
@@ -208,22 +208,22 @@ namespace cn.dalrerio.peltalin.checkout.domain
                 }
 
 
-                decimal? a;
-                a = null;
+                decimal? minQuantity;
+                minQuantity = null;
 
-                foreach (decimal b in GiftItems.Values)
+                foreach (decimal quantity in GiftItems.Values)
                 {
 
-                    if (a == null)
+                    if (minQuantity == null)
                     {
-                        a = b;
+                        minQuantity = quantity;
                     }
-                    else if (b.CompareTo(a) < 0)
+                    else if (quantity.CompareTo(minQuantity) < 0)
                     {
-                        a = b;
+                        minQuantity = quantity;
                     }
                 }
-                minGiftQuantity = a;
+                minGiftQuantity = minQuantity;
 
                 return minGiftQuantity;
             }

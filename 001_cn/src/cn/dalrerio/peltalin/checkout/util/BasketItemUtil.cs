@@ -79,9 +79,9 @@ namespace cn.dalrerio.peltalin.checkout.util {
         }
         public static IList<BasketItem> deepcopy(IList<BasketItem> items) {
             IList<BasketItem> result = new List<BasketItem>();
-            IDictionary<DiscountCompositeGroup, DiscountCompositeGroup> group = new Dictionary<DiscountCompositeGroup, DiscountCompositeGroup>();
+            IDictionary<DiscountCompositeGroup, DiscountCompositeGroup> clonedGroups = new Dictionary<DiscountCompositeGroup, DiscountCompositeGroup>();
             foreach (BasketItem item in items) {
-                result.Add(deepcopy(item, group));
+                result.Add(deepcopy(item, clonedGroups));
             }
             return result;
         }
@@ -90,7 +90,7 @@ namespace cn.dalrerio.peltalin.checkout.util {
         /// every original group map to exactly one clone across the whole list. Its lists are
         /// copied so that changes to the copy don't reach the original.
         /// </summary>
-        private static BasketItem deepcopy(BasketItem item, IDictionary<DiscountCompositeGroup, DiscountCompositeGroup> group) {
+        private static BasketItem deepcopy(BasketItem item, IDictionary<DiscountCompositeGroup, DiscountCompositeGroup> clonedGroups) {
             BasketItem newItem = (BasketItem)item.Clone();
             IList<AdditionalPriceItem> addItems = new List<AdditionalPriceItem>();
             foreach (AdditionalPriceItem addItem in newItem.AdditionalPriceItems) {
@@ -105,9 +105,9 @@ namespace cn.dalrerio.peltalin.checkout.util {
             foreach (DiscountComposite dc in dcs) {
                 DiscountCompositeGroup groupItem = dc.DiscountCompositeGroup;
                 DiscountCompositeGroup newGroup = null;
-                if (!group.TryGetValue(groupItem, out newGroup)) {
+                if (!clonedGroups.TryGetValue(groupItem, out newGroup)) {
                     newGroup = (DiscountCompositeGroup)groupItem.Clone();
-                    group[groupItem] = newGroup;
+                    clonedGroups[groupItem] = newGroup;
                     newGroup.ExpectedRuleItems = new List<ExpectedMatchedRuleItem>(newGroup.ExpectedRuleItems);
                     newGroup.CombinedDiscountModels = new List<DiscountModel>(newGroup.CombinedDiscountModels);
                     // Starts empty because bind on each cloned composite is expected to register
@@ -287,12 +287,12 @@ namespace cn.dalrerio.peltalin.checkout.util {
             return discount;
         }
         public static decimal? totalOriginalMoney(DiscountMode? discountMode, ICollection<BasketItem> discountBasketItems) {
-            decimal? discount = 0.0M;
+            decimal? total = 0.0M;
             foreach (BasketItem item in discountBasketItems) {
                 decimal? current = item.getTotalOriginalMoney(discountMode);
-                discount = discount + current;
+                total = total + current;
             }
-            return discount;
+            return total;
         }
         public static decimal? totalOriginalMoneyWithTax(DiscountMode? discountMode, ICollection<BasketItem> discountBasketItems) {
             decimal? total = 0.0M;
@@ -395,14 +395,14 @@ namespace cn.dalrerio.peltalin.checkout.util {
             } else {
                 for (int i = result.Count - 1; i >= 0; i--) {
                     BasketItem basketItem = result[i];
-                    bool check = false;
+                    bool categoryMatched = false;
                     foreach (ShoppingCardBasis basis in shoppingCard.ShoppingCardBasiss) {
                         if (basis.CategoryUid == basketItem.CategoryUid) {
-                            check = true;
+                            categoryMatched = true;
                             break;
                         }
                     }
-                    if (!check) {
+                    if (!categoryMatched) {
                         result.Remove(basketItem);
                     }
                 }
@@ -451,9 +451,9 @@ namespace cn.dalrerio.peltalin.checkout.util {
         /// </summary>
         public static void calByDiscount(DiscountComposite dc) {
             var discountPrice = NumberUtil.getPriceAfterRound((dc.CredentialPrice * dc.Discount / 100));
-            var mutliplyPrice = NumberUtil.getMoneyAfterRound(discountPrice * dc.Quantity);
+            var multipliedMoney = NumberUtil.getMoneyAfterRound(discountPrice * dc.Quantity);
             dc.DiscountPrice = dc.CredentialPrice - discountPrice;
-            dc.DiscountMoney = dc.CredentialMoney - mutliplyPrice;
+            dc.DiscountMoney = dc.CredentialMoney - multipliedMoney;
         }
         /// <summary>
         /// Decides whether cash rounding applies to the chosen payment methods. It returns true
@@ -506,58 +506,58 @@ namespace cn.dalrerio.peltalin.checkout.util {
                 } else if (wipeType == RoundingType.WIPE_ZERO_JIAO) {
                     wipeTotal = Math.Truncate((total.GetValueOrDefault()));
                 } else if (wipeType == RoundingType.MEDIAN_DOWN) {
-                    var pendent = 0.05M;
-                    // divide is the part below one decimal place, for example 0.07 out of 12.37.
+                    var halfTenth = 0.05M;
+                    // belowTenth is the part below one decimal place, for example 0.07 out of 12.37.
                     // Each branch below uses it to snap the total to a multiple of 0.05.
-                    var divide = total.GetValueOrDefault() - (Math.Truncate((total.GetValueOrDefault()) * 10) * 0.1M);
-                    if (divide == decimal.Zero) {
+                    var belowTenth = total.GetValueOrDefault() - (Math.Truncate((total.GetValueOrDefault()) * 10) * 0.1M);
+                    if (belowTenth == decimal.Zero) {
                         wipeTotal = total;
-                    } else if (divide < pendent) {
+                    } else if (belowTenth < halfTenth) {
                         // Below 0.05 the total goes down to the tenth, so 12.03 becomes 12.00.
                         // Above 0.05 it goes up to the next 0.05, so 12.07 becomes 12.05.
-                        wipeTotal = total - divide;
-                    } else if (divide == pendent) {
+                        wipeTotal = total - belowTenth;
+                    } else if (belowTenth == halfTenth) {
                         wipeTotal = total;
                     } else {
-                        wipeTotal = total - divide + pendent;
+                        wipeTotal = total - belowTenth + halfTenth;
                     }
                 } else if (wipeType == RoundingType.MEDIAN) {
-                    var divide = total.GetValueOrDefault() - (Math.Truncate((total.GetValueOrDefault()) * 10) * 0.1M);
-                    if (divide == decimal.Zero) {
+                    var belowTenth = total.GetValueOrDefault() - (Math.Truncate((total.GetValueOrDefault()) * 10) * 0.1M);
+                    if (belowTenth == decimal.Zero) {
                         wipeTotal = total;
                     } else {
                         // This works out to 0.05, so every total with a non-zero remainder becomes
                         // its tenth plus 0.05. 12.01 and 12.09 both become 12.05.
-                        var pendent = Math.Truncate(0.05M / 0.01M * 10) / 1000;
-                        wipeTotal = total - divide + pendent;
+                        var halfTenth = Math.Truncate(0.05M / 0.01M * 10) / 1000;
+                        wipeTotal = total - belowTenth + halfTenth;
                     }
                 } else if (wipeType == RoundingType.MEDIAN_UP) {
-                    decimal pendent = (0.05M);
-                    var divide = total.GetValueOrDefault() - (Math.Truncate((total.GetValueOrDefault()) * 10) * 0.1M);
-                    if (divide == decimal.Zero) {
+                    decimal halfTenth = (0.05M);
+                    var belowTenth = total.GetValueOrDefault() - (Math.Truncate((total.GetValueOrDefault()) * 10) * 0.1M);
+                    if (belowTenth == decimal.Zero) {
                         wipeTotal = total;
-                    } else if (divide < pendent) {
+                    } else if (belowTenth < halfTenth) {
                         // Always rounds up, to the next 0.05 or the next tenth. 12.01 becomes
                         // 12.05 and 12.07 becomes 12.10, so the wipe here is negative.
-                        wipeTotal = total - divide + pendent;
-                    } else if (divide == pendent) {
+                        wipeTotal = total - belowTenth + halfTenth;
+                    } else if (belowTenth == halfTenth) {
                         wipeTotal = total;
                     } else {
-                        wipeTotal = total - divide + pendent + pendent;
+                        wipeTotal = total - belowTenth + halfTenth + halfTenth;
                     }
                 } else if (wipeType == RoundingType.THREE_HALF_DOWN) {
-                    var pendent = 0.02M;
-                    var pendent2 = 0.05M;
-                    var pendent3 = 0.07M;
-                    var divide = total.GetValueOrDefault() - (Math.Truncate((total.GetValueOrDefault()) * 10) * 0.1M);
-                    if (divide == decimal.Zero) {
+                    var lowerBound = 0.02M;
+                    var halfTenth = 0.05M;
+                    var upperBound = 0.07M;
+                    var belowTenth = total.GetValueOrDefault() - (Math.Truncate((total.GetValueOrDefault()) * 10) * 0.1M);
+                    if (belowTenth == decimal.Zero) {
                         wipeTotal = total;
-                    } else if (divide <= pendent) {
-                        wipeTotal = total - divide;
-                    } else if (divide <= pendent3) {
-                        wipeTotal = total - divide + pendent2;
+                    } else if (belowTenth <= lowerBound) {
+                        wipeTotal = total - belowTenth;
+                    } else if (belowTenth <= upperBound) {
+                        wipeTotal = total - belowTenth + halfTenth;
                     } else {
-                        wipeTotal = total - divide + pendent2 + pendent2;
+                        wipeTotal = total - belowTenth + halfTenth + halfTenth;
                     }
                 }
                 wipe = total.GetValueOrDefault() - wipeTotal.GetValueOrDefault();

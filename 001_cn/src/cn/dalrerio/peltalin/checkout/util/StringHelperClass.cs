@@ -17,15 +17,15 @@ namespace cn.dalrerio.peltalin.checkout.util
 		/// Splits on a literal delimiter, not a regex. The trim flag removes all empty entries,
 		/// including leading and middle ones.
 		/// </summary>
-		internal static System.String[] Split(System.String self, System.String regexDelimiter, bool trimTrailingEmptyStrings)
+		internal static System.String[] Split(System.String self, System.String delimiter, bool removeEmptyEntries)
 		{
-			if (trimTrailingEmptyStrings)
+			if (removeEmptyEntries)
 			{
-				return self.Split(new[] {regexDelimiter}, StringSplitOptions.RemoveEmptyEntries);
+				return self.Split(new[] {delimiter}, StringSplitOptions.RemoveEmptyEntries);
 			}
 			else
 			{
-				return self.Split(new[] {regexDelimiter}, StringSplitOptions.None);
+				return self.Split(new[] {delimiter}, StringSplitOptions.None);
 			}
 		}
 		
@@ -65,8 +65,8 @@ namespace cn.dalrerio.peltalin.checkout.util
         /// </summary>
         private static sbyte[] GetSBytesForEncoding(System.Text.Encoding encoding, System.String s)
         {
-            var i = encoding.GetByteCount(s);
-            var sbytes = new sbyte[i];
+            var byteCount = encoding.GetByteCount(s);
+            var sbytes = new sbyte[byteCount];
             encoding.GetBytes(s, 0, s.Length, (byte[])(System.Array)sbytes, 0);
             return sbytes;
         }
@@ -75,11 +75,11 @@ namespace cn.dalrerio.peltalin.checkout.util
         {
             MD5 md5 = MD5.Create();//实例化一个md5对像
             // 加密后是一个字节类型的数组，这里要注意编码UTF8/Unicode等的选择　
-            byte[] s = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(str));
+            byte[] hash = md5.ComputeHash(System.Text.Encoding.UTF8.GetBytes(str));
             // Each byte is formatted with "X2", padded to two hex digits, so the result is always
             // 32 characters.
-            string pwd = string.Join("", Array.ConvertAll(s, x => x.ToString("X2")));
-            return pwd;
+            string hex = string.Join("", Array.ConvertAll(hash, x => x.ToString("X2")));
+            return hex;
         }
 	}
 }

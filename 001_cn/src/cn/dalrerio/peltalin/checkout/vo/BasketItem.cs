@@ -663,7 +663,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
         private void shareAdditionalDiscount(DiscountMode? discountMode, decimal? discountMoney, decimal? discountPrice)
         {
             decimal? total = getTotalOriginalAdditionalPrice(discountMode, null);
-            decimal? sa = new decimal(0);
+            decimal? priceSum = new decimal(0);
             decimal? dmLeft = discountMoney;
             decimal? dpLeft = discountPrice;
             for (int i = additionalPriceItems.Count - 1; i >= 0; i--)
@@ -679,8 +679,8 @@ namespace cn.dalrerio.peltalin.checkout.vo
                 {
                     continue;
                 }
-                sa += additionalPriceItem.Price;
-                if (sa.GetValueOrDefault().CompareTo(total.GetValueOrDefault()) == 0)
+                priceSum += additionalPriceItem.Price;
+                if (priceSum.GetValueOrDefault().CompareTo(total.GetValueOrDefault()) == 0)
                 {
                     additionalPriceItem.DiscountedMoney = additionalPriceItem.DiscountedMoney - dmLeft;
                     additionalPriceItem.DiscountedPrice = additionalPriceItem.DiscountedPrice - dpLeft;
@@ -702,7 +702,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
         /// </summary>
         public virtual void removeDiscountComposites(DiscountModel discountModel)
         {
-            int mType = discountModel.MatchType;
+            int srcMatchType = discountModel.MatchType;
             // MatchType is switched to 2 only for the matching done here and is put back at the
             // end, so the caller's model returns with its own value.
             discountModel.MatchType = DiscountModel.MODEL_IS_MATCH;
@@ -734,7 +734,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
                 // discounted state is left as is.
                 initDiscounted();
             }
-            discountModel.MatchType = mType;
+            discountModel.MatchType = srcMatchType;
         }
 
 
@@ -831,8 +831,8 @@ namespace cn.dalrerio.peltalin.checkout.vo
             // Surcharges are cloned so that each line keeps its own discounted amounts.
             foreach (AdditionalPriceItem additionalPriceItem in additionalPriceItems)
             {
-                AdditionalPriceItem thisAdditionalPriceItem = (AdditionalPriceItem)additionalPriceItem.Clone();
-                splitBasketItem.additionalPriceItems.Add(thisAdditionalPriceItem);
+                AdditionalPriceItem splitAdditionalPriceItem = (AdditionalPriceItem)additionalPriceItem.Clone();
+                splitBasketItem.additionalPriceItems.Add(splitAdditionalPriceItem);
             }
 
             splitBasketItem.quantity = quantity;
@@ -845,9 +845,9 @@ namespace cn.dalrerio.peltalin.checkout.vo
             this.initDiscounted();
             foreach (DiscountComposite discountComposite in oldDiscountComposites)
             {
-                DiscountComposite thisDiscountComposite = discountComposite.splitByQuantity(splitBasketItem, this);
+                DiscountComposite splitDiscountComposite = discountComposite.splitByQuantity(splitBasketItem, this);
                 this.addDiscountComposite(discountComposite);
-                splitBasketItem.addDiscountComposite(thisDiscountComposite);
+                splitBasketItem.addDiscountComposite(splitDiscountComposite);
             }
             return splitBasketItem;
         }

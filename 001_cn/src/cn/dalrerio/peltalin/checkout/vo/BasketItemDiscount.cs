@@ -200,29 +200,29 @@ namespace cn.dalrerio.peltalin.checkout.vo
             discount.GroupPage = groupPage;
             discount.Quantity = splitQuantity;
 
-            Nullable<decimal> left = splitQuantity;
+            Nullable<decimal> remainingQuantity = splitQuantity;
             for (int i = basketItems.Count - 1; i >= 0; i--)
             {
                 BasketItem basketItem = basketItems[i];
-                Nullable<decimal> itemLeft = basketItem.Quantity;
+                Nullable<decimal> takeQuantity = basketItem.Quantity;
                 // A null remaining quantity compares as zero and takes nothing from the line.
-                if (left.GetValueOrDefault().CompareTo(itemLeft) < 0)
+                if (remainingQuantity.GetValueOrDefault().CompareTo(takeQuantity) < 0)
                 {
-                    itemLeft = left;
+                    takeQuantity = remainingQuantity;
                 }
 
-                BasketItem splitBasketItem = BasketItemUtil.splitBasketItem(discountResult, basketItem, itemLeft);
+                BasketItem splitBasketItem = BasketItemUtil.splitBasketItem(discountResult, basketItem, takeQuantity);
                 // Removes the returned line from this discount, so a whole-line split empties it
                 // here while a partial split leaves the remainder in place.
                 basketItems.Remove(splitBasketItem);
                 discount.basketItems.Add(splitBasketItem);
                 // Quantity is reduced here but not checked against the lines; a null quantity
                 // stays null.
-                quantity = quantity - itemLeft;
-                left = left - itemLeft;
+                quantity = quantity - takeQuantity;
+                remainingQuantity = remainingQuantity - takeQuantity;
                 // Stops once the requested amount is taken; if it exceeds the total, every line
                 // moves and the loop ends on its own.
-                if (left.GetValueOrDefault() <= decimal.Zero)
+                if (remainingQuantity.GetValueOrDefault() <= decimal.Zero)
                 {
                     break;
                 }

@@ -108,10 +108,10 @@ namespace cn.dalrerio.peltalin.checkout.vo
         /// </summary>
         public virtual IList<BasketItemDiscount> getBasketItemDiscounts(BasketItemDiscountMergeType basketItemDiscountMergeType)
         {
-            IList<BasketItemDiscount> basketItemDiscounts;
-            if (basketItemDiscountMerge.TryGetValue(basketItemDiscountMergeType, out basketItemDiscounts))
+            IList<BasketItemDiscount> cachedBasketItemDiscounts;
+            if (basketItemDiscountMerge.TryGetValue(basketItemDiscountMergeType, out cachedBasketItemDiscounts))
             {
-                return basketItemDiscounts;
+                return cachedBasketItemDiscounts;
             }
             basketItemDiscountMerge.Clear();
 

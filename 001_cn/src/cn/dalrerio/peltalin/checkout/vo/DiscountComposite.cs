@@ -593,13 +593,13 @@ namespace cn.dalrerio.peltalin.checkout.vo
                 // Splits the net money rather than the discount. Example: net 90 at rate 0.4 gives
                 // a net of 36 to the split and 54 to this side. Each discount is then its own
                 // credential minus its net.
-                decimal? feeMoney = NumberUtil.getMoneyAfterRound(beforeState.discountedMoney * rate);
+                decimal? splitDiscountedMoney = NumberUtil.getMoneyAfterRound(beforeState.discountedMoney * rate);
 
-                composite.DiscountMoney = composite.CredentialMoney - feeMoney;
+                composite.DiscountMoney = composite.CredentialMoney - splitDiscountedMoney;
                 BasketItemUtil.calByMoney(composite);
 
 
-                this.DiscountMoney = CredentialMoney - (beforeState.discountedMoney - feeMoney);
+                this.DiscountMoney = CredentialMoney - (beforeState.discountedMoney - splitDiscountedMoney);
                 BasketItemUtil.calByMoney(this);
             }
             else if (calculateType == checkout.vo.CalculateType.Price)

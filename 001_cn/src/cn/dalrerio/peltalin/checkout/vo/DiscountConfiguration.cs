@@ -170,19 +170,19 @@ namespace cn.dalrerio.peltalin.checkout.vo
                 return this.usedCouponDiscountMoneys;
             }
 
-            int usedCount = 0;
+            int totalUseCount = 0;
             Decimal totalUsedCouponDiscountMoney = 0;
             foreach (DiscountCompositeGroup group in discountCompositeGroups)
             {
 
-                usedCount += group.UseCount;
+                totalUseCount += group.UseCount;
                 totalUsedCouponDiscountMoney += (Decimal)group.getTotalDiscountMoney();
             }
 
             // This is a ceiling division. Example: 5 uses with couponToTimes 2 gives 3 coupons.
             // couponToTimes must not be 0.
-            int usedPromotionRuleCount = usedCount / configuration.couponToTimes();
-            if (usedCount % configuration.couponToTimes() != 0)
+            int usedPromotionRuleCount = totalUseCount / configuration.couponToTimes();
+            if (totalUseCount % configuration.couponToTimes() != 0)
             {
                 usedPromotionRuleCount++;
             }
@@ -253,7 +253,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
                 // used.
                 Decimal allUnpayMoney = calculatedMoney - usedTotalShoppingCardMoney;
 
-                Decimal assignedMoney = allUnpayMoney;
+                Decimal remainingUnpayMoney = allUnpayMoney;
 
                 foreach (ShoppingCard shoppingCard in discountContext.DiscountCredential.ShoppingCards)
                 {
@@ -277,21 +277,21 @@ namespace cn.dalrerio.peltalin.checkout.vo
                         continue;
                     }
 
-                    Decimal surplusUnpayMoney = currentCardBalance;
+                    Decimal drawnMoney = currentCardBalance;
 
                     // The draw is the smaller of the remaining unpaid money and the card's
                     // remaining balance.
-                    if (assignedMoney.CompareTo(currentCardBalance) < 0)
+                    if (remainingUnpayMoney.CompareTo(currentCardBalance) < 0)
                     {
-                        surplusUnpayMoney = assignedMoney;
+                        drawnMoney = remainingUnpayMoney;
                     }
 
-                    usedThisTimeBalance += surplusUnpayMoney;
+                    usedThisTimeBalance += drawnMoney;
 
                     usedShoppingCardUnpayMoneys[shoppingCard] = usedThisTimeBalance;
 
-                    assignedMoney -= surplusUnpayMoney;
-                    if (assignedMoney <= 0)
+                    remainingUnpayMoney -= drawnMoney;
+                    if (remainingUnpayMoney <= 0)
                     {
                         break;
                     }

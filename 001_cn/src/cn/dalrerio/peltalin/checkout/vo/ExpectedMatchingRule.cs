@@ -321,7 +321,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
         public virtual IList<ExpectedMatchedRuleItem> getSelectedExpectedMatch(DiscountModelType discountType,
             IList<ExpectedMatchedRuleItem> excludeRuleItems)
         {
-            Dictionary<String, Boolean> dict = new Dictionary<String, Boolean>();
+            Dictionary<String, Boolean> selectedKeys = new Dictionary<String, Boolean>();
             IList<ExpectedMatchedRuleItem> matchedItems = new List<ExpectedMatchedRuleItem>();
 
             //开始规则预绑定+匹配
@@ -359,7 +359,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 
                 //プロトロール名と規則アィDからハッシュキーを作る
                 String key = matchedItem.ExpectedRuleItem.BindType.ToString() + matchedItem.ExpectedRuleItem.RuleUid.GetValueOrDefault();
-                dict[key] = true;
+                selectedKeys[key] = true;
             }
 
             //下から上に重複した規則とアイテムを削除する ============================
@@ -377,7 +377,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 
                         //単品また團に更にキャンペーンが存在している場合
                         String key = ExpectedMatchingBindType.RuleAndBasketType.ToString() + item.RuleUid.GetValueOrDefault();
-                        if (dict.ContainsKey(key))
+                        if (selectedKeys.ContainsKey(key))
                         {
                             matchedItems.RemoveAt(i);
                             continue;
@@ -385,7 +385,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 
                         //团またはキャンペーンが更に存在する場合
                         key = ExpectedMatchingBindType.RuleType.ToString() + item.RuleUid.GetValueOrDefault();
-                        if (dict.ContainsKey(key))
+                        if (selectedKeys.ContainsKey(key))
                         {
                             matchedItems.RemoveAt(i);
                             continue;
@@ -397,7 +397,7 @@ namespace cn.dalrerio.peltalin.checkout.vo
 
                         //当前是团特价或打折，是否存在当前规则ID更高优先级的单品折扣或团折扣或单品特价或群特价或折后满减或折后折
                         key = ExpectedMatchingBindType.RuleAndBasketType.ToString() + item.RuleUid.GetValueOrDefault();
-                        if (dict.ContainsKey(key))
+                        if (selectedKeys.ContainsKey(key))
                         {
                             matchedItems.RemoveAt(i);
                             continue;

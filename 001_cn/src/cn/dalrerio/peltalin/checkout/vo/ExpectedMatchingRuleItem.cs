@@ -197,25 +197,25 @@ namespace cn.dalrerio.peltalin.checkout.vo
 			builder.Append(ruleUid).Append(";");
 
 			//按商品合并数量
-			IDictionary<String, decimal?> dict = new Dictionary<String, decimal?>();
+			IDictionary<String, decimal?> quantityByProductUid = new Dictionary<String, decimal?>();
 			foreach (BasketItem basketItem in basketItems)
 			{
 				String productUid = basketItem.ProductUid.ToString();
 				decimal? value;
-				if (!dict.TryGetValue(productUid, out value))
+				if (!quantityByProductUid.TryGetValue(productUid, out value))
 				{
 					value = decimal.Zero;
 				}
-				dict[productUid] = value + basketItem.Quantity;
+				quantityByProductUid[productUid] = value + basketItem.Quantity;
 			}
 
 			//排序
-			string[] key_arry = dict.Keys.ToArray();
-			Array.Sort(key_arry);
+			string[] sortedProductUids = quantityByProductUid.Keys.ToArray();
+			Array.Sort(sortedProductUids);
 
-            foreach (string productUid in key_arry)
+            foreach (string productUid in sortedProductUids)
             {
-                decimal? quantity = dict[productUid];
+                decimal? quantity = quantityByProductUid[productUid];
 				String quantityText = quantity.ToString();
 				// Cuts trailing zeros only when there is a decimal point, so "2.0" becomes "2"
 				// while "20" stays "20". This makes equal amounts with different scales give the

@@ -33,12 +33,12 @@ namespace PosCheckout.cn.dalrerio.peltalin.checkout.util
         /// A discount with a null PromotionRuleUid never matches, so discounts without a rule are
         /// left out.
         /// </summary>
-        public static IList<BasketItemDiscount> getBasketItemDiscountsByPromotionRuleUid(ICollection<BasketItemDiscount> basketItemDiscounts, long promotionRuldUid)
+        public static IList<BasketItemDiscount> getBasketItemDiscountsByPromotionRuleUid(ICollection<BasketItemDiscount> basketItemDiscounts, long promotionRuleUid)
 		{
 			IList<BasketItemDiscount> rs = new List<BasketItemDiscount>();
 			foreach (BasketItemDiscount basketItemDiscount in basketItemDiscounts)
 			{
-				if (basketItemDiscount.PromotionRuleUid != null && basketItemDiscount.PromotionRuleUid == promotionRuldUid)
+				if (basketItemDiscount.PromotionRuleUid != null && basketItemDiscount.PromotionRuleUid == promotionRuleUid)
 				{
 					rs.Add(basketItemDiscount);
 				}
@@ -289,9 +289,9 @@ namespace PosCheckout.cn.dalrerio.peltalin.checkout.util
                 existedBasketItems.Add(basketItem);
             }
 
-            for(int i1 = basketItemDiscount2.BasketItems.Count - 1; i1 >= 0; i1--)
+            for(int i = basketItemDiscount2.BasketItems.Count - 1; i >= 0; i--)
             {
-                BasketItem basketItem = basketItemDiscount2.BasketItems[i1];
+                BasketItem basketItem = basketItemDiscount2.BasketItems[i];
                 bool merged = false;
                 String matchKey = basketItem.getMatchKey();
                 IList<BasketItem> existedBasketItems = null;

@@ -52,7 +52,7 @@ namespace PosCheckout.cn.dalrerio.peltalin.checkout.discount.rule
 			{
 				return false;
 			}
-			bool flag = false;
+			bool anyApplied = false;
 			foreach (ShoppingCard shoppingCard in result.DiscountContext.DiscountCredential.ShoppingCards)
 			{
 				// A null balance counts as zero, so that card is skipped.
@@ -62,14 +62,14 @@ namespace PosCheckout.cn.dalrerio.peltalin.checkout.discount.rule
 				}
 				if (this.tryHandleShoppingCard(context, result, shoppingCard, doCal))
 				{
-					flag = true;
+					anyApplied = true;
 					if (!doCal)
 					{
 						return true;
 					}
 				}
 			}
-			return flag;
+			return anyApplied;
 		}
 
 		/// <summary>
@@ -93,17 +93,17 @@ namespace PosCheckout.cn.dalrerio.peltalin.checkout.discount.rule
 		private bool tryHandleShoppingCard(DiscountContext context, DiscountResult result, ShoppingCard shoppingCard, bool doCal)
 		{
 			DiscountCompositeGroup discountCompositeGroup = this.initDiscountCompositeGroup(context, result, shoppingCard.ShoppingCardRule);
-			IList<BasketItem> list = context.HandlerContext.RuleFilter.basketItemsEnjoyDiscountModel(result.DiscountBasketItems, discountCompositeGroup);
-			list = BasketItemUtil.filterByShoppingCard(list, shoppingCard);
-			if (list.Count <= 0)
+			IList<BasketItem> basketItems = context.HandlerContext.RuleFilter.basketItemsEnjoyDiscountModel(result.DiscountBasketItems, discountCompositeGroup);
+			basketItems = BasketItemUtil.filterByShoppingCard(basketItems, shoppingCard);
+			if (basketItems.Count <= 0)
 			{
 				return false;
 			}
 			// The usable amount is the balance minus what this result has already reserved on the
 			// card and not yet paid. A null on either side gives null, which counts as zero and
 			// rejects the card.
-			decimal? num = shoppingCard.Balance - result.getShoppingCardUnpayUseMoney(shoppingCard);
-			if (num.GetValueOrDefault().CompareTo(default(decimal)) <= 0)
+			decimal? remainingMoney = shoppingCard.Balance - result.getShoppingCardUnpayUseMoney(shoppingCard);
+			if (remainingMoney.GetValueOrDefault().CompareTo(default(decimal)) <= 0)
 			{
 				return false;
 			}
@@ -116,10 +116,10 @@ namespace PosCheckout.cn.dalrerio.peltalin.checkout.discount.rule
 			discountCompositeGroup.addUseCount(1);
 			// The list is sorted descending and then walked from the end, so items are taken from
 			// the low end of the sort order first.
-			context.HandlerContext.SortCalculator.sort(list, BasketItemSortType.DESC);
-			for (int i = list.Count - 1; i >= 0; i--)
+			context.HandlerContext.SortCalculator.sort(basketItems, BasketItemSortType.DESC);
+			for (int i = basketItems.Count - 1; i >= 0; i--)
 			{
-				BasketItem basketItem = list[i];
+				BasketItem basketItem = basketItems[i];
 				decimal? totalMoney = basketItem.getTotalMoney(new DiscountMode?(DiscountMode.Enjoy_Promotion));
 				// Items whose promotional money is zero are skipped so they consume no balance.
 				if (!(totalMoney.GetValueOrDefault().CompareTo(default(decimal)) == 0))
@@ -130,21 +130,21 @@ namespace PosCheckout.cn.dalrerio.peltalin.checkout.discount.rule
 					// the cut line can cost more than what is left. For example, 25 left with
 					// price 10 and quantity 3 gives 2.5, which rounds up to 3 at 0 digits. The
 					// remainder then becomes -5 and the loop stops.
-					if (num < totalMoney)
+					if (remainingMoney < totalMoney)
 					{
 						decimal? totalPrice = basketItem.getTotalPrice(new DiscountMode?(DiscountMode.Enjoy_Promotion));
 						int decimalDigit = NumberUtil.getDecimalDigit(basketItem.Quantity);
-						quantity = NumberUtil.ceiling(num / totalPrice, decimalDigit);
+						quantity = NumberUtil.ceiling(remainingMoney / totalPrice, decimalDigit);
 					}
 					if (quantity.GetValueOrDefault().CompareTo(default(decimal)) > 0)
 					{
 						// splitBasketItem returns the part that is actually used. Its money, not
 						// the estimate, is what gets subtracted from the remaining amount.
-						BasketItem basketItem2 = BasketItemUtil.splitBasketItem(result, basketItem, quantity);
-						this.addDiscountComposite(discountCompositeGroup, basketItem2);
-						totalMoney = basketItem2.getTotalMoney(new DiscountMode?(DiscountMode.Enjoy_Promotion));
-						num = num - totalMoney;
-						if (!(num.GetValueOrDefault().CompareTo(default(decimal)) > 0))
+						BasketItem usedBasketItem = BasketItemUtil.splitBasketItem(result, basketItem, quantity);
+						this.addDiscountComposite(discountCompositeGroup, usedBasketItem);
+						totalMoney = usedBasketItem.getTotalMoney(new DiscountMode?(DiscountMode.Enjoy_Promotion));
+						remainingMoney = remainingMoney - totalMoney;
+						if (!(remainingMoney.GetValueOrDefault().CompareTo(default(decimal)) > 0))
 						{
 							break;
 						}
