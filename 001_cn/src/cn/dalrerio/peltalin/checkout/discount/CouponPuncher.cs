@@ -34,41 +34,41 @@ namespace cn.dalrerio.peltalin.checkout.discount
 
             // The empty list passed here excludes no coupon uids, so every promotion coupon for
             // the context is a candidate.
-            IList<PromotionCoupon> punchacbleCoupons = DiscountService.Instance.getPromotionCoupons(discountResult.DiscountContext,
+            IList<PromotionCoupon> punchableCoupons = DiscountService.Instance.getPromotionCoupons(discountResult.DiscountContext,
                     new List<long>());
-            if (punchacbleCoupons.Count <= 0)
+            if (punchableCoupons.Count <= 0)
             {
                 return;
             }
 
             // Sorting first matters because the loop stops at the first coupon that passes every
             // check, so list order decides which coupon is printed.
-            sortPromotionCoupons(punchacbleCoupons);
+            sortPromotionCoupons(punchableCoupons);
             decimal? totalAmount = discountResult.TotalAmountAfterDiscountAppliedWithAdditionalPrice;
 
-            foreach (PromotionCoupon l in punchacbleCoupons)
+            foreach (PromotionCoupon promotionCoupon in punchableCoupons)
             {
                 // 优惠券未启用
-                if (l.Enable == 0)
+                if (promotionCoupon.Enable == 0)
                 {
                     continue;
                 }
 
                 // 优惠券已过期
-                if (discountResult.DiscountContext.DiscountDate > l.EndDate)
+                if (discountResult.DiscountContext.DiscountDate > promotionCoupon.EndDate)
                 {
                     continue;
                 }
 
                 // 优惠券不打印
-                if (l.Printable != (int)PrintableEnum.YES)
+                if (promotionCoupon.Printable != (int)PrintableEnum.YES)
                 {
                     continue;
                 }
 
                 //优惠券打印需要金额不足，跳过
-                if (l.PrintingRequireAmount == (int)YesOrNoEnum.YES
-                        && l.RequiredAmount.GetValueOrDefault().CompareTo(totalAmount) > 0)
+                if (promotionCoupon.PrintingRequireAmount == (int)YesOrNoEnum.YES
+                        && promotionCoupon.RequiredAmount.GetValueOrDefault().CompareTo(totalAmount) > 0)
                 {
                     // A coupon with no required amount counts as zero, so it passes this check for
                     // any non-negative total.
@@ -76,13 +76,13 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 }
 
                 // 优惠券打印需要会员，跳过
-                if (l.PrintingRequireCustomer == (int)YesOrNoEnum.YES
+                if (promotionCoupon.PrintingRequireCustomer == (int)YesOrNoEnum.YES
                         && discountResult.DiscountContext.Customer.Uid <= 0)
                 {
                     continue;
                 }
 
-                Coupon coupon = buildCoupon(l);
+                Coupon coupon = buildCoupon(promotionCoupon);
                 discountResult.PunchCoupon = coupon;
                 // Only one coupon is punched per sale; later eligible coupons are ignored.
                 break;

@@ -68,10 +68,10 @@ namespace cn.dalrerio.peltalin.checkout.discount
                     result = calculatePointRewardWithoutAccumulation();
                     break;
                 case 5:
-                    result = calculateByProducteAttributeOrItemTotalAmount();
+                    result = calculateByProductAttributeOrItemTotalAmount();
                     break;
                 case 6:
-                    result = calculateByProducteAttributeOrItemTotalAmount();
+                    result = calculateByProductAttributeOrItemTotalAmount();
                     result = decimal.Floor(result.Value);
                     break;
             }
@@ -98,7 +98,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
             {
                 return 0m;
             }
-            decimal? totalAmount = calculateTotalAmountForGaintPorint();
+            decimal? totalAmount = calculateTotalAmountForGainPoint();
             if (totalAmount.GetValueOrDefault().CompareTo(pointRewardRequiredAmount) < 0)
             {
                 return 0m;
@@ -112,7 +112,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
         /// The eligible amount is the discounted order total with every non-point item's
         /// tax-inclusive money subtracted. For example, 100 with a 30 excluded item gives 70.
         /// </summary>
-        private decimal? calculateTotalAmountForGaintPorint()
+        private decimal? calculateTotalAmountForGainPoint()
         {
             decimal? totalAmount = discountResult.TotalAmountAfterDiscountAppliedWithAdditionalPrice;
             if (!totalAmount.HasValue)
@@ -205,7 +205,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
             {
                 return 0m;
             }
-            decimal? totalAmount = calculateTotalAmountForGaintPorint();
+            decimal? totalAmount = calculateTotalAmountForGainPoint();
             // A rate of 10 turns a total of 95 into 9.5, floored to 9 points.
             decimal? pointAmount = ((!(totalAmount.HasValue & amountExchangePoint.HasValue)) ? default(decimal?) : (totalAmount.GetValueOrDefault() / amountExchangePoint.GetValueOrDefault()));
             return decimal.Floor(pointAmount.GetValueOrDefault());
@@ -218,7 +218,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
             {
                 return 0m;
             }
-            decimal? totalAmount = calculateTotalAmountForGaintPorint();
+            decimal? totalAmount = calculateTotalAmountForGainPoint();
             // Unlike type 1, the fractional points are kept, so 95 / 10 gives 9.5.
             return ((!(totalAmount.HasValue & amountExchangePoint.HasValue)) ? null : new decimal?(totalAmount.GetValueOrDefault() / amountExchangePoint.GetValueOrDefault()));
         }
@@ -281,9 +281,9 @@ namespace cn.dalrerio.peltalin.checkout.discount
         }
 
 
-        private decimal? calculateByProducteAttributeOrItemTotalAmount()
+        private decimal? calculateByProductAttributeOrItemTotalAmount()
         {
-            return calculateByProductAttribute(new ProducteAttributeOrItemTotalAmountTicketItemPointCalculator(this));
+            return calculateByProductAttribute(new ProductAttributeOrItemTotalAmountTicketItemPointCalculator(this));
         }
 
         private decimal? calculatePerProductPointByDiscountRate(BasketItem item, decimal? orignPerProductPoint)
@@ -322,11 +322,11 @@ namespace cn.dalrerio.peltalin.checkout.discount
         /// This is the fallback for types 5 and 6: the item's money divided by AmountExchangePoint.
         /// It re-checks needCalculatePoint even though the caller has already filtered the item.
         /// </summary>
-        private class ProducteAttributeOrItemTotalAmountTicketItemPointCalculator : TicketItemPointCalculator
+        private class ProductAttributeOrItemTotalAmountTicketItemPointCalculator : TicketItemPointCalculator
         {
             private CustomerPointCalculator customerPointCalculator;
 
-            public ProducteAttributeOrItemTotalAmountTicketItemPointCalculator(CustomerPointCalculator customerPointCalculator)
+            public ProductAttributeOrItemTotalAmountTicketItemPointCalculator(CustomerPointCalculator customerPointCalculator)
             {
                 this.customerPointCalculator = customerPointCalculator;
             }

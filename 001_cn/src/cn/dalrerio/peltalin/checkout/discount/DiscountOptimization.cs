@@ -74,16 +74,16 @@ namespace cn.dalrerio.peltalin.checkout.discount
 				return new List<CouponResult>();
 			}
 			DiscountContext discountContext = discountResult.DiscountContext;
-			IList<Coupon> coupons2 = discountContext.DiscountCredential.Coupons;
+			IList<Coupon> originalCoupons = discountContext.DiscountCredential.Coupons;
 			discountContext.DiscountCredential.Coupons = coupons;
 			DiscountService.Instance.attachBeforeCalculate(discountContext);
 			discountContext.HandlerContext = DiscountRegistrator.Instance.initDiscountHandlerContext(discountContext);
 			discountContext.HandlerContext.initChoosePromotionHandlers(discountContext, true);
-			Dictionary<long, CouponResult> dictionary = new Dictionary<long, CouponResult>();
-			List<CouponResult> list = new List<CouponResult>();
-			foreach (Coupon current in coupons)
+			Dictionary<long, CouponResult> couponResultByRuleUid = new Dictionary<long, CouponResult>();
+			List<CouponResult> couponResults = new List<CouponResult>();
+			foreach (Coupon coupon in coupons)
 			{
-				PromotionCoupon promotionCoupon = current.PromotionCoupon;
+				PromotionCoupon promotionCoupon = coupon.PromotionCoupon;
 				if (promotionCoupon == null)
 				{
 					continue;
@@ -96,40 +96,40 @@ namespace cn.dalrerio.peltalin.checkout.discount
 				// Coupons of the same rule are calculated once. Later coupons copy the first
 				// result, or are skipped when that rule did not take effect, which is marked by a
 				// result with a null Coupon.
-				if (dictionary.TryGetValue(promotionRule.Uid, out var output))
+				if (couponResultByRuleUid.TryGetValue(promotionRule.Uid, out var output))
 				{
 					if (output.Coupon != null)
 					{
-						CouponResult couponResult = new CouponResult(current);
+						CouponResult couponResult = new CouponResult(coupon);
 						couponResult.TotalMoney = output.TotalMoney;
 						couponResult.TotalAmountAfterDiscountAppliedWithAdditionalPrice = output.TotalAmountAfterDiscountAppliedWithAdditionalPrice;
-						list.Add(couponResult);
+						couponResults.Add(couponResult);
 					}
 					continue;
 				}
 				// Each coupon is calculated alone so its saving is measured by itself.
-				discountContext.DiscountCredential.Coupons = new List<Coupon> { current };
+				discountContext.DiscountCredential.Coupons = new List<Coupon> { coupon };
 				DiscountResult discountResult = DiscountService.Instance.calculateWithRules(discountContext);
 				DiscountService.Instance.attachAfterCalculate(discountContext, discountResult);
 				if (discountResult.UsedCouponCodes.Count > 0)
 				{
-					CouponResult couponResult2 = new CouponResult(current);
+					CouponResult couponResult2 = new CouponResult(coupon);
 					couponResult2.TotalMoney = discountResult.getTotalMoney(null);
 					// The cached result keeps only the money totals and is reused for later
 					// coupons of the same rule.
 					couponResult2.TotalAmountAfterDiscountAppliedWithAdditionalPrice = discountResult.TotalAmountAfterDiscountAppliedWithAdditionalPrice;
-					dictionary[promotionRule.Uid] = couponResult2;
-					list.Add(couponResult2);
+					couponResultByRuleUid[promotionRule.Uid] = couponResult2;
+					couponResults.Add(couponResult2);
 				}
 				else
 				{
-					dictionary[promotionRule.Uid] = new CouponResult((Coupon)null);
+					couponResultByRuleUid[promotionRule.Uid] = new CouponResult((Coupon)null);
 				}
 			}
 			// This restore is not in a finally block, so an exception during the loop leaves the
 			// context holding the probe coupons and handler state.
-			discountContext.DiscountCredential.Coupons = coupons2;
-			return list;
+			discountContext.DiscountCredential.Coupons = originalCoupons;
+			return couponResults;
 		}
 
 		public virtual List<CombineResult> getCombineCouponRules(IList<Coupon> coupons)
@@ -139,7 +139,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 				return new List<CombineResult>();
 			}
 			DiscountContext discountContext = discountResult.DiscountContext;
-			IList<Coupon> coupons2 = discountContext.DiscountCredential.Coupons;
+			IList<Coupon> originalCoupons = discountContext.DiscountCredential.Coupons;
 			discountContext.DiscountCredential.Coupons = coupons;
 			DiscountService.Instance.attachBeforeCalculate(discountContext);
 			List<ExpectedMatchingRuleItem> list = new List<ExpectedMatchingRuleItem>();
@@ -149,13 +149,13 @@ namespace cn.dalrerio.peltalin.checkout.discount
 			// selected, then restored at line 159. An exception here skips that restore.
 			discountContext.ExpectedRule.ExpectedRuleItems = list;
 			List<CombineResult> combineExpectedRules = DiscountSelector.Instance.getCombineExpectedRules(discountContext);
-			foreach (CombineResult current in combineExpectedRules)
+			foreach (CombineResult combineResult in combineExpectedRules)
 			{
-				foreach (ExpectedMatchingRuleItem current2 in current.ExpectedItems)
+				foreach (ExpectedMatchingRuleItem expectedItem in combineResult.ExpectedItems)
 				{
-					foreach (Coupon current3 in coupons)
+					foreach (Coupon coupon in coupons)
 					{
-						PromotionCoupon promotionCoupon = current3.PromotionCoupon;
+						PromotionCoupon promotionCoupon = coupon.PromotionCoupon;
 						if (promotionCoupon == null)
 						{
 							continue;
@@ -164,12 +164,12 @@ namespace cn.dalrerio.peltalin.checkout.discount
 						if (promotionRule != null)
 						{
 							long uid = promotionRule.Uid;
-							long? num = current2.RuleUid;
+							long? num = expectedItem.RuleUid;
 							// This matches only when RuleUid has a value, so an expectation
 							// without a rule uid never matches a rule whose Uid is 0.
 							if (uid == num.GetValueOrDefault() && num.HasValue)
 							{
-								current.PromotionCoupons.Add(promotionCoupon);
+								combineResult.PromotionCoupons.Add(promotionCoupon);
 								// Each expected item gets at most one coupon, the first in list
 								// order whose rule matches.
 								break;
@@ -179,7 +179,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 				}
 			}
 			discountContext.ExpectedRule.ExpectedRuleItems = expectedRuleItems;
-			discountContext.DiscountCredential.Coupons = coupons2;
+			discountContext.DiscountCredential.Coupons = originalCoupons;
 			return combineExpectedRules;
 		}
 

@@ -179,9 +179,9 @@ namespace cn.dalrerio.peltalin.checkout.discount
             cursor.CombineRuleCursor = new List<ExpectedMatchingRuleItem>(orgCombineRuleCursor); //复制组合游标
             cursor.Result.DiscountBasketItems = BasketItemUtil.deepcopy(orgDiscountBasketItems); //复制商品
             
-            bool effecy = doCalculateRule(cursor.Context, cursor.Result, expectedRuleBind); //促销计算
+            bool effective = doCalculateRule(cursor.Context, cursor.Result, expectedRuleBind); //促销计算
 
-            if (effecy) //如果当前计算成功
+            if (effective) //如果当前计算成功
             {
                 loopCombineExpectedRuleLimit(cursor, expectedRuleBind, orgExpectedRuleBindCursor, orgCombineRuleCursor, orgDiscountBasketItems);
             }
@@ -550,8 +550,8 @@ namespace cn.dalrerio.peltalin.checkout.discount
                     // With doCal false, this only tests whether the operate item would still apply
                     // after item. The operate item itself is calculated when the loop reaches its
                     // own position.
-                    bool exc = calculateItem(context, tmpResult, operateItem, false);
-                    if (!exc)
+                    bool calculated = calculateItem(context, tmpResult, operateItem, false);
+                    if (!calculated)
                     {
                         tmpResult.DiscountBasketItems = tmpItems;
                         item.Selected = false;
@@ -563,8 +563,8 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 }
                 else
                 {
-                    bool exc = calculateItem(context, tmpResult, item);
-                    if (!exc)
+                    bool calculated = calculateItem(context, tmpResult, item);
+                    if (!calculated)
                     {
                         item.Selected = false;
                     }
@@ -572,7 +572,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
             }
         }
 
-        private bool enableSupeDiscountRule(DiscountContext context, DiscountResult result, List<ExpectedMatchingRuleItem> matchRuleItems)
+        private bool resultContainsAllRuleItems(DiscountContext context, DiscountResult result, List<ExpectedMatchingRuleItem> matchRuleItems)
         {
             // This returns true only if every item in matchRuleItems appears among the items
             // matched in the result. The bool values are unused; only the presence of a key
@@ -625,7 +625,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 // The item is added only for the containment check and removed straight after, so
                 // the list keeps just the default items for the next iteration.
                 resultRuleItems.Add(item);
-                item.Effect = enableSupeDiscountRule(context, tmpResult, resultRuleItems);//处理规则项目影响状态
+                item.Effect = resultContainsAllRuleItems(context, tmpResult, resultRuleItems);//处理规则项目影响状态
                 resultRuleItems.Remove(item);
                 item.Selected = orignSelected;
             }
@@ -734,8 +734,8 @@ namespace cn.dalrerio.peltalin.checkout.discount
                     PromotionDSLRule promotionDSLRule = (PromotionDSLRule)promotionTypeDiscountHandler.DiscountRule;
                     foreach (PromotionRuleConfiguration promotion in promotionTypeDiscountHandler.Promotions)
                     {
-                        bool effecy = promotionTypeDiscountHandler.calculate(tmpResult, promotion, false);
-                        if (!effecy)
+                        bool effective = promotionTypeDiscountHandler.calculate(tmpResult, promotion, false);
+                        if (!effective)
                         {
                             continue;
                         }
@@ -750,8 +750,8 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 else if (handler is PromotionRuleDiscountHandler) //非会员方式的组合优惠和组合方案
                 {
                     PromotionRuleDiscountHandler promotionRuleDiscountHandler = (PromotionRuleDiscountHandler)handler;
-                    bool effecy = promotionRuleDiscountHandler.calculate(tmpResult, false);
-                    if (!effecy)
+                    bool effective = promotionRuleDiscountHandler.calculate(tmpResult, false);
+                    if (!effective)
                     {
                         continue;
                     }
@@ -849,7 +849,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 ruleItems.Add(ruleItem);
             }
 
-            bool exc = false;//是否计算成功，如果计算失败，判定排列在之前
+            bool calculated = false;//是否计算成功，如果计算失败，判定排列在之前
             // Handlers are tried in order, and the first of a matching discount type that succeeds
             // stops the search. False means no handler could apply the item.
             foreach (DiscountHandler handler in context.HandlerContext.AdjustableHandlers)
@@ -860,11 +860,11 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 }
                 if (handler.calculateExpected(result, ruleItems, doCal))
                 {
-                    exc = true;
+                    calculated = true;
                     break;
                 }
             }
-            return exc;
+            return calculated;
         }
     }
 }

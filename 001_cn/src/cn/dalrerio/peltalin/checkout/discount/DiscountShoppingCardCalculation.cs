@@ -66,13 +66,13 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 {
                     continue;
                 }
-                foreach (ShoppingCard d in context.DiscountCredential.ShoppingCards)
+                foreach (ShoppingCard shoppingCard in context.DiscountCredential.ShoppingCards)
                 {
-                    if (d.ShoppingCardRuleUid != shoppingCardRuleUid)
+                    if (shoppingCard.ShoppingCardRuleUid != shoppingCardRuleUid)
                     {
                         continue;
                     }
-                    decimal? shoppingCardRemainMoney = getShoppingCardRemainMoney(payFeeContext, d);
+                    decimal? shoppingCardRemainMoney = getShoppingCardRemainMoney(payFeeContext, shoppingCard);
                     if (!(shoppingCardRemainMoney > decimal.Zero))
                     {
                         continue;
@@ -90,7 +90,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                         useMoney = shoppingCardRemainMoney;
                     }
                     addBasketItemUseMoney(payFeeContext.BasketItemAmount, basketItem, useMoney);
-                    addShoppingCardUseMoney(payFeeContext.ShoppingCardAmount, d, useMoney);
+                    addShoppingCardUseMoney(payFeeContext.ShoppingCardAmount, shoppingCard, useMoney);
                     basketItemRemainMoney -= useMoney;
                     // This local is recomputed from the context on the next item, so this
                     // subtraction only matters within the current loop pass.

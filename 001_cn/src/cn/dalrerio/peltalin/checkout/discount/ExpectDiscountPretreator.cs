@@ -158,23 +158,23 @@ namespace cn.dalrerio.peltalin.checkout.discount
 				{
 					if (basketItem.hasDiscountModel(tgDiscountModel))
 					{
-                        decimal? batchExclusive;
-                        if (batchUids.TryGetValue(basketItem.BatchUid, out batchExclusive)){}
+                        decimal? batchQuantity;
+                        if (batchUids.TryGetValue(basketItem.BatchUid, out batchQuantity)){}
                         else
                         {
-                            batchExclusive = 0m;
+                            batchQuantity = 0m;
                         }
-                        batchUids[basketItem.BatchUid] = batchExclusive + basketItem.Quantity;
+                        batchUids[basketItem.BatchUid] = batchQuantity + basketItem.Quantity;
                     }
 				}
 				else
 				{
-                    decimal? batchInclude;
-                    if (!batchUids.TryGetValue(basketItem.BatchUid, out batchInclude))
+                    decimal? batchQuantity;
+                    if (!batchUids.TryGetValue(basketItem.BatchUid, out batchQuantity))
 					{
-                        batchInclude = 0m;
+                        batchQuantity = 0m;
 					}
-					batchUids[basketItem.BatchUid] = batchInclude + basketItem.Quantity;
+					batchUids[basketItem.BatchUid] = batchQuantity + basketItem.Quantity;
 				}
 
 			}

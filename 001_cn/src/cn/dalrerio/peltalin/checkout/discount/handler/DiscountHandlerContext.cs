@@ -168,11 +168,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.handler
 
         private void addDiscountHandlers(List<DiscountHandler> handlers, DiscountModelType? discountModelType, List<DiscountHandler> result)
         {
-            foreach (DiscountHandler i in handlers)
+            foreach (DiscountHandler handler in handlers)
             {
-                if (i.DiscountRule.getDiscountModelType() == discountModelType)
+                if (handler.DiscountRule.getDiscountModelType() == discountModelType)
                 {
-                    result.Add(i);
+                    result.Add(handler);
                 }
             }
         }
@@ -193,11 +193,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.handler
             promotionRules = new List<PromotionDSLRule>();
             // Several handlers can share one rule instance, so the list may hold duplicates. Any
             // later dictionary keyed by rule just overwrites with the same data.
-            foreach (DiscountHandler i in adjustableHandlers)
+            foreach (DiscountHandler handler in adjustableHandlers)
             {
-                if (i is PromotionRuleDiscountHandler || i is PromotionTypeDiscountHandler)
+                if (handler is PromotionRuleDiscountHandler || handler is PromotionTypeDiscountHandler)
                 {
-                    PromotionDSLRule tgRule = (PromotionDSLRule)i.DiscountRule;
+                    PromotionDSLRule tgRule = (PromotionDSLRule)handler.DiscountRule;
                     promotionRules.Add(tgRule);
                 }
             }
@@ -220,7 +220,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.handler
 
             basePromotionDict = new Dictionary<PromotionDSLRule, List<PromotionRuleConfiguration>>();
             var promotionRules = getPromotionRules();
-            foreach (PromotionDSLRule i in promotionRules)
+            foreach (PromotionDSLRule promotionRule in promotionRules)
             {
                 // Checked between rule queries so a cancelled calculation stops before the next,
                 // possibly slow, query.
@@ -229,7 +229,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.handler
                     throw new StopCalculateException();
                 }
 
-                basePromotionDict[i] = i.queryPromotions(context);
+                basePromotionDict[promotionRule] = promotionRule.queryPromotions(context);
             }
 
             return basePromotionDict;
@@ -244,7 +244,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.handler
             var promotionRules = getPromotionRules();
             var basePromotionDict = getBasePromotions(context);
             var resultDict = new Dictionary<PromotionDSLRule, List<PromotionRuleConfiguration>>();
-            foreach (PromotionDSLRule i in promotionRules)
+            foreach (PromotionDSLRule promotionRule in promotionRules)
             {
                 if (context.IsStopCalculate)
                 {
@@ -253,7 +253,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.handler
 
                 // Every rule from getPromotionRules has a key here, because both come from the
                 // same list. The value itself may still be null.
-                var unitPromotions = basePromotionDict[i];
+                var unitPromotions = basePromotionDict[promotionRule];
                 if (unitPromotions == null || unitPromotions.Count <= 0)
                 {
                     continue;
@@ -262,16 +262,16 @@ namespace cn.dalrerio.peltalin.checkout.discount.handler
                 var items = new List<PromotionRuleConfiguration>(unitPromotions);
 
                 // 子类必须实现的过滤
-                i.filterPromotions(context, items);
+                promotionRule.filterPromotions(context, items);
 
                 // 临时订单相关
-                i.filterPromotionsWithBasket(context, items);
+                promotionRule.filterPromotionsWithBasket(context, items);
 
                 // Sorting comes last so it orders only the promotions that survived the filters.
                 // Handler matching in initPromotionHandlers depends on this order.
-                i.sortPromotions(context, items);
+                promotionRule.sortPromotions(context, items);
 
-                resultDict[i] = items;
+                resultDict[promotionRule] = items;
             }
 
             initPromotionHandlers(resultDict);
@@ -295,13 +295,13 @@ namespace cn.dalrerio.peltalin.checkout.discount.handler
                 chooseBasePromotionDict = new Dictionary<PromotionDSLRule, List<PromotionRuleConfiguration>>();
                 var promotionRules = getPromotionRules();
                 var basePromotionDict = getBasePromotions(context);
-                foreach (PromotionDSLRule i in promotionRules)
+                foreach (PromotionDSLRule promotionRule in promotionRules)
                 {
                     if (context.IsStopCalculate)
                     {
                         throw new StopCalculateException();
                     }
-                    var unitPromotions = basePromotionDict[i];
+                    var unitPromotions = basePromotionDict[promotionRule];
                     if (unitPromotions == null || unitPromotions.Count <= 0)
                     {
                         continue;
@@ -310,29 +310,29 @@ namespace cn.dalrerio.peltalin.checkout.discount.handler
                     var items = new List<PromotionRuleConfiguration>(unitPromotions);
 
                     // 有效时间条件筛选促销
-                    i.excludeInvalidPromotionRuleConfigurationsByDateTimeValidation(context, items);
+                    promotionRule.excludeInvalidPromotionRuleConfigurationsByDateTimeValidation(context, items);
 
                     // 优惠券筛选满足条件的促销
-                    i.excludeInvalidPromotionRuleConfigurationsByCouponValidation(context, items);
+                    promotionRule.excludeInvalidPromotionRuleConfigurationsByCouponValidation(context, items);
 
                     // 顾客条件筛选促销
-                    i.excludeInvalidPromotionRuleConfigurationsByCustomerValidation(context, items);
+                    promotionRule.excludeInvalidPromotionRuleConfigurationsByCustomerValidation(context, items);
 
                     // 购物卡条件筛选促销
-                    i.excludeInvalidPromotionRuleConfigurationsByShoppingCardValidation(context, items);
+                    promotionRule.excludeInvalidPromotionRuleConfigurationsByShoppingCardValidation(context, items);
 
                     // 顾客优惠卡条件筛选促销
-                    i.excludeInvalidPromotionRuleConfigurationsByCustomerPrivilegeCardValidation(context, items);
+                    promotionRule.excludeInvalidPromotionRuleConfigurationsByCustomerPrivilegeCardValidation(context, items);
 
                     // 支付方式条件筛选促销
-                    i.excludeInvalidPromotionRuleConfigurationsByPaymethodValidation(context, items);
+                    promotionRule.excludeInvalidPromotionRuleConfigurationsByPaymethodValidation(context, items);
 
                     // 营业模式
-                    i.excludeInvalidPromotionRuleConfigurationsByModeValidation(context, items);
+                    promotionRule.excludeInvalidPromotionRuleConfigurationsByModeValidation(context, items);
 
-                    i.filterPromotionsWithBasket(context, items);
-                    i.sortPromotions(context, items);
-                    chooseBasePromotionDict[i] = items;
+                    promotionRule.filterPromotionsWithBasket(context, items);
+                    promotionRule.sortPromotions(context, items);
+                    chooseBasePromotionDict[promotionRule] = items;
                 }
             }
 

@@ -108,7 +108,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
                 discountComposite.CalculateType = CalculateType.Discount;
 
                 var priceTotal = basketItem.getTotalPrice(DiscountMode.Enjoy_Promotion);
-                var moneyTotalTotal = basketItem.getTotalMoney(DiscountMode.Enjoy_Promotion);
+                var moneyTotal = basketItem.getTotalMoney(DiscountMode.Enjoy_Promotion);
                 // Rate mode: the unit price is rounded before it is multiplied by quantity. For
                 // example, 9.99 at rate 88 gives 8.79 each, and 3 units give 26.37.
                 var price = NumberUtil.getPriceAfterRound(priceTotal*basketItem.CustomerDiscount/100);
@@ -116,10 +116,10 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
 
                 discountComposite.Discount = basketItem.CustomerDiscount;
                 discountComposite.DiscountPrice = priceTotal - price;
-                discountComposite.DiscountMoney = moneyTotalTotal - money;
+                discountComposite.DiscountMoney = moneyTotal - money;
 
                 discountComposite.CredentialPrice = priceTotal;
-                discountComposite.CredentialMoney = moneyTotalTotal;
+                discountComposite.CredentialMoney = moneyTotal;
             }
 
             basketItem.addDiscountComposite(discountComposite);

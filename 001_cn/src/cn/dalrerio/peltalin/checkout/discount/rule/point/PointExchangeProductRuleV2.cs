@@ -307,16 +307,16 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 
         private void sortByToCanBeExchangePriceDesc(List<ToExchangeItem> toExchangeItemlist)
         {
-            toExchangeItemlist.Sort(new ComparatorAnonymousInnerClassHelper(this, toExchangeItemlist));
+            toExchangeItemlist.Sort(new ToExchangeItemPriceDescComparator(this, toExchangeItemlist));
         }
 
-        private class ComparatorAnonymousInnerClassHelper : IComparer<ToExchangeItem>
+        private class ToExchangeItemPriceDescComparator : IComparer<ToExchangeItem>
         {
             private readonly PointExchangeProductRuleV2 outerInstance;
 
             private Dictionary<ToExchangeItem, int> toExchangeItemDict;
 
-            public ComparatorAnonymousInnerClassHelper(PointExchangeProductRuleV2 outerInstance, List<ToExchangeItem> toExchangeItemlist)
+            public ToExchangeItemPriceDescComparator(PointExchangeProductRuleV2 outerInstance, List<ToExchangeItem> toExchangeItemlist)
             {
                 this.outerInstance = outerInstance;
                 // Positions are captured before sorting; Compare relies on every item being in

@@ -191,11 +191,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion
                     continue;
                 }
 
-                List<PromotionRuleConfiguration> items2 = loadPromotions(context.UserId, null, coupon.PromotionCoupon.Uid);
+                List<PromotionRuleConfiguration> couponPromotions = loadPromotions(context.UserId, null, coupon.PromotionCoupon.Uid);
 
-                if (items2.Count > 0)
+                if (couponPromotions.Count > 0)
                 {
-                    items.AddRange(items2);
+                    items.AddRange(couponPromotions);
                 }
             }
         }

@@ -38,24 +38,24 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion
 
 
             //促销券促销
-            Int32 cp = this.getPromotionCouponIndex(l) - this.getPromotionCouponIndex(r);
-            if (cp != 0)
+            Int32 couponOrder = this.getPromotionCouponIndex(l) - this.getPromotionCouponIndex(r);
+            if (couponOrder != 0)
             {
-                return cp;
+                return couponOrder;
             }
             //储值促销
-            Int32 cp1 = this.getShoppingCardIndex(l) - this.getShoppingCardIndex(r);
-            if (cp1 != 0)
+            Int32 shoppingCardOrder = this.getShoppingCardIndex(l) - this.getShoppingCardIndex(r);
+            if (shoppingCardOrder != 0)
             {
 
-                return cp1;
+                return shoppingCardOrder;
             }
             //代金券优惠
-            Int32 cp2 = this.getCashCouponIndex(l) - this.getCashCouponIndex(r);
-            if (cp2 != 0)
+            Int32 cashCouponOrder = this.getCashCouponIndex(l) - this.getCashCouponIndex(r);
+            if (cashCouponOrder != 0)
             {
 
-                return cp2;
+                return cashCouponOrder;
             }
 
             // Final tie-break keeps input order, making the sort deterministic; configurations not

@@ -846,7 +846,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.galtebex
 	     * @since 2016年12月22日 下午7:03:38
 	     *
 	     */
-        private class PromotionProductRedemptionHelper : IComparer<PromotionProductRedemptionNew>
+        private class PromotionProductRedemptionComparator : IComparer<PromotionProductRedemptionNew>
         {
             #region 局部变量集
             private Dictionary<long, decimal> weight;
@@ -854,7 +854,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.galtebex
             #endregion 局部变量集
 
             #region 构造器
-            public PromotionProductRedemptionHelper(Dictionary<long, decimal> weight, IList<PromotionProductRedemptionNew> promotionProductRedemptions)
+            public PromotionProductRedemptionComparator(Dictionary<long, decimal> weight, IList<PromotionProductRedemptionNew> promotionProductRedemptions)
             {
                 this.weight = weight;
                 promotionDict = new Dictionary<PromotionProductRedemptionNew, int>(promotionProductRedemptions.Count);
@@ -914,7 +914,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.galtebex
                     // This cast assumes the package's product list is a List<T>. The sort reorders
                     // it in place on the configuration object.
                     List<PromotionProductRedemptionNew> sortTarget = (List<PromotionProductRedemptionNew>)promotionOptionPackage.PromotionProductRedemptions;
-                    sortTarget.Sort(new PromotionProductRedemptionHelper(weight, sortTarget));
+                    sortTarget.Sort(new PromotionProductRedemptionComparator(weight, sortTarget));
                 }
             }
         }

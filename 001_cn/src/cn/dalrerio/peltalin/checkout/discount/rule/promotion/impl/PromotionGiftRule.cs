@@ -60,7 +60,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 context.HandlerContext.SortCalculator.sort(basketItems, BasketItemSortType.ASC);
             }
 
-            bool mathced = false;
+            bool matched = false;
             // Each pass builds a new match for one use of the promotion, at most stackableTimes
             // times. The loop stops at the first pass that cannot be filled. Lines split off in
             // earlier passes are used up, so later passes see fewer units.
@@ -71,7 +71,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 bool tryMatched = tryMatchPromotionGift(context, promotionGiftMatch, basketItems, expectedRuleItem);
                 if (tryMatched)
                 {
-                    mathced = true;
+                    matched = true;
                     // When DoPromotion is false the call only checks whether the promotion can
                     // apply. The first success ends the loop and nothing is split or discounted.
                     if (pretreatorContext.DoPromotion)
@@ -95,11 +95,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             }
 
             // When not even one use matched, a basket reason is recorded and false is returned.
-            if (!mathced)
+            if (!matched)
             {
                 context.HandlerContext.addPromotionReason(result, new PromotionReason(promotion, PromotionReasonType.BasketItem));
             }
-            return mathced;
+            return matched;
         }
 
         private void splitAvailableBasketItems(DiscountPretreatorContext pretreatorContext, PromotionGiftMatch promotionGiftMatch)

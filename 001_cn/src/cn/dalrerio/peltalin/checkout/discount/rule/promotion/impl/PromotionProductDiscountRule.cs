@@ -178,7 +178,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             , IList<BasketItem> availableBasketItems)
         {
             var promotionGroup = (PromotionProductDiscountGroup)selectPromotionGroup.Promotion;
-            var result2 = false;
+            var anyMatched = false;
 
             foreach (var promotionProductDiscount in promotionGroup.PromotionProductDiscounts)
             {
@@ -191,12 +191,12 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 }
 
                 var selectPromotion = new SelectPromotion(promotionProductDiscount,  1);
-                bool result3 = tryMatchPromotionDiscount(context, result, selectPromotionGroup, selectPromotion, basketItems);
-                if (result3)
+                bool subItemMatched = tryMatchPromotionDiscount(context, result, selectPromotionGroup, selectPromotion, basketItems);
+                if (subItemMatched)
                 {
                     selectPromotionGroup.SubItems.Add(selectPromotion);
 
-                    result2 = true;
+                    anyMatched = true;
 
                     // The same limits are checked again inside tryMatchPromotionDiscount. This
                     // check stops the remaining sub-items as well.
@@ -213,7 +213,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 }
             }
 
-            return result2;
+            return anyMatched;
         }
 
         /// <summary>
@@ -308,7 +308,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
         {
             var promotionGroup = selectPromotionGroup.Promotion as PromotionProductDiscountGroup;
 
-            bool result2 = false;
+            bool matched = false;
 
             foreach (var basketItem in basketItems)
             {
@@ -348,7 +348,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                     selectPromotion.addSelectShoppingCard(selectShoppingCard);
                 }
 
-                result2 = true;
+                matched = true;
 
                 if (this.hasOverMaxQuantity(selectPromotionGroup,selectPromotion))
                 {
@@ -361,7 +361,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 }
             }
 
-            return result2;
+            return matched;
         }
 
         private bool handleUsageLimitAmount(DiscountResult result, SelectPromotion selectPromotionGroup, SelectPromotion selectPromotion,
@@ -516,7 +516,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 {
                     continue;
                 }
-                decimal? needMoney_ = needMoney;
+                decimal? cardUseMoney = needMoney;
                 decimal? useUnitQuantity = remainQuantity;
                 // If the item may be split, a card that cannot cover all of it pays for as many
                 // whole steps of quantity as its balance allows. The rest is left for the next
@@ -526,16 +526,16 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                     //此项商品允许拆项计算或者不够余额
                     if (remainBalance.GetValueOrDefault().CompareTo(needMoney) < 0)
                     {
-                        needMoney_ = remainBalance;
+                        cardUseMoney = remainBalance;
                     }
-                    useUnitQuantity = this.getShoppingCardUseQuantity(needMoney_, credentialPrice, remainQuantity);
+                    useUnitQuantity = this.getShoppingCardUseQuantity(cardUseMoney, credentialPrice, remainQuantity);
                     if (useUnitQuantity <= CommonVariables.Zero)
                     {
                         continue;
                     }
                     // The card is charged the rounded cost of the quantity it really covers, not
                     // its whole remaining balance.
-                    needMoney_ = NumberUtil.getMoneyAfterRound(credentialPrice * useUnitQuantity);
+                    cardUseMoney = NumberUtil.getMoneyAfterRound(credentialPrice * useUnitQuantity);
                 }
                 else
                 {
@@ -549,8 +549,8 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 
                 remainQuantity = remainQuantity - useUnitQuantity;
 
-                selectShoppingCards.Add(new SelectShoppingCard(shoppingCard, needMoney_));
-                needMoney = needMoney - needMoney_;
+                selectShoppingCards.Add(new SelectShoppingCard(shoppingCard, cardUseMoney));
+                needMoney = needMoney - cardUseMoney;
 
                 if (needMoney.GetValueOrDefault().CompareTo(CommonVariables.Zero) <= 0)
                 {
@@ -678,11 +678,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             // 处理之前需先对客户特权卡进行处理
             this.doCustomerPrivilegeCard(context, promotionGroup, discountCompositeGroup);
 
-            foreach (var selectPromotion2 in selectPromotionGroup.SubItems)
+            foreach (var subItem in selectPromotionGroup.SubItems)
             {
-                var promotionProductDiscount = (PromotionProductDiscount)selectPromotion2.Promotion;
+                var promotionProductDiscount = (PromotionProductDiscount)subItem.Promotion;
 
-                foreach (var selectBasketItem in selectPromotion2.SelectBasketItems)
+                foreach (var selectBasketItem in subItem.SelectBasketItems)
                 {
                     // The percentage and special-price paths build different composites. Both also
                     // add the shopping-card record through addShoppingCardDiscount.
@@ -1218,9 +1218,9 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             
             foreach (var promotionProductDiscount in promotionGroup.PromotionProductDiscounts)
             {
-                var basketItems2 = this.getPromotionAvailableBasketItems(context,
+                var subItemBasketItems = this.getPromotionAvailableBasketItems(context,
                     promotionProductDiscount, basketItems);
-                if (basketItems2.Count > 0)
+                if (subItemBasketItems.Count > 0)
                 {
                     return true;
                 }
@@ -1242,11 +1242,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 if (promotion.isOpenShoppingCard())
                 {
                     ShoppingCard shoppingCard = null;
-                    foreach (var shoppingCard2 in context.DiscountCredential.ShoppingCards)
+                    foreach (var candidateCard in context.DiscountCredential.ShoppingCards)
                     {
-                        if (shoppingCard2.ShoppingCardRuleUid == promotion.ShoppingCardRule.Uid)
+                        if (candidateCard.ShoppingCardRuleUid == promotion.ShoppingCardRule.Uid)
                         {
-                            shoppingCard = shoppingCard2;
+                            shoppingCard = candidateCard;
                             break;
                         }
                     }

@@ -646,12 +646,12 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             return result;
         }
 
-        private class PromotionProductRedemptionHelper : IComparer<PromotionProductRedemptionNew>
+        private class PromotionProductRedemptionComparator : IComparer<PromotionProductRedemptionNew>
         {
             private Dictionary<long, decimal> weight;
             private Dictionary<PromotionProductRedemptionNew, int> redemptionDict;
 
-            public PromotionProductRedemptionHelper(Dictionary<long, decimal> weight, IList<PromotionProductRedemptionNew> promotionProductRedemptions)
+            public PromotionProductRedemptionComparator(Dictionary<long, decimal> weight, IList<PromotionProductRedemptionNew> promotionProductRedemptions)
             {
                 this.weight = weight;
                 redemptionDict = new Dictionary<PromotionProductRedemptionNew, int>(promotionProductRedemptions.Count);
@@ -732,7 +732,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                     // This casts the list and sorts it in place. The greedy package fill therefore
                     // picks the cheapest redemption products first.
                     List<PromotionProductRedemptionNew> redemptionItems = (List<PromotionProductRedemptionNew>)pop.PromotionProductRedemptions;
-                    redemptionItems.Sort(new PromotionProductRedemptionHelper(weight, redemptionItems));
+                    redemptionItems.Sort(new PromotionProductRedemptionComparator(weight, redemptionItems));
                 }
             }
         }
@@ -797,11 +797,11 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 
         public override IList<BasketItem> filterBasketItems(DiscountContext context, PromotionRuleConfiguration promotion, IList<BasketItem> basketItems, ExpectedMatchingRuleItem expectedItem)
         {
-            PromotionProductRedemptionGroup pg = (PromotionProductRedemptionGroup)promotion;
-            DiscountCompositeGroup dcg = initDiscountCompositeGroup(context, pg, false);
+            PromotionProductRedemptionGroup promotionGroup = (PromotionProductRedemptionGroup)promotion;
+            DiscountCompositeGroup discountCompositeGroup = initDiscountCompositeGroup(context, promotionGroup, false);
 
             //去掉不支持打折的商品
-            basketItems = context.HandlerContext.RuleFilter.basketItemsEnjoyDiscountModel(basketItems, dcg);
+            basketItems = context.HandlerContext.RuleFilter.basketItemsEnjoyDiscountModel(basketItems, discountCompositeGroup);
             //过滤已经没有金额的商品
             basketItems = basketItems.Where(i => i.getTotalMoney(DiscountMode.Enjoy_Promotion) != 0).ToList();
 
@@ -810,20 +810,20 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
                 return basketItems;
             }
 
-            List<long> pids = new List<long>();
+            List<long> keptProductUids = new List<long>();
 
             //获取符合门槛商品
-            PromotionProductSelectionRule selectionRule = DataProviderManager.DataProvider.getPromotionProductSelectionRule(pg.PromotionProductSelectionRuleUid, context.UserId);
-            List<long> bapids = PromotionProductSelectionFilter.filter(basketItems, selectionRule)
+            PromotionProductSelectionRule selectionRule = DataProviderManager.DataProvider.getPromotionProductSelectionRule(promotionGroup.PromotionProductSelectionRuleUid, context.UserId);
+            List<long> thresholdProductUids = PromotionProductSelectionFilter.filter(basketItems, selectionRule)
                 .Select(i => i.ProductUid).ToList();
-            pids.AddRange(bapids);
+            keptProductUids.AddRange(thresholdProductUids);
 
             //计算兑换子项商品
-            foreach (PromotionOptionPackage pos in pg.PromotionOptionPackages)
+            foreach (PromotionOptionPackage pos in promotionGroup.PromotionOptionPackages)
             {
                 foreach (PromotionProductRedemptionNew redemptionNew in pos.PromotionProductRedemptions)
                 {
-                    pids.Add(redemptionNew.ProductUid);
+                    keptProductUids.Add(redemptionNew.ProductUid);
                 }
             }
 
@@ -832,7 +832,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             {
                 BasketItem bi = basketItems[i];
                 // Only threshold-qualifying products and redemption products are kept.
-                if (!pids.Contains(bi.ProductUid))
+                if (!keptProductUids.Contains(bi.ProductUid))
                 {
                     basketItems.RemoveAt(i);
                 }

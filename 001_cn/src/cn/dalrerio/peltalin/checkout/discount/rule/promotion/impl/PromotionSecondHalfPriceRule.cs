@@ -65,8 +65,8 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             for (int i = 0; i < stackableCount; i++)
             {
                 SelectProduct selectProduct = new SelectProduct();
-                bool flag = tryMatchPromotion(context, result, basketItems, promotion, selectProduct);
-                if (flag)
+                bool matched = tryMatchPromotion(context, result, basketItems, promotion, selectProduct);
+                if (matched)
                 {
                     isMatchedPromotion = true;
                     if (pretreatorContext.DoPromotion)
