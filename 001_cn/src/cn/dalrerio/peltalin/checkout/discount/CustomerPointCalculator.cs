@@ -123,9 +123,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
             {
                 if (!needCalculatePoint(discountBasketItem))
                 {
-                    decimal? currentAmount = totalAmount;
-                    decimal? itemAmount = discountBasketItem.getTotalMoneyWithTax(default(DiscountMode?));
-                    totalAmount = currentAmount - itemAmount;
+                    totalAmount = totalAmount - discountBasketItem.getTotalMoneyWithTax(default(DiscountMode?));
                 }
             }
             return totalAmount;
@@ -170,8 +168,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
             {
                 return false;
             }
-            int? vipPriceNotPoint = customerPointRule.VipPriceNotPoint;
-            if ((vipPriceNotPoint.GetValueOrDefault() == 1) && vipPriceNotPoint.HasValue && item.hasDiscountType(DiscountType.CUSTOMER_DISCOUNT))
+            if (customerPointRule.VipPriceNotPoint == 1 && item.hasDiscountType(DiscountType.CUSTOMER_DISCOUNT))
             {
                 return false;
             }
@@ -207,7 +204,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
             }
             decimal? totalAmount = calculateTotalAmountForGainPoint();
             // A rate of 10 turns a total of 95 into 9.5, floored to 9 points.
-            decimal? pointAmount = ((!(totalAmount.HasValue & amountExchangePoint.HasValue)) ? default(decimal?) : (totalAmount.GetValueOrDefault() / amountExchangePoint.GetValueOrDefault()));
+            decimal? pointAmount = totalAmount / amountExchangePoint;
             return decimal.Floor(pointAmount.GetValueOrDefault());
         }
 
@@ -220,7 +217,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
             }
             decimal? totalAmount = calculateTotalAmountForGainPoint();
             // Unlike type 1, the fractional points are kept, so 95 / 10 gives 9.5.
-            return ((!(totalAmount.HasValue & amountExchangePoint.HasValue)) ? null : new decimal?(totalAmount.GetValueOrDefault() / amountExchangePoint.GetValueOrDefault()));
+            return totalAmount / amountExchangePoint;
         }
 
         private decimal? calculateByProductAttribute(TicketItemPointCalculator itemPointCalculatorUsedWhenItemNotCalculateByProcuctAttr)
@@ -343,7 +340,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                     return 0m;
                 }
                 decimal? totalMoney = item.getTotalMoney(default(DiscountMode?));
-                return (!(totalMoney.HasValue & amountExchangePoint.HasValue)) ? default(decimal?) : (totalMoney.GetValueOrDefault() / amountExchangePoint.GetValueOrDefault());
+                return totalMoney / amountExchangePoint;
             }
         }
     }

@@ -50,13 +50,13 @@ namespace cn.dalrerio.peltalin.checkout.discount
             decimal? candidateRate = this.CustomerCategoryNormalMultiplyRate;
             // A candidate replaces the rate only when both have values and the candidate is
             // strictly larger, so a null candidate is ignored.
-            rate = ((!((rate.GetValueOrDefault() < candidateRate.GetValueOrDefault()) & rate.HasValue & candidateRate.HasValue)) ? rate : candidateRate);
+            rate = (rate < candidateRate) ? candidateRate : rate;
             candidateRate = this.CustomerDayMultiplyRate;
-            rate = ((!((rate.GetValueOrDefault() < candidateRate.GetValueOrDefault()) & rate.HasValue & candidateRate.HasValue)) ? rate : candidateRate);
+            rate = (rate < candidateRate) ? candidateRate : rate;
             candidateRate = this.FestivalDayMultiplyRate;
-            rate = ((!((rate.GetValueOrDefault() < candidateRate.GetValueOrDefault()) & rate.HasValue & candidateRate.HasValue)) ? rate : candidateRate);
+            rate = (rate < candidateRate) ? candidateRate : rate;
             candidateRate = this.CustomerCategoryBirthDayMultiplyRate;
-            rate = ((!((rate.GetValueOrDefault() < candidateRate.GetValueOrDefault()) & rate.HasValue & candidateRate.HasValue)) ? rate : candidateRate);
+            rate = (rate < candidateRate) ? candidateRate : rate;
             // The result is rounded to two decimals, for example 10.005 × 1 passed through
             // NumberUtil.roundKeepTwoDecimalPlaces.
             decimal? point = gainPoint * rate;
@@ -158,8 +158,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 {
                     decimal? multiple = customerManagement.CustomerDayPointMultiple;
                     // A matching day with no configured multiple falls back to 1.
-                    multiple = ((!multiple.HasValue) ? decimal.One : multiple);
-                    return multiple;
+                    return multiple ?? decimal.One;
                 }
                 return decimal.One;
             }
@@ -217,7 +216,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                     // multiple is taken.
                     if (multiple.HasValue && !(discountDate < item.BeginDate) && !(discountDate > item.EndDate))
                     {
-                        rate = ((!(rate.GetValueOrDefault() < multiple.GetValueOrDefault()) || !rate.HasValue || !multiple.HasValue) ? rate : multiple);
+                        rate = (rate < multiple) ? multiple : rate;
                     }
                 }
                 return rate;

@@ -163,11 +163,9 @@ namespace cn.dalrerio.peltalin.checkout.discount
 						PromotionRule promotionRule = promotionCoupon.PromotionRule;
 						if (promotionRule != null)
 						{
-							long uid = promotionRule.Uid;
-							long? num = expectedItem.RuleUid;
 							// This matches only when RuleUid has a value, so an expectation
 							// without a rule uid never matches a rule whose Uid is 0.
-							if (uid == num.GetValueOrDefault() && num.HasValue)
+							if (promotionRule.Uid == expectedItem.RuleUid)
 							{
 								combineResult.PromotionCoupons.Add(promotionCoupon);
 								// Each expected item gets at most one coupon, the first in list

@@ -193,8 +193,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 		/// </summary>
 		public int nextPretreator()
 		{
-			int r = ++pretreatorIdx;
-			return r;
+			return ++pretreatorIdx;
 		}
 	}
 

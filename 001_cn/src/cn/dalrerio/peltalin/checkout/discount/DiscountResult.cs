@@ -316,9 +316,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 		{
 			get
 			{
-				decimal? fee = getTotalTaxMoney(null);
-				decimal? fee2 = ServiceTaxFee;
-				return fee + fee2;
+				return getTotalTaxMoney(null) + ServiceTaxFee;
 			}
 		}
 
@@ -758,8 +756,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 				{
 					couponCodes.AddRange(discountConfiguration.getUsedCouponDiscountMoneys().Select(p => p.Key.Code).ToList());
 				}
-				IList<string> results = couponCodes;
-				return results;
+				return couponCodes;
 			}
 		}
 
@@ -792,8 +789,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 				{
 					couponCodes.AddRange(discountConfiguration.getUsedCashCouponDiscountMoneys().Select(p => p.Key.Code).ToList());
 				}
-				IList<string> results = couponCodes;
-				return results;
+				return couponCodes;
 			}
 		}
 

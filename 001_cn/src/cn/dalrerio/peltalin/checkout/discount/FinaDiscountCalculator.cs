@@ -107,7 +107,6 @@ namespace cn.dalrerio.peltalin.checkout.discount
 		/// </summary>
 		private void calComposite(DiscountComposite discountComposite, decimal? couponMoney)
 		{
-			int count = 100;
 			discountComposite.IsOpenIncome = true;
 			discountComposite.BusiDiscountMoney = discountComposite.DiscountMoney;
 			discountComposite.BusiDiscountPrice = discountComposite.DiscountPrice;
@@ -118,7 +117,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 
 			// Stores the income share as a percentage of the original discount, and 100 when the
 			// original discount is zero.
-			discountComposite.Discount = discountComposite.BusiDiscountMoney == 0 ? new decimal(100) : NumberUtil.getRateAfterRound((couponMoney / discountComposite.BusiDiscountMoney) * count);
+			discountComposite.Discount = discountComposite.BusiDiscountMoney == 0 ? new decimal(100) : NumberUtil.getRateAfterRound((couponMoney / discountComposite.BusiDiscountMoney) * 100);
 
 			// The deltas are new minus original, so the item's discount falls by the income
 			// amount.

@@ -443,7 +443,6 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
 		 */
         private decimal? getEntireDiscountMoneyByPrice(DiscountContext context, DiscountResult result, IList<BasketItem> shareBasketItems)
         {
-            var condition = 1;
             var totalMoney = getTotalMoney(result.DiscountBasketItems, null); // 已经计算折扣的商品价格金额
             var disableEntireMoney = getDisableEntireMoney(result, null, shareBasketItems); // 不支持整单优惠的商品价格金额
             var totalMoneyExceptDisableEntireMoney = totalMoney - disableEntireMoney;
@@ -478,7 +477,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             // a pre-tax reduction.
             if ((totalMoneyForEntire == 0))
             {
-                var totalTaxServiceFee = (condition + getTaxRateByZeroMoney(context, result));
+                var totalTaxServiceFee = (1 + getTaxRateByZeroMoney(context, result));
                 return NumberUtil.getMoneyAfterRound((-entirePriceForCal) / totalTaxServiceFee);
             }
             else

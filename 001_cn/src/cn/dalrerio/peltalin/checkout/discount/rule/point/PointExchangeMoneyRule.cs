@@ -170,9 +170,9 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 					// Proportional share of this item, for example 10 of discount on a 200 total
 					// gives an item worth 50 a share of 10 * 50 / 200 = 2.5, then rounded as
 					// money.
-					decimal? exchangeMoney = equivalentMoney * (decimal?) appliedMoney / totalMoney;
+					decimal? exchangeMoney = equivalentMoney * appliedMoney / totalMoney;
                     exchangeMoney = NumberUtil.getMoneyAfterRound(exchangeMoney);
-					decimal? appliedPoint = ((decimal?) givenPoint) * appliedMoney / totalMoney;
+					decimal? appliedPoint = givenPoint * appliedMoney / totalMoney;
 					appliedPoint = NumberUtil.getPointAfterRound(appliedPoint);
 					doExchangeMoney(group, basketItem, exchangeMoney, appliedPoint);
 					restExchangeMoney = restExchangeMoney - exchangeMoney;
@@ -244,7 +244,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 			// over 40 gives 75.
 			composite.Discount = NumberUtil.getRateAfterRound((totalMoneyforNoEnjoyDiscount - moneyFromPoint) / totalMoneyforNoEnjoyDiscount * 100);
 			composite.DiscountMoney = moneyFromPoint;
-			composite.DiscountPrice = NumberUtil.getPriceAfterRound(moneyFromPoint/(decimal?)basketItem.Quantity);
+			composite.DiscountPrice = NumberUtil.getPriceAfterRound(moneyFromPoint/basketItem.Quantity);
 			composite.CredentialMoney = basketItem.getTotalMoney(DiscountMode.No_Enjoy_Promotion);
 			composite.CredentialPrice = basketItem.getTotalPrice(DiscountMode.No_Enjoy_Promotion);
 			composite.MoneyFromCustomerPoint = moneyFromPoint;
@@ -264,8 +264,8 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 			
 			// The enjoy-promotion part gets its share of the item's money by ratio; the no-enjoy
 			// part then takes the remainder, so the two parts add up to the item's exchangeMoney.
-			decimal? moneyFromPoint = NumberUtil.getMoneyAfterRound(exchangeMoney * (decimal?) totalMoneyForEnjoyDiscount/totalMoney);
-			decimal? appliedPointForDiscountMode = NumberUtil.getPointAfterRound(((decimal?) appliedPoint) * totalMoneyForEnjoyDiscount/totalMoney);
+			decimal? moneyFromPoint = NumberUtil.getMoneyAfterRound(exchangeMoney * totalMoneyForEnjoyDiscount/totalMoney);
+			decimal? appliedPointForDiscountMode = NumberUtil.getPointAfterRound(appliedPoint * totalMoneyForEnjoyDiscount/totalMoney);
 			if (moneyFromPoint.GetValueOrDefault().CompareTo(decimal.Zero) == 0)
 			{
 				return null;
@@ -278,7 +278,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 			composite.Quantity = basketItem.Quantity;
 			composite.Discount = NumberUtil.getRateAfterRound((totalMoneyForEnjoyDiscount - moneyFromPoint) / totalMoneyForEnjoyDiscount * 100);
 			composite.DiscountMoney = moneyFromPoint;
-			composite.DiscountPrice = NumberUtil.getPriceAfterRound(moneyFromPoint/(decimal?)basketItem.Quantity);
+			composite.DiscountPrice = NumberUtil.getPriceAfterRound(moneyFromPoint/basketItem.Quantity);
 			composite.CredentialMoney = basketItem.getTotalMoney(DiscountMode.Enjoy_Promotion);
 			composite.CredentialPrice = basketItem.getTotalPrice(DiscountMode.Enjoy_Promotion);
 			composite.MoneyFromCustomerPoint = moneyFromPoint;
@@ -307,7 +307,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 			}
 			else
 			{
-				equivalentMoney = NumberUtil.getMoneyAfterRound((decimal?) (customerPoint / (decimal?)pointExchangeMoney.PointExchangeAmount) * pointExchangeMoney.AmountToExchange);
+				equivalentMoney = NumberUtil.getMoneyAfterRound((customerPoint / (decimal?)pointExchangeMoney.PointExchangeAmount) * pointExchangeMoney.AmountToExchange);
 			}
 			
 			decimal restAmount = totalAmountAfterDiscountApplied.GetValueOrDefault();
@@ -316,7 +316,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 			// leaves the full total as the limit.
 			if (pointExchangeMoney.AmountExchangeMode == 1 && pointExchangeMoney.MaxPercentage != null && pointExchangeMoney.MaxPercentage != decimal.Zero)
 			{
-                restAmount = NumberUtil.getMoneyAfterRound((decimal?) (restAmount * pointExchangeMoney.MaxPercentage) / (decimal?)roundingBase).Value;
+                restAmount = NumberUtil.getMoneyAfterRound((restAmount * pointExchangeMoney.MaxPercentage) / (decimal?)roundingBase).Value;
 			}
 			
 			// Under whole-block conversion the limit is also brought down to a multiple of
@@ -342,7 +342,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 		/// </summary>
 		private decimal? getEquivalentPoint(PointExchangeMoney pointExchangeMoney, decimal? money, decimal? customerPoint)
 		{
-			decimal? givenPoint = NumberUtil.getPointAfterRound(((decimal?) money)*pointExchangeMoney.PointExchangeAmount/pointExchangeMoney.AmountToExchange);
+			decimal? givenPoint = NumberUtil.getPointAfterRound(money*pointExchangeMoney.PointExchangeAmount/pointExchangeMoney.AmountToExchange);
 			if (givenPoint < customerPoint)
 			{
 				return givenPoint;

@@ -106,34 +106,33 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion {
 		}
 
 		private static bool isDateConformToExpression(DateTime dateTime, ConExpression ce) {
-			DateTime cal = dateTime;
 			// A field that fails stops the check, so the fields are tested in order from seconds
 			// up to weekday and all six must match.
-			if (!ce.isSeondAccordTo(cal.Second)) {
+			if (!ce.isSeondAccordTo(dateTime.Second)) {
 				return false;
 			}
-			if (!ce.isMinuteAccordTo(cal.Minute)) {
+			if (!ce.isMinuteAccordTo(dateTime.Minute)) {
 				return false;
 			}
-            int hour = cal.Hour;
+            int hour = dateTime.Hour;
             // Revision 1 replaces the hour with a half-hour slot counted from midnight, 0 to 47.
             // For example, 13:45 is 825 minutes, and 825 / 30 truncates to slot 27. The hours
             // field must then list slot numbers, not clock hours.
-            if (ce.revision == 1) hour = (int)(cal.TimeOfDay.TotalMinutes / 30);
+            if (ce.revision == 1) hour = (int)(dateTime.TimeOfDay.TotalMinutes / 30);
             if (!ce.isHourAccordTo(hour)) {
 				return false;
 			}
-			if (!ce.isDayAccordTo(cal.Day)) {
+			if (!ce.isDayAccordTo(dateTime.Day)) {
 				return false;
 			}
 
-            if (!ce.isMonthAccordTo(cal.Month))
+            if (!ce.isMonthAccordTo(dateTime.Month))
             {
 				return false;
 			}
             // DayOfWeek is 0 for Sunday, so adding 1 makes the weekday field run from 1 (Sunday)
             // to 7 (Saturday).
-            if (!ce.isWeekAccordTo(1+(int)cal.DayOfWeek))
+            if (!ce.isWeekAccordTo(1+(int)dateTime.DayOfWeek))
             {
                 return false;
             }

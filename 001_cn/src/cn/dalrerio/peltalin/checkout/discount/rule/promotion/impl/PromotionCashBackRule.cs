@@ -86,7 +86,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             if (promotionCashBack.isOpenCouponCard())
             {
                 // A null or non-positive StackableQuantity leaves the default of 1.
-                if (promotionCashBack.PromotionRule.isInitByCoupon() && promotionCashBack.StackableQuantity != null && (bool)(promotionCashBack.StackableQuantity > 0))
+                if (promotionCashBack.PromotionRule.isInitByCoupon() && promotionCashBack.StackableQuantity != null && promotionCashBack.StackableQuantity > 0)
                 {
                     stackableTimes = (int)promotionCashBack.StackableQuantity;
                 }

@@ -192,7 +192,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 				for (int i = availableBasketItems.Count - 1; i >= 0; i--)
 				{
 					cn.dalrerio.peltalin.checkout.vo.BasketItem basketItem = availableBasketItems[i];
-					cn.dalrerio.peltalin.checkout.vo.BasketItem tgBasketItem = cn.dalrerio.peltalin.checkout.util.BasketItemUtil.splitBasketItem(result, basketItem, (decimal?)basketItem.Quantity);
+					cn.dalrerio.peltalin.checkout.vo.BasketItem tgBasketItem = cn.dalrerio.peltalin.checkout.util.BasketItemUtil.splitBasketItem(result, basketItem, basketItem.Quantity);
 					// 将匹配项从源购物车列表中分离到目标购物车列表中
 					pretreatorContext.moveToTrg(tgBasketItem);
 
@@ -230,7 +230,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 						remainDiscountMoney = remainDiscountMoney - itemDiscountMoney;
 					}
 
-					cn.dalrerio.peltalin.checkout.vo.BasketItem tgBasketItem = cn.dalrerio.peltalin.checkout.util.BasketItemUtil.splitBasketItem(result, basketItem, (decimal?)basketItem.Quantity);
+					cn.dalrerio.peltalin.checkout.vo.BasketItem tgBasketItem = cn.dalrerio.peltalin.checkout.util.BasketItemUtil.splitBasketItem(result, basketItem, basketItem.Quantity);
 					// 将匹配项从源购物车列表中分离到目标购物车列表中
 					pretreatorContext.moveToTrg(tgBasketItem);
 
@@ -243,7 +243,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 				{
 					cn.dalrerio.peltalin.checkout.vo.BasketItem basketItem = availableBasketItems[i];
 
-					cn.dalrerio.peltalin.checkout.vo.BasketItem tgBasketItem = cn.dalrerio.peltalin.checkout.util.BasketItemUtil.splitBasketItem(result, basketItem, (decimal?)basketItem.Quantity);
+					cn.dalrerio.peltalin.checkout.vo.BasketItem tgBasketItem = cn.dalrerio.peltalin.checkout.util.BasketItemUtil.splitBasketItem(result, basketItem, basketItem.Quantity);
 					// 将匹配项从源购物车列表中分离到目标购物车列表中
 					pretreatorContext.moveToTrg(tgBasketItem);
 

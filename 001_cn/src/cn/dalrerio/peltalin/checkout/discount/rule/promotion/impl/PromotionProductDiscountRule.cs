@@ -366,7 +366,6 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
 
         private bool handleUsageLimitAmount(DiscountResult result, SelectPromotion selectPromotionGroup, SelectPromotion selectPromotion,
             SelectBasketItem basketItemSelect) {
-			int minus = -1;
             var promotionGroup = selectPromotionGroup.Promotion as PromotionProductDiscountGroup;
             var promotionCoupon = promotionGroup.PromotionCoupon;
             if (!promotionCoupon.isOpenUsageLimitAmount())
@@ -444,7 +443,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             decimal? newUseQuantity = NumberUtil.ceiling(availableDiscountMoney / money, decimalDigit);//按照商品数量的小数点位数切分
 
 			if (newUseQuantity < 0) {
-				newUseQuantity = minus * newUseQuantity;
+				newUseQuantity = -newUseQuantity;
 			}
             if (newUseQuantity < basketItemSelect.UseQuantity)
             {
@@ -994,8 +993,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             // 直接修改使用数量至剩余的数量，导致使用SelectPromotion计算折扣时遇到问题，不再修改使用数量
 
             //calculate the money discount
-            var discountComposite_discountMoney = availableDiscountMoney;
-            var discountComposite_creditMoney = discountComposite.CredentialMoney - discountComposite_discountMoney;
+            var discountComposite_creditMoney = discountComposite.CredentialMoney - availableDiscountMoney;
 
             //calculate the credential price
             var discountComposite_creditPrice =
@@ -1003,7 +1001,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             discountComposite_creditPrice = NumberUtil.getPriceAfterRound(discountComposite_creditPrice);
 
             //set the sell discount
-            discountComposite.DiscountMoney = discountComposite_discountMoney;
+            discountComposite.DiscountMoney = availableDiscountMoney;
             discountComposite.DiscountPrice = discountComposite.CredentialPrice - discountComposite_creditPrice;
             discountComposite.Discount = NumberUtil.getRateAfterRound(discountComposite_creditMoney / discountComposite.CredentialMoney * 100);
             

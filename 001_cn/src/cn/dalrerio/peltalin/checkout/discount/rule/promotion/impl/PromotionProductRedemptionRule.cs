@@ -292,8 +292,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             // The threshold is tested against the spend on everything except the redeemed items,
             // and the comparison is inclusive. For example, a basket of 150 with 50 redeemed meets
             // a requirement of 100.
-            bool flag = (totalAmount - redemptionBasketItemTotalAmount).Value.CompareTo(promotionProductRedemption.RequireTotalAmount) >= 0;
-            return flag;
+            return (totalAmount - redemptionBasketItemTotalAmount).Value.CompareTo(promotionProductRedemption.RequireTotalAmount) >= 0;
         }
 
         /// <summary>
