@@ -71,7 +71,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
                 foreach (CustomerPrivilegeCardItem item in customerPrivilegeCard.items)
                 {
                     // Only items of type 1 are forced; any other type is skipped.
-                    if (item.type != 1)
+                    if (item.type != (int)CustomerPrivilegeCardItemType.PROMOTION)
                     {
                         continue;
                     }

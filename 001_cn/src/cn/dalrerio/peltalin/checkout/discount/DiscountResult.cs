@@ -931,7 +931,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 					decimal detailDiscountMoney = 0;
 					// Only type 1 items are looked up. Every other item is reset to zero uses and
 					// zero money.
-					if (privilegeCardItem.type == 1)
+					if (privilegeCardItem.type == (int)CustomerPrivilegeCardItemType.PROMOTION)
 					{
 						DiscountConfiguration configuration;
 						if (discountConfigurationMap.TryGetValue(privilegeCardItem.id, out configuration))

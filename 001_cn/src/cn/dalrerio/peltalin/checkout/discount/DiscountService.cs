@@ -367,7 +367,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 					CustomerPrivilegeCardItem privilegeCardItem = privilegeCard.items[j];
 					// Only type 1 items are bound to a promotion rule; other types are kept as
 					// they are.
-					if (privilegeCardItem.type != 1)
+					if (privilegeCardItem.type != (int)CustomerPrivilegeCardItemType.PROMOTION)
 					{
 						continue;
 					}

@@ -360,7 +360,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 			
 			// Only rule type 1 with exchange enabled converts points to money; any other setting
 			// means no discount.
-			if (customerPointRule.EnablePointExchange != 1 || !(customerPointRule.PointExchangeType == 1))
+			if (customerPointRule.EnablePointExchange != 1 || !(customerPointRule.PointExchangeType == PointExchangeType.POINT_EXCHANGE_MONEY))
 			{
 				return null;
 			}

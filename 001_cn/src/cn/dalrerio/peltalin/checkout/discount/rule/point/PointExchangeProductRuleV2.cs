@@ -70,7 +70,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.point
 
             // Applies only when point exchange is switched on and the exchange type is products
             // (2).
-            if (customerPointRule.EnablePointExchange != 1 || customerPointRule.PointExchangeType != 2)
+            if (customerPointRule.EnablePointExchange != 1 || customerPointRule.PointExchangeType != PointExchangeType.POINT_EXCHANGE_PRODUCT)
             {
                 return false;
             }

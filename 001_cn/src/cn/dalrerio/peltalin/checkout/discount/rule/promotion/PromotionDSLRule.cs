@@ -583,7 +583,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion
         public virtual void excludeInvalidPromotionRuleConfigurationsByCustomerPrivilegeCardValidation(DiscountContext context, List<PromotionRuleConfiguration> items)
         {
             // Collects target rule Uids from privilege card items of type 1 only.
-            List<long> ruleUids = context.DiscountCredential.CustomerPrivilegeCards.SelectMany(i => i.items.Where(j => j.type == 1).Select(j => j.targetRuleUid)).ToList();
+            List<long> ruleUids = context.DiscountCredential.CustomerPrivilegeCards.SelectMany(i => i.items.Where(j => j.type == (int)CustomerPrivilegeCardItemType.PROMOTION).Select(j => j.targetRuleUid)).ToList();
             for (int i = items.Count - 1; i >= 0; i--)
             {
                 PromotionRuleConfiguration item = items[i];

@@ -717,7 +717,7 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule.promotion.impl
             foreach (var customerPrivilegeCard in customerPrivilegeCards) {
                 bool result = false;
                 foreach (var item in customerPrivilegeCard.items) {
-                    if (item.type != 1) {
+                    if (item.type != (int)CustomerPrivilegeCardItemType.PROMOTION) {
                         continue;
                     }
                     if (item.targetRuleUid != promotionRuleUid) {
