@@ -1,6 +1,6 @@
 namespace cn.dalrerio.peltalin.checkout.discount
 {
-    /// <seealso cref= BasketItemSortUtil </seealso>
+    /// <seealso cref="BasketItemSortCalculator"/>
     public enum BasketItemSortType
     {
         /// <summary>

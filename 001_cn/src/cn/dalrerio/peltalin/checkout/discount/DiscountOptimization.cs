@@ -146,7 +146,7 @@ namespace cn.dalrerio.peltalin.checkout.discount
 			DiscountExpectation.Instance.addPromotionCouponForceExpecting(discountContext, list);
 			IList<ExpectedMatchingRuleItem> expectedRuleItems = discountContext.ExpectedRule.ExpectedRuleItems;
 			// The expected items are swapped for coupon-forced ones only while combinations are
-			// selected, then restored at line 159. An exception here skips that restore.
+			// selected, then restored after the loop below. An exception here skips that restore.
 			discountContext.ExpectedRule.ExpectedRuleItems = list;
 			List<CombineResult> combineExpectedRules = DiscountSelector.Instance.getCombineExpectedRules(discountContext);
 			foreach (CombineResult combineResult in combineExpectedRules)
