@@ -1,7 +1,7 @@
-/* Stand-in for the Windows SetupPackageTool.dll that 005_PosUpdate calls (it can't be had):
+/* Stand-in for the Windows SetupPackageTool.dll that PosUpdate calls (it can't be had):
  * SetupRenameDirectory moves a file or folder, SetupCopyDirectory copies one (folders recursively,
  * overwriting files). Paths come as Windows paths, so '\' is read as a separator. Results are a
- * 4-byte BOOL. Built by 005_PosUpdate/PosUpdate.csproj into libSetupPackageTool.so. */
+ * 4-byte BOOL. Built by PosUpdate/PosUpdate.csproj into libSetupPackageTool.so. */
 #define _GNU_SOURCE
 #include <dirent.h>
 #include <errno.h>
