@@ -139,10 +139,10 @@ namespace cn.dalrerio.peltalin.checkout.discount.rule
             decimal credentialPrice = basketItem.getTotalPrice(discountMode).Value;
             decimal itemQuantity = basketItem.Quantity.Value;
 
-            // The amount still payable after the discount, used to derive the rate kept on the
-            // composite.
+            // The amount still payable after the discount, used to derive the rate in percent kept
+            // on the composite, as elsewhere: 100.00 with a share of -10.00 gives 110.
             decimal payableMoney = credentialMoney - itemDiscountMoney;//上一次优惠后剩余需要支付的费用
-            decimal discount = NumberUtil.getRateAfterRound(payableMoney / credentialMoney).Value;
+            decimal discount = NumberUtil.getRateAfterRound(payableMoney / credentialMoney * 100).Value;
             // Per-unit discount price is the share divided by quantity, so a zero quantity here
             // would throw.
             decimal discountPrice = NumberUtil.getPriceAfterRound(itemDiscountMoney / itemQuantity).Value;
